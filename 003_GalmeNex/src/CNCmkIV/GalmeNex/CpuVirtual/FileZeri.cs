@@ -1,0 +1,11 @@
+namespace GalmeNex
+{
+	public class FileZeri
+	{
+		public string[] Axis=new string[9];
+		
+		public FileZeri()
+		{
+		}
+	}
+}

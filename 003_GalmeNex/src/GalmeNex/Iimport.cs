@@ -1,0 +1,7 @@
+namespace GalmeNex
+{
+    public interface Iimport
+    {
+      bool ImportFile(string PathFile,out string TextFile);
+    }
+}

@@ -1,0 +1,13 @@
+namespace GalmeNex
+{
+    class Pdouble // Струтура "координатная пара действительных чисел"
+    {
+        public double X;
+        public double Y;
+        public Pdouble(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+}

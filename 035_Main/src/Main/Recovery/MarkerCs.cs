@@ -1,0 +1,8 @@
+namespace UsRecovery
+{
+    public class MarkerCs
+    {
+        public string MarkerName { get; set; }
+        public string MarkerValue { get; set; }
+    }
+}
