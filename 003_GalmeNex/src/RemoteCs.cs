@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
-using Simulation.PxValue;
 using Simulation;
 
 namespace GalmeNex

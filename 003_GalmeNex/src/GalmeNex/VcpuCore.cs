@@ -4,7 +4,6 @@ namespace GalmeNex
     using System.Collections.Generic;
     using System.IO;
     using System.Threading;
-    using Compiler.CodeIsoNs;
     using MelleTia;
     using Simulation;
     using System.CodeDom.Compiler;

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 
-using MyConvoluzione;
 using GalmeNex;
 
 namespace GalmeNex

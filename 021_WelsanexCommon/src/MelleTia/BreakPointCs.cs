@@ -1,6 +1,4 @@
 using System;
-using GalmeNex.Work;
-using GalmeNex.Scopo;
 using System.Collections.Generic;
 
 namespace MelleTia

@@ -1,6 +1,4 @@
 using System;
-using GalmeNex.Scopo;
-using GalmeNex.Work;
 
 namespace MelleTia
 {

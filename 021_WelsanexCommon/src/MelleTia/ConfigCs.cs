@@ -1,6 +1,4 @@
-using GalmeNex.Scopo;
 using GalmeNex.Gest;
-using GalmeNex.Work;
 
 namespace MelleTia
 {

@@ -1,6 +1,5 @@
 using System;
 using GalmeNex.Gest;
-using GalmeNex.Work;
 
 namespace MelleTia
 {

@@ -1,5 +1,5 @@
 using System;
-using GalmeNex.Vcpu;
+using static GalmeNex.Vcpu;
 
 namespace MelleTia
 {

@@ -1,5 +1,4 @@
 using System;
-using GalmeNex.Vcpu;
 
 namespace MelleTia
 {

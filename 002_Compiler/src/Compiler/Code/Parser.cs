@@ -1,4 +1,3 @@
-using Compiler.Utility;
 
 using System;
 using System.Linq;

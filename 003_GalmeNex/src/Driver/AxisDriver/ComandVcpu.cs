@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using MelleTia;
-using Compilers;
 namespace GalmeNex
 {
     /// <summary>

@@ -47,7 +47,7 @@ namespace GalmeNex
 
         public IExtensionVcpu MyExtension;
 
-        public GalmeNex.Gest.UsRtcp MyUsRtcp;
+        public GalmeNex.UsRtcp MyUsRtcp;
         public SaveVarCs MySaveVar;
         public MelleTia.IsoNs MyInterface;
         public Simulation.SimulIso MySimula;
@@ -122,10 +122,10 @@ namespace GalmeNex
         private int m_ValueVper;
 
         //import reference
-        internal MelleTia.Iimport MyImportDll;
+        internal GalmeNex.Iimport MyImportDll;
 
         //IsoNsLibrary Reference
-        internal MelleTia.IIsoNsLib MyIsoNsLib;
+        internal GalmeNex.IIsoNsLib MyIsoNsLib;
         private int m_NsLibDialog = 0;
         internal int LastButtonLibMessage = 0;
         internal bool ForceRunEvent;

@@ -1,4 +1,3 @@
-using US;
 
 namespace GalmeNex {
     public class UsTask {

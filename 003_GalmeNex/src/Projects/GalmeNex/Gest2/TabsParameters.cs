@@ -1,4 +1,3 @@
-using CfgFile;
 using System.Collections.Generic;
 
 

@@ -1,5 +1,4 @@
 using System;
-using GalmeNex.MacroCharp;
 using MelleTia;
 namespace GalmeNex.Gest
 {

@@ -1,4 +1,3 @@
-using UsUtility;
 using System;
 using System.Collections.Generic;
 using System.Threading;
