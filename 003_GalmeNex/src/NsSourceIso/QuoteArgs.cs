@@ -192,38 +192,6 @@ namespace GalmeNex
 		}
 	}
 
-    public class NsFatalErr : EventArgs
-    {
-        string m_Err;
-        public NsFatalErr(string FatErr)
-        {
-            m_Err = FatErr;
-        }
-        public string FatalError
-        {
-            get { return m_Err; }
-        }
-    }
-    public class ReqLoad : EventArgs
-    {
-        string m_Path = "";
-        int m_Cn = 0;
-        public ReqLoad(string path, int cn)
-        {
-            m_Path = path;
-            m_Cn = cn;
-        }
-        public string Path
-        {
-            get { return m_Path; }
-        }
-
-        public int Cn
-        {
-            get { return m_Cn; }
-        }
-    }
-
     public class TxBlock : EventArgs
     {
         int partial;

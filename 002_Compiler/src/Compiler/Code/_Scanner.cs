@@ -207,7 +207,7 @@ namespace Compiler.Code {
                         FlagEndLine = false;
                         result.Add(";");
                     }
-					FlagG = false;
+					FlagG = false; continue;
 				}else
 				if (Char.IsWhiteSpace(ch)) {
 					Read();

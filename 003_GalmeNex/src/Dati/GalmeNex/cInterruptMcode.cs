@@ -23,6 +23,7 @@ namespace GalmeNex
             get;
             set;
         }
+        public bool CannedIsRun { get; set; }
         public double  SaveFeed
         {
             get;
