@@ -7,7 +7,7 @@ using System.Windows.Data;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using StyleProp;
-using UsWork.UsUtilityCs;
+using static UsWork.UsUtilityCs;
 
 namespace UsPlugIn
 {

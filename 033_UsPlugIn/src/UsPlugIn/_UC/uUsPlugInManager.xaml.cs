@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
 using UsWork;
-using UsWork.UsUtilityCs;
+using static UsWork.UsUtilityCs;
 using StyleProp;
 
 namespace UsPlugIn
@@ -265,26 +265,5 @@ namespace UsPlugIn
         #endregion
 
     }
-                    /// <summary>
-                    /// Permette di contenere in una lista, tutti gli oggetti e le rispettive Binding da caricare
-                    /// </summary>
-                    public class AutomaticSetBinding
-                    {
-                        private Object m_ObjType;
-                        private String m_BindingName;
-                        public AutomaticSetBinding(Object Obj, String BindName)
-                        {
-                            m_ObjType = Obj;
-                            m_BindingName = BindName;
-                        }
-                        public Object GetObjType
-                        {
-                            get { return m_ObjType; }
-                        }
-                        public String BindingName
-                        {
-                            get { return m_BindingName; }
-                        }
-                    }
     
 }

@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Threading;
+using MelleTia;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IsoUs.Tests
+{
+    /// <summary>
+    /// One CNC for the whole test run, joined as UsWork.IsoUs.SetIsoUsCnC joins it: the install-path registry
+    /// values, then IsoNs.SetCn (Master + compiler) with the shipped IsoUs.cfg (board link in demo mode).
+    /// </summary>
+    public class CncFixture : IDisposable
+    {
+        public const string KeyName = @"HKEY_CURRENT_USER\Software\Velrazo\ISONS\";
+        public readonly string InstallPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
+        public readonly IsoNs Cnc;
+
+        public CncFixture()
+        {
+            SetInstall(InstallPath);
+            Directory.CreateDirectory(Path.Combine(InstallPath, "Data_M"));
+            Directory.CreateDirectory(Path.Combine(InstallPath, "Data_HM"));
+            Cnc = new IsoNs();
+            Cnc.SetCn(0);
+        }
+
+        /// <summary>Registry values written by IsoUs.SetIsoUsCnC for CNC 0.</summary>
+        public static void SetInstall(string path)
+        {
+            Microsoft.Win32.Registry.SetValue(KeyName + "InstallPathUs", "ISONS", path);
+            Microsoft.Win32.Registry.SetValue(KeyName + "InstallPath", "ISONS", path);
+            Microsoft.Win32.Registry.SetValue(KeyName + "NomeConfig", "ISONS", "IsoUs.cfg");
+        }
+
+        /// <summary>Compiles from memory with the options IsoNs sets for a program, and returns the errors.</summary>
+        public IsoNs.ErrorCompiler[] Compile(string code)
+        {
+            Cnc.SetOptCompiler();
+            return Cnc.CompileFileIso(code.Replace("\r\n", "\n"));
+        }
+
+        /// <summary>Compiles, loads and runs a program on the virtual CPU, waiting for its end.</summary>
+        public void Run(string code, int timeoutMs = 10000)
+        {
+            Assert.Null(Compile(code));
+            Assert.True(Cnc.LoadCode());
+            Cnc.ProgramRun.ExucuteProg(0);
+            WaitEnd(timeoutMs);
+        }
+
+        public void WaitEnd(int timeoutMs = 10000)
+        {
+            DateTime start = DateTime.Now;
+            Thread.Sleep(50);
+            while (Cnc.StatusCn.IsStatusRun && (DateTime.Now - start).TotalMilliseconds < timeoutMs) Thread.Sleep(20);
+            Assert.False(Cnc.StatusCn.IsStatusRun, "program still running");
+        }
+
+        public double Var(string name)
+        {
+            double val;
+            Assert.True(Cnc.VarIsoNs.ReadVarIsoNs(name, out val), "variable " + name);
+            return val;
+        }
+
+        public void Dispose()
+        {
+            Cnc.EndSession();
+        }
+    }
+
+    [CollectionDefinition("Cnc")]
+    public class CncCollection : ICollectionFixture<CncFixture> { }
+}
