@@ -25,7 +25,23 @@ namespace UsMain
             MyIsoUs.UsUtility.UsToolBars[1].UsToolBarGrid = GridToolBar1;
 
             // Componenti del framework: ognuno si registra in UsFrameworkComponents
+            MyCommandsBar.IsoUsProcess = MyIsoUs;
+            MySimulation3D.IsoUsProcess = MyIsoUs;
+            MySimulation3D.GridZoom.Add(GridBody);
+            MySimulation3D.GridZoom.Add(GridRight);
+            MyEditor.IsoUsProcess = MyIsoUs;
             MyPlugInManager.IsoUsProcess = MyIsoUs;
+            MyNotifyPanel.IsoUsProcess = MyIsoUs;
+            MyPanelAxes.IsoUsProcess = MyIsoUs;
+            MyMonitorPanel.IsoUsProcess = MyIsoUs;
+            MyJog.IsoUsProcess = MyIsoUs;
+            MyExtendedJog.IsoUsProcess = MyIsoUs;
+            MyMdi.IsoUsProcess = MyIsoUs;
+            MyFavorites.IsoUsProcess = MyIsoUs;
+            MySpindleManager.IsoUsProcess = MyIsoUs;
+            MyAxisPosManager.IsoUsProcess = MyIsoUs;
+            MyExtendedState.IsoUsProcess = MyIsoUs;
+            MyVirtualKey.IsoUsProcess = MyIsoUs;
 
             Loaded += MainWindow_Loaded;
             Closing += MainWindow_Closing;

@@ -399,7 +399,7 @@ namespace UsConfig
         internal void ImportData()
         {
             MyData = new List<ParTabMaster>();
-            MyData.Add(new ParTabMaster());
+            for (int i = 0; i < MyWindow.NumberOfCnc; i++) MyData.Add(new ParTabMaster());
         }
         //Metodi Lettura file
         internal void LoadData()
@@ -409,13 +409,13 @@ namespace UsConfig
             for (int i = 0; i < MyWindow.NumberOfCnc; i++)
             {
                 //Creo Una classe per Cnc
-                MyData.Add(new ParTabMaster());
+                MyData.Add(new ParTabMaster() { ParTab = new List<ParTab>() });
                 //--------------------
                 XmlNode CncNode = RootXML.SelectSingleNode("UserCnc_" + i.ToString());
                 XmlNode AxesTabNode = CncNode.SelectSingleNode("AxesTabParameters");
-                if (AxesTabNode == null) return;
+                if (AxesTabNode == null) continue;
                 XmlNodeList TabList = AxesTabNode.SelectNodes("Tab");
-                if (TabList.Count == 0) return;
+                if (TabList.Count == 0) continue;
                 MyData[i].ParTab = new List<ParTab>();
                 for (int k = 0; k < TabList.Count; k++)
                 {

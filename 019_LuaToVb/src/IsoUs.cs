@@ -71,6 +71,7 @@ namespace UsWork
 
         UsUtilityCs m_Utility;
         UsLogFileCs m_UsLogFile;
+        UsMultiProcess m_MultiProcess;
 
         int _CnCIndex;
         
@@ -137,6 +138,7 @@ namespace UsWork
             m_Utility = new UsUtilityCs(this);
             m_SpindleManager = new UsSpindleManager(this);
             m_Us2ndLimits = new Us2ndLimitsManager(this);
+            m_MultiProcess = new UsMultiProcess(this);
         }
 
         void InitEnvironmentVar()
@@ -828,6 +830,15 @@ namespace UsWork
         }
 
         /// <summary>
+        /// Evento cambio CnC visualizzata (indice CnC)
+        /// </summary>
+        public void GoUsInterfaceViewChanged(int CnCIndex)
+        {
+            if (UsInterfaceViewChanged != null)
+                UsInterfaceViewChanged(this, CnCIndex);
+        }
+
+        /// <summary>
         /// Notifica esecuzione funzione CNC
         /// </summary>
         /// <param name="Value">OPERATORI DI CONTROLLO / FUNZIONI MISCELLANEE ESEGUITI</param>
@@ -1295,6 +1306,16 @@ namespace UsWork
             get { return m_Compiler; }
         }
 
+        public Compiler.CodeIsoNs NewComp
+        {
+            get { return MyIsoNs.NewComp; }
+        }
+
+        public UsMultiProcess MultiProcess
+        {
+            get { return m_MultiProcess; }
+        }
+
         public UsToolInfoCs UsToolInfo
         {
             get { return m_ToolInfo; }
@@ -1627,6 +1648,11 @@ namespace UsWork
         public event EventHandler<StyleArgs> UsSetStyle;
 
         /// <summary>
+        /// Evento cambio CnC visualizzata
+        /// </summary>
+        public event EventHandler<int> UsInterfaceViewChanged;
+
+        /// <summary>
         /// Evento errore fatale core
         /// </summary>
         public event EventHandler<UsFatalErr> UsFatalError;
@@ -1915,6 +1941,6 @@ namespace UsWork
         /// <summary>
         /// Tipi di notifica
         /// </summary>
-        public enum UsNotifyType { UsCncAlarm, UsCncWarning, UsGcodeError, UsGcodeDefineError, UsInfo }
+        public enum UsNotifyType { UsCncAlarm, UsCncWarning, UsGcodeError, UsGcodeDefineError, UsInfo, Error, Warning, Info, Interferences, ArcError, Home, UPDATE, EmergencyUnlocking, ReadyReset, ReadyProductionSafe }
     }
 }

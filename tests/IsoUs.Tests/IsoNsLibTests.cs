@@ -14,23 +14,18 @@ namespace IsoUs.Tests
     // One CNC (MelleTia.IsoNs) created on a WinForms UI thread, as IsoUs creates it, with the LIB dialogs of IsoNsLib.dll
     public class IsoNsLibFixture : IDisposable
     {
-        const string KeyIsoNs = "HKEY_CURRENT_USER\\Software\\Velrazo\\ISONS\\";
         public IsoNs MyIsoNs;
         public GestIsoNsLib MyLib;
         SynchronizationContext MyUi;
 
         public IsoNsLibFixture()
         {
-            string Dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(Dir, "IsoUs.sln"))) Dir = Path.GetDirectoryName(Dir);
+            // an install folder of its own (the shared CncFixture's CNC uses the test folder)
             string Inst = Path.Combine(Path.GetTempPath(), "IsoNsLibTests");
             Directory.CreateDirectory(Inst);
-            File.Copy(Path.Combine(Dir, "IsoUs", "IsoUs.cfg"), Path.Combine(Inst, "IsoUs.cfg"), true);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Simulation.dll"), Path.Combine(Inst, "Simulation.dll"), true);
-            // what IsoUs.SetIsoUsCnC writes before IsoNs.SetCn
-            Microsoft.Win32.Registry.SetValue(KeyIsoNs + "InstallPathUs", "ISONS", Inst);
-            Microsoft.Win32.Registry.SetValue(KeyIsoNs + "InstallPath", "ISONS", Inst);
-            Microsoft.Win32.Registry.SetValue(KeyIsoNs + "NomeConfig", "ISONS", "IsoUs.cfg");
+            foreach (string MyFile in new[] { "IsoUs.cfg", "Simulation.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MyFile), Path.Combine(Inst, MyFile), true);
+            CncFixture.SetInstall(Inst);
 
             Exception Err = null;
             ManualResetEvent Ready = new ManualResetEvent(false);
@@ -106,7 +101,6 @@ namespace IsoUs.Tests
         }
     }
 
-    [Collection("IsoNs")]
     public class IsoNsLibTests : IClassFixture<IsoNsLibFixture>
     {
         IsoNsLibFixture Fx;
@@ -145,6 +139,7 @@ IF $OK == 0
 GOTO WAIT
 END_IF
 $RES = $VAL * $OK
+END_PROGRAM
 ";
 
         [Fact]
@@ -173,13 +168,11 @@ $RES = $VAL * $OK
                 ((Button)MyForm.Controls["B1"]).PerformClick();
             });
 
-            double Res = 0, Key = 0;
-            for (int i = 0; i < 200 && Res == 0; i++)
-            {
-                Thread.Sleep(50);
-                Fx.MyIsoNs.VarIsoNs.ReadVarIsoNs("RES", out Res);
-            }
-            Fx.MyIsoNs.VarIsoNs.ReadVarIsoNs("KEY", out Key);
+            for (int i = 0; i < 200 && Fx.MyIsoNs.StatusCn.IsStatusRun; i++) Thread.Sleep(50);
+            Assert.False(Fx.MyIsoNs.StatusCn.IsStatusRun, "program still running");
+            double Res, Key;
+            Assert.True(Fx.MyIsoNs.VarIsoNs.ReadVarIsoNs("RES", out Res));
+            Assert.True(Fx.MyIsoNs.VarIsoNs.ReadVarIsoNs("KEY", out Key));
             Assert.Equal((double)DialogResult.Yes, Key);
             Assert.Equal(12.5 * 7, Res);
             Assert.True(Fx.Ui(() => MyForm.IsDisposed));   // CLOSEFORM 1: the button closed the form

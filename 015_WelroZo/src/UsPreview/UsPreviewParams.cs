@@ -9,7 +9,7 @@ using HelixToolkit.Wpf;
 using UsSimulation;
 using System.IO;
 using System.Windows.Threading;
-using GalmeNex.Vcpu;
+using static GalmeNex.Vcpu;
 using UsWork;
 
 namespace UsSimulation

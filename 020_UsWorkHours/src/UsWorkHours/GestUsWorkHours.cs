@@ -65,7 +65,7 @@ namespace UsWorkHours
             bool result = true;
             try
             {
-                string filename = System.Environment.CurrentDirectory + System.IO.Path.DirectorySeparatorChar + "_UsPlugInData" + System.IO.Path.DirectorySeparatorChar + "_UsWorkHours" + System.IO.Path.DirectorySeparatorChar + "WorkHours_" + MyManager.MyIsoUs.GetIndexCnC.ToString() + ".log";
+                string filename = MyManager.MyIsoUs.GetPathIsoUs + System.IO.Path.DirectorySeparatorChar + "_UsPlugInData" + System.IO.Path.DirectorySeparatorChar + "_UsWorkHours" + System.IO.Path.DirectorySeparatorChar + "WorkHours_" + MyManager.MyIsoUs.GetIndexCnC.ToString() + ".log";
 
                 writer = new System.IO.StreamWriter(filename, false);
                 writer.Write(val.ToString());
@@ -94,7 +94,7 @@ namespace UsWorkHours
             int retVal = 0;
             try
             {
-                string filename = System.Environment.CurrentDirectory + System.IO.Path.DirectorySeparatorChar + "_UsPlugInData" + System.IO.Path.DirectorySeparatorChar + "_UsWorkHours" + System.IO.Path.DirectorySeparatorChar + "WorkHours_" + MyManager.MyIsoUs.GetIndexCnC.ToString() + ".log";
+                string filename = MyManager.MyIsoUs.GetPathIsoUs + System.IO.Path.DirectorySeparatorChar + "_UsPlugInData" + System.IO.Path.DirectorySeparatorChar + "_UsWorkHours" + System.IO.Path.DirectorySeparatorChar + "WorkHours_" + MyManager.MyIsoUs.GetIndexCnC.ToString() + ".log";
                 reader = new StreamReader(filename, false);
                 string line = reader.ReadLine();
                 if (!string.IsNullOrEmpty(line))
@@ -131,7 +131,7 @@ namespace UsWorkHours
             int aggiorno;
             try
             {
-                string filename = System.Environment.CurrentDirectory + System.IO.Path.DirectorySeparatorChar + "_UsPlugInData" + System.IO.Path.DirectorySeparatorChar + "_UsWorkHours" + System.IO.Path.DirectorySeparatorChar + "WorkHours_" + MyManager.MyIsoUs.GetIndexCnC.ToString() + ".log";
+                string filename = MyManager.MyIsoUs.GetPathIsoUs + System.IO.Path.DirectorySeparatorChar + "_UsPlugInData" + System.IO.Path.DirectorySeparatorChar + "_UsWorkHours" + System.IO.Path.DirectorySeparatorChar + "WorkHours_" + MyManager.MyIsoUs.GetIndexCnC.ToString() + ".log";
                 reader = new StreamReader(filename, false);
                 string line = reader.ReadLine();
                 if (!string.IsNullOrEmpty(line))

@@ -36,6 +36,8 @@ namespace UsGcodeEditor
 		const int MAX_FAVOURITE=10;
 		private delegate void EmptyDelegate();
         public event EventHandler<CompileErrorsCs> ErrorCompiler;
+        public event EventHandler UpdateFavorites;
+        public ICSharpCode.AvalonEdit.TextEditor GcodeTextEditor { get { return MyTextGcode; } }
 		private delegate void UpdateProgressBarDelegate(DependencyProperty dp, object value);
         private System.Windows.Controls.Image _BtnNewMask = new System.Windows.Controls.Image();
 	    #region Private Variables
@@ -934,6 +936,7 @@ namespace UsGcodeEditor
 					 _FileSinctro=new string[_NewFile.Count];
 					 _NewFile.CopyTo(_FileSinctro);
 					 File.WriteAllLines(savePath,_FileSinctro);
+					 if(UpdateFavorites!=null)UpdateFavorites(this,EventArgs.Empty);
 		}
 		#endregion
 		#region Function Marker

@@ -166,7 +166,7 @@ namespace UsHoming
 
             for (int i = 0; i < Axes_Name.Length; i++)
             {
-                if (MyGestUsHoming.MyManager.MyIsoUs.UsMachineParameters.GetParameterValueByName(Axes_Name[i], ref Value) == false) continue;
+                if (MyGestUsHoming.MyManager.MyIsoUs.UsMachineParameters.GetParameterValueByName(Axes_Name[i], out Value) == false) continue;
                 if (Value == i) continue;
                 Button PB = GetButtonInstance("Enable_Axis_",i);
                 PB.Tag = -1;

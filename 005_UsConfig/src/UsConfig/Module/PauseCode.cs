@@ -76,7 +76,7 @@ namespace UsConfig
                 pp.PauseCode = k;
                 pp.PauseDescription = PList[k].Attributes.GetNamedItem("Pause").Value.ToString();
 
-                MyData[0].ParPause.Add(pp);
+                MyData[MyData.Count - 1].ParPause.Add(pp);
             }
         }
 

@@ -392,6 +392,7 @@ namespace UsConfig
 
         internal void NewConfig()
         {
+            _LastCncSelect = -1;
             MyData = new List<AxesDef>();
             this.AddCnc();
         }

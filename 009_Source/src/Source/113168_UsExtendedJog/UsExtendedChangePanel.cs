@@ -195,7 +195,7 @@ namespace UsExtendedPanelJog {
                 _Var = _Var_N + MyIsoUs.UsConfig.AxesName[i];
                 int _Value = 0;
                 try {
-                    bool _Check = MyIsoUs.UsMachineParameters.GetParameterValueByName(_Var, ref _Value);
+                    bool _Check = MyIsoUs.UsMachineParameters.GetParameterValueByName(_Var, out _Value);
                     if(_Check == false) {
                         _Axes_N_Limit[i] = 0.0;
                     } else {
@@ -209,7 +209,7 @@ namespace UsExtendedPanelJog {
                 _Var = _Var_P + MyIsoUs.UsConfig.AxesName[i];
                 _Value = 0;
                 try {
-                    bool _Check = MyIsoUs.UsMachineParameters.GetParameterValueByName(_Var, ref _Value);
+                    bool _Check = MyIsoUs.UsMachineParameters.GetParameterValueByName(_Var, out _Value);
                     if(_Check == false) {
                         _Axes_P_Limit[i] = 0.0;
                     } else {

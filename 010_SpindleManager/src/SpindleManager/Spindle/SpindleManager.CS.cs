@@ -94,8 +94,8 @@ namespace UsExtendedSpindleManager  {
                 // controlla che i parametri di macchina esistano
                 TestSpindleParameter();
                 // prendo i limiti di override dello stesso
-                MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEED_OW_MIN", ref _Percmin);
-                MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEED_OW_MAX", ref _Percmax);
+                MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEED_OW_MIN", out _Percmin);
+                MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEED_OW_MAX", out _Percmax);
                 // prendo il valore corrente
                 GetCurrentSpeed();
 
@@ -326,7 +326,7 @@ namespace UsExtendedSpindleManager  {
 
         bool TestSpindleParameter() {
             int _value = 0;
-            bool _res = MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEEDMAXSPINDLE", ref _value);
+            bool _res = MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEEDMAXSPINDLE", out _value);
             if(!_res) {
                 string _MsgText = Locale.Instance["@_SPEEDMAXSPINDLE NOT FOUND"];
                 string _MsgTitle = Locale.Instance["@_ERROR"];
@@ -400,8 +400,8 @@ namespace UsExtendedSpindleManager  {
             {
                 TestSpindleParameter();
                 //// prendo i limiti di override dello stesso
-                MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEED_OW_MIN", ref _Percmin);
-                MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEED_OW_MAX", ref _Percmax);
+                MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEED_OW_MIN", out _Percmin);
+                MyIsoUs.UsMachineParameters.GetParameterValueByName("SPEED_OW_MAX", out _Percmax);
                 CheckOverrideEnable();
                 GetCurrentSpeed();
                 SetSpindle();

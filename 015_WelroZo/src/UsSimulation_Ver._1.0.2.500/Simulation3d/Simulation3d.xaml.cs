@@ -12,7 +12,7 @@ using System.Windows.Data;
 using UsWork;
 using System.Windows.Media.Animation;
 using UsGcodeEditor;
-using GalmeNex.VcpuCore;
+using static GalmeNex.VcpuCore;
 using System.Windows.Input;
 using System.Threading;
 

@@ -145,7 +145,7 @@ namespace UsHoming
                     // MSOF Acquisizione parametro.
                     string _PName = MyHome.MyGestUsHoming.MyManager.MyIsoUs.UsConfig.AxesName[AxisIndex];
                     if (MyHome.MyGestUsHoming.MyManager.MyIsoUs.UsMachineParameters.GetParameterValueByName("MSOF_" + _PName,
-                        ref MSOF) == false)
+                        out MSOF) == false)
                     {
                         IndexPhase.Content = "....";
                         return;

@@ -322,7 +322,7 @@ namespace UsHoming
                 // per l'asse corrispondente e il relativo azzeramento non puo' essere effettuato.
                 string _PName = "RZERO_MODE_" + HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsConfig.AxesName[Index];
                 int _PVal = 0;
-                if (HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsMachineParameters.GetParameterValueByName(_PName, ref _PVal))
+                if (HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsMachineParameters.GetParameterValueByName(_PName, out _PVal))
                 {
                     if (_PVal == 32)
                     {
@@ -343,7 +343,7 @@ namespace UsHoming
                 // in caso contrario si salta.
                 string _PN_G = "GANTRY_" + HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsConfig.AxesName[Index];
                 int _PV_G = 0;
-                if (HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsMachineParameters.GetParameterValueByName(_PN_G, ref _PV_G))
+                if (HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsMachineParameters.GetParameterValueByName(_PN_G, out _PV_G))
                 {
                     if (_PV_G != Index)
                     {

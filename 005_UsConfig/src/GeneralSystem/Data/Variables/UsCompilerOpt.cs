@@ -148,6 +148,7 @@ namespace UsConfig
         internal void NewConfig()
         {
             //Create array  
+            _LastCncSelect = -1;
             MyData = new List<CompilerOptData>();
             AddCnc();
         }

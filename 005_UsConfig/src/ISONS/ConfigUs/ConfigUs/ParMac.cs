@@ -270,6 +270,18 @@ namespace UsConfig
                 }
             }
         }
+        internal void RemovePar(string _ParName, int _CncIndex)
+        {
+            for (int Cnt = 0; Cnt < MyData[_CncIndex].ParMac.Count; Cnt++)
+            {
+                if (MyData[_CncIndex].ParMac[Cnt].ParName == _ParName)
+                {
+                    MyData[_CncIndex].ParMac.RemoveAt(Cnt);
+                    break;
+                }
+            }
+            RefreshList();
+        }
         internal void CalculateAddress(int _OldAxesNumber)
         {
             if (MyData == null) return;

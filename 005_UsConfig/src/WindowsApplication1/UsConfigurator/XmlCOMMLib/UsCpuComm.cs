@@ -204,6 +204,7 @@ namespace UsConfig
         //-------------------------------------------------------
         internal void NewConfig()
         {
+            _LastCncSelect = -1;
             MyData = new List<CpuData>();
             AddCnc();
         }

@@ -34,6 +34,7 @@ namespace UsConfig
         //
         internal void NewConfig()
         {
+            _LastCncSelect = -1;
             MyData = new List<GeneralData>();
             AddCnc();
         }

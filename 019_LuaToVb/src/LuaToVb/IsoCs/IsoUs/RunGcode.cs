@@ -132,7 +132,7 @@ namespace UsWork
         /// </summary>
         /// <param name="GcodeScript"></param>
         /// <returns></returns>
-		public bool ExecuteGcodeScript(string GcodeScript, out IsoUs.UsErrorCompiler[] Errors)
+		public bool ExecuteGcodeScript(string GcodeScript, ref IsoUs.UsErrorCompiler[] Errors)
         {
             Errors = null;
             if (!MyIsoUs.UsAxesHomingEnable.AllAxesReady) return false;

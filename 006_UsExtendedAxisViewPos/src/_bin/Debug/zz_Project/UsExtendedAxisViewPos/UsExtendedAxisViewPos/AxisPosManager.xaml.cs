@@ -90,7 +90,7 @@ namespace UsExtendedAxisViewPos
                 NPOS = MyIsoUs.UsPositioners.NumberOfPositioners;
                 if (NPOS > 6) NPOS = 6;
                 _quota = new string[NPOS];
-                MyIsoUs.UsMachineParameters.GetParameterValueByName("RESQUOTE", ref RESQ);
+                MyIsoUs.UsMachineParameters.GetParameterValueByName("RESQUOTE", out RESQ);
                 if (RESQ == 0) RESQ = 1;
                 SetAxes(NPOS);
                 SetFirstTime();

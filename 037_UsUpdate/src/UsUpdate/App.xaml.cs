@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace UsUpdate {
+
+    public partial class App : Application {
+    }
+}
