@@ -72,6 +72,7 @@ namespace UsWork
         UsUtilityCs m_Utility;
         UsLogFileCs m_UsLogFile;
         UsMultiProcess m_MultiProcess;
+        UsCmdManagerCs m_CmdManager;
 
         int _CnCIndex;
         
@@ -139,6 +140,7 @@ namespace UsWork
             m_SpindleManager = new UsSpindleManager(this);
             m_Us2ndLimits = new Us2ndLimitsManager(this);
             m_MultiProcess = new UsMultiProcess(this);
+            m_CmdManager = new UsCmdManagerCs(this);
         }
 
         void InitEnvironmentVar()
@@ -1314,6 +1316,11 @@ namespace UsWork
         public UsMultiProcess MultiProcess
         {
             get { return m_MultiProcess; }
+        }
+
+        public UsCmdManagerCs UsCmdManager
+        {
+            get { return m_CmdManager; }
         }
 
         public UsToolInfoCs UsToolInfo

@@ -6,7 +6,7 @@ using System.Windows.Controls.Primitives;
 
 
 using UsPlugIn;
-using UsWork.IsoUs;
+using static UsWork.IsoUs;
 using StyleProp;
 using UsGcodeEditor;
 

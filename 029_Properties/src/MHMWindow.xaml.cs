@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows.Input;
 
-using UsWork.IsoUs;
+using static UsWork.IsoUs;
 using StyleProp;
 using UsGcodeEditor;
 using System.IO;

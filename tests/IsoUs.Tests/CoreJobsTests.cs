@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Simulation;
 using Xunit;
@@ -15,6 +17,17 @@ namespace IsoUs.Tests
     {
         private readonly CncFixture Cn;
         public CoreJobsTests(CncFixture fixture) { Cn = fixture; }
+
+        /// <summary>
+        /// After a job that ended before the status polling saw it: waits for the polling to report its run and its end
+        /// (one run/stop event per polling cycle), so that the next job does not find the CNC still "running".
+        /// </summary>
+        void WaitRunReported()
+        {
+            DateTime Start = DateTime.Now;
+            while (!Cn.Cnc.StatusCn.IsStatusRun && (DateTime.Now - Start).TotalMilliseconds < 1000) Thread.Sleep(10);
+            Cn.WaitEnd();
+        }
 
         const string Moves = "G90\nG0 X0 Y0 Z10\nG1 X10 Y0 F1000\nG1 X10 Y10\nG2 X0 Y10 I-5 J0\nG91\nG1 X5 Y-5\nG90\nEND_PROGRAM\n";
 
@@ -81,13 +94,14 @@ namespace IsoUs.Tests
             var moves = new List<string>();
             var sim = new SimulIso();
             Piano p = sim.MyPiano;
-            p.MyClearListAll = () => { moves.Clear(); moves.Add("CLR"); };
-            p.MySetWorkPlane = plane => moves.Add("PLANE");
-            p.MyBeginScene = () => moves.Add("BEGIN");
+            p.MyClearListAll = () => moves.Clear();
+            p.MySetWorkPlane = plane => { };
+            p.MyBeginScene = () => { };
             p.MyEndScene = () => { };
             p.MyAddToolOffsetError = line => { };
             p.MyDrawCompensa = () => { };
-            p.MyShowList = () => moves.Add("SHOW");
+            var Shown = new ManualResetEvent(false);
+            p.MyShowList = () => Shown.Set();
             p.MySelectH = (pt, line) => { };
             p.MySetAxisZ = axis => { };
             p.MyToolDiameter = d => { };
@@ -97,22 +111,49 @@ namespace IsoUs.Tests
             p.MyArcTo = (pt, sense, i, j, r, line, vel) => moves.Add("G" + sense + " " + pt[0] + " " + pt[1] + " " + i + " " + j);
             Cn.Cnc.MyMaster.SetClassSimula(sim);
 
+            // The program makes the CNC on its UI thread: the VCPU posts the end of the simulation (Piano.CentraInCanvas)
+            // to that thread's SynchronizationContext, which the fixture's thread lacks.
+            FieldInfo Ctx = typeof(GalmeNex.Vcpu).GetField("mContext", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (Ctx.GetValue(Cn.Cnc.MyMaster.GetLink.MyCpu) == null) Ctx.SetValue(Cn.Cnc.MyMaster.GetLink.MyCpu, new SynchronizationContext());
+
+            Cn.WaitEnd();
             Assert.Null(Cn.Compile(Moves));
             Assert.True(Cn.Cnc.LoadCode());
             Cn.Cnc.Simula.StartSimul();
-            Cn.WaitEnd();
-            Assert.Equal(new[] { "?" + Cn.Cnc.StatusCn.IsStatusError + " " + string.Join("|", Cn.Cnc.CnError.GetError() ?? new string[0]) }, moves.ToArray());
+            Assert.True(Shown.WaitOne(10000), "simulation not ended");
+            WaitRunReported();
+            Assert.False(Cn.Cnc.StatusCn.IsStatusError);
+            // Points in internal units (RESQUOTE 1000 per mm); the arc's centre in mm, I/J incremental (ARC_REL 1)
+            Assert.Equal(new[] { "G0 0 0 10000", "G1 10000 0 10000", "G1 10000 10000 10000", "G2 0 10000 5 10", "G1 5000 5000 10000" },
+                         moves.ToArray());
         }
 
         [Fact]
         public void CycleTimeOfTheProgram()
         {
+            Cn.WaitEnd();
             Assert.Null(Cn.Compile("G90\nG1 X0 Y0 F1000\nG1 X100 Y0\nEND_PROGRAM\n"));
             Assert.True(Cn.Cnc.LoadCode());
-            Cn.Cnc.MyMaster.GetLink.MyCpu.MyCpuCore.ModeCalcTime = true;
-            Cn.Cnc.ProgramRun.ExucuteProg(0);
-            Cn.WaitEnd();
-            Assert.Equal(-1, Cn.Cnc.MyMaster.GetLink.MyCpu.MyUsTimeCalc.TotalTime);
+            // As UsWork.UsCalcTimeCs._RunTime: time mode on, then RunProg (ExucuteProg would reset the mode to a real run)
+            GalmeNex.Vcpu Cpu = Cn.Cnc.MyMaster.GetLink.MyCpu;
+            Cpu.MyCpuCore.ModeCalcTime = true;
+            var Run = new GalmeNex.Vcpu.ParamRun();
+            Run.AddrStart = 0;
+            Run.AddrMstop = Cn.Cnc.NewComp.AddrMstop;
+            Run.AddrMgoBlock = Cn.Cnc.NewComp.AddrMgoBlock;
+            Run.AddrMerror = Cn.Cnc.NewComp.AddrMerror;
+            Run.AddrMpause = Cn.Cnc.NewComp.AddrMpause;
+            Run.AddrMgoRetrace = Cn.Cnc.NewComp.AddrMgoRetrace;
+            Run.AddrMgoPause = Cn.Cnc.NewComp.AddrMgoPause;
+            Run.AddrMgoStart = Cn.Cnc.NewComp.AddrMstartProgram;
+            Run.AddrMgoEnd = Cn.Cnc.NewComp.AddrMendProgram;
+            Cn.Cnc.MyMaster.GetLink.RunProg(Run, 0);
+            DateTime Start = DateTime.Now;
+            while (Cpu.MyCpuCore.ModeCalcTime && (DateTime.Now - Start).TotalMilliseconds < 10000) Thread.Sleep(20);
+            Assert.False(Cpu.MyCpuCore.ModeCalcTime, "cycle time still in progress");
+            WaitRunReported();
+            // TotalTime in seconds (samples * TauMicro ms / 1000): 100 mm at F1000 mm/min = 6 s, plus acceleration
+            Assert.InRange(Cpu.MyUsTimeCalc.TotalTime, 6, 7);
         }
     }
 }

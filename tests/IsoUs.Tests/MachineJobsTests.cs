@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using GalmeNex.Gest;
 using MelleTia;
@@ -17,7 +19,12 @@ namespace IsoUs.Tests
         private readonly CncFixture Cn;
         private readonly IsoNs Cnc;
         private readonly FixedVar Fx;
-        public MachineJobsTests(CncFixture fixture) { Cn = fixture; Cnc = fixture.Cnc; Fx = Cnc.MyMaster.GetFixedVar; }
+        public MachineJobsTests(CncFixture fixture)
+        {
+            Cn = fixture; Cnc = fixture.Cnc; Fx = Cnc.MyMaster.GetFixedVar;
+            // the compiler finds Data_M/Data_HM through the install path, which other sessions may have moved
+            CncFixture.SetInstall(Cn.InstallPath);
+        }
 
         private int Mem(int Addr) { return Cnc.MyMaster.GetLink.ReadInt32(Addr); }
 
@@ -53,6 +60,302 @@ namespace IsoUs.Tests
             Assert.Equal(new[] { 0, 1, 2 }, Cnc.Homing.GetSeqHoming);
             Assert.Equal(1, Command(() => Cnc.Homing.StartHoming(1))[0]);
             Command(() => Cnc.Homing.StopHoming());
+        }
+            /// <summary>
+        /// Compiles, loads and runs a program, waiting until the virtual CPU has left the run (its run bit, set before
+        /// ExucuteProg returns) and the polled status shows it stopped, ready for the next start (RunCs.RunIsOk).
+        /// </summary>
+        private void RunProgram(string Code)
+        {
+            Assert.Null(Cn.Compile(Code));
+            Assert.True(Cnc.LoadCode());
+            Cnc.ProgramRun.ExucuteProg(0);
+            WaitStop();
+        }
+
+        private void WaitStop()
+        {
+            DateTime start = DateTime.Now;
+            while ((Cnc.MyMaster.GetLink.MyCpu.ProgInRun || Cnc.StatusCn.IsStatusRun || Cnc.MyMaster.PreviusRun) && (DateTime.Now - start).TotalMilliseconds < 10000) Thread.Sleep(20);
+            Assert.False(Cnc.MyMaster.GetLink.MyCpu.ProgInRun, "program still running");
+            Assert.False(Cnc.StatusCn.IsStatusRun, "status still running");
+        }
+
+        /// <summary>A second session on the same install folder, as a new start of the program makes it.</summary>
+        private IsoNs NewSession()
+        {
+            CncFixture.SetInstall(Cn.InstallPath);
+            IsoNs Session = new IsoNs();
+            Session.SetCn(0);
+            return Session;
+        }
+
+        [Fact]
+        public void OriginsAndOffsetsAreSavedAndReadBackByANewSession()
+        {
+            ZeroPezzoCs Z = Cnc.ZeroPezzo;
+            Z.SetToPosition(new[] { 10.5, -20.0, 3.25 }, 7);
+            Z.SetZeroSingleAxisToPosition(4.0, 7, 1);
+            Assert.Equal(new[] { 10.5, 4.0, 3.25 }, Z.GetZeroPosition(7));
+            double Actual = Cnc.CnIO.ReadQuotaTeor(2);
+            Assert.Equal(Cnc.MyMaster.GetLink.MyCpu.MyGestIstr.GetCounterAxis(2), Actual);
+            Z.SetZeroSingleAxisActualPosition(7, 2);
+            Assert.Equal(new[] { 10.5, 4.0, Actual }, Z.GetZeroPosition(7));
+            Z.SetOffsetToPosition(new[] { 1.0, 2.0, 3.0 }, 5);
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, Z.GetOffsetPosition(5));
+            Z.OffsetDisable(5);
+            Assert.Equal(new double[3], Z.GetOffsetPosition(5));
+
+            string[] File7 = System.IO.File.ReadAllLines(System.IO.Path.Combine(Cn.InstallPath, "zeri.val")).Skip(7 * 10).Take(4).ToArray();
+            Assert.Equal(new[] { "INDEX", "10.5", "4", Actual.ToString(System.Globalization.CultureInfo.InvariantCulture) }, File7);
+            IsoNs Next = NewSession();
+            try { Assert.Equal(new[] { 10.5, 4.0, Actual }, Next.ZeroPezzo.GetZeriByFile(7)); }
+            finally { Next.EndSession(); }
+
+            Z.Disable(7);
+            Assert.Equal(new double[3], Z.GetZeroPosition(7));
+            Z.SetToPosition(new double[3], 7);
+            Assert.Equal(new double[3], Z.GetZeriByFile(7));
+        }
+
+        [Fact]
+        public void MachineParametersByNameReachTheVirtualCpu()
+        {
+            LoadConfig Cfg = Cnc.MyMaster.GetLoadConfig;
+            Cnc.Param.DownLoadPara();
+            int Index, Value, Address; string Descr, Group;
+            Assert.True(Cnc.Param.GetPar("FEEDMAX", out Index, out Descr, out Group, out Value, out Address));
+            Assert.Equal(10000000, Value);
+            Assert.Equal("Max feed", Descr);
+            Assert.Equal(Value, Cfg.GetValueParByName("FEEDMAX"));
+            try
+            {
+                Assert.True(Cnc.Param.WritePara("FEEDMAX", 8000000, true));
+                Assert.Equal(8000000, Cfg.GetValueParByName("FEEDMAX"));
+                Command(() => Cnc.Param.UpdatePara());
+                Assert.Equal(8000000, Cnc.MyMaster.GetLink.MyCpu.MaxFeed);
+            }
+            finally
+            {
+                Cnc.Param.WritePara("FEEDMAX", 10000000, true);
+                Command(() => Cnc.Param.UpdatePara());
+            }
+            Assert.Equal(10000000, Cnc.MyMaster.GetLink.MyCpu.MaxFeed);
+        }
+
+        [Fact]
+        public void ToolAndHeadTablesAreChangedSavedAndReadBack()
+        {
+            ParTabUtHdCs T = Cnc.ParTabUtHd;
+            LoadConfig Cfg = Cnc.MyMaster.GetLoadConfig;
+            T.SelectTabUt = 0;
+            T.SelectHd = 0;
+            try
+            {
+                T.WriteParTab(6.35, 0, 0);
+                T.WriteParTab(42.5, 0, 1);
+                T.WriteParTHead(0, 2, -1.5);
+                Assert.Equal(6.35, T.GetParTab(0));
+                Assert.Equal(42.5, T.GetParTab(1));
+                Assert.Equal(-1.5, T.GetParHd(2));
+                Cfg.SaveTabUt();
+                IsoNs Next = NewSession();
+                try
+                {
+                    Next.ParTabUtHd.SelectTabUt = 0;
+                    Assert.Equal(6.35, Next.ParTabUtHd.GetParTab(0));
+                    Assert.Equal(42.5, Next.ParTabUtHd.GetParTab(1));
+                    Assert.Equal("T1", Next.MyMaster.GetLoadConfig.TabellaUtensile[0].Name);
+                }
+                finally { Next.EndSession(); }
+            }
+            finally
+            {
+                T.WriteParTab(0, 0, 0);
+                T.WriteParTab(0, 0, 1);
+                T.WriteParTHead(0, 2, 0);
+                Cfg.SaveTabUt();
+                T.SelectHd = -1;
+            }
+        }
+    
+        [Fact]
+        public void GeneratedMAndHMMacrosAreCalledByAProgram()
+        {
+            CncFixture.SetInstall(Cn.InstallPath);
+            string M = Path.Combine(Cn.InstallPath, "Data_M", "M_123.isx");
+            string HM = Path.Combine(Cn.InstallPath, "Data_HM", "HM_7.isx");
+            File.Delete(M);
+            File.Delete(HM);
+            try
+            {
+                IsoNs.ErrorCompiler[] Err;
+                Assert.True(Cnc.GestFunzMHM.GenerateM(123, "GLOBAL $MV\n$MV=$MV+40\n", out Err), "M");
+                Assert.True(File.Exists(M));
+                Assert.True(Cnc.GestFunzMHM.GenerateHM(7, "GLOBAL $MV\n$MV=$MV*2\n", out Err), "HM");
+                Assert.True(File.Exists(HM));
+                Assert.Equal(-1, Cnc.NewComp.FuncM);
+                RunProgram("$MV=1\nM123\nHM7\n$R=$MV\nEND_PROGRAM\n");
+                Assert.Equal(82, Cn.Var("R"));
+            }
+            finally
+            {
+                File.Delete(M);
+                File.Delete(HM);
+            }
+        }
+    
+        [Fact]
+        public void VariablesByNameAndAddressAndPersistentVariables()
+        {
+            CncFixture.SetInstall(Cn.InstallPath);
+            string Saved = Path.Combine(Cnc.SaveVar.PatVarPerm, "PEZZI.DAT");
+            File.Delete(Saved);
+            try
+            {
+                RunProgram("$A=1.5\n$B=$A*2\nCLEAR_VAR\nADD_VAR $A\nADD_VAR $B+1\nSAVE_VAR PEZZI.DAT\nEND_PROGRAM\n");
+                VariabiliCs V = Cnc.VarIsoNs;
+                int AddrB = V.GetAddrVar("b");
+                Assert.Equal("B", V.GetNomerVar(AddrB));
+                double Val;
+                Assert.True(V.ReadVarIsoNs(AddrB, out Val));
+                Assert.Equal(3.0, Val);
+                Assert.True(V.WriteVarIsoNs("A", 7.25));
+                Assert.True(V.ReadVarIsoNs(V.GetAddrVar("A"), out Val));
+                Assert.Equal(7.25, Val);
+                Assert.True(V.WriteVarIsoNs(AddrB, -2));
+                Assert.Equal(-2, Cn.Var("B"));
+
+                byte[] Bytes = File.ReadAllBytes(Saved);
+                Assert.Equal(new[] { 1.5, 4.0 }, new[] { BitConverter.ToDouble(Bytes, 0), BitConverter.ToDouble(Bytes, 8) });
+                Cnc.SaveVar.VarSave.Clear();
+                Assert.True(Cnc.SaveVar.LoadFile("PEZZI.DAT"));
+                Assert.Equal(new[] { 1.5, 4.0 }, Cnc.SaveVar.VarSave);
+                Cnc.SaveVar.VarSave[1] = 9.5;
+                Cnc.SaveVar.SaveFile("PEZZI.DAT");
+                RunProgram("CLEAR_VAR\nLOAD_VAR PEZZI.DAT\nCOUNT_VAR $N\nGET_VAR $C 1\nEND_PROGRAM\n");
+                Assert.Equal(2, Cn.Var("N"));
+                Assert.Equal(9.5, Cn.Var("C"));
+
+                Assert.Equal(new[] { 12, 345 }, Command(() => Cnc.ParamUserGeneric.WriteParamUser(12, 345)));
+                Assert.Equal(0, Cnc.ParamUserGeneric.ReadParamUser(12));
+            }
+            finally { File.Delete(Saved); }
+        }
+
+        [Fact]
+        public void InputsOutputsAndBreakPoints()
+        {
+            Assert.Equal(new[] { 5, 1 }, Command(() => Cnc.CnIO.SetResDigitalOut(5, 1)));
+            Assert.Equal(new[] { 2, 512 }, Command(() => Cnc.CnIO.WriteAnalogOut(2, 512)));
+            Assert.Equal(0, Cnc.CnIO.ReadDigitalInput(5));
+            Assert.Equal(0, Cnc.CnIO.ReadGroupInputDig(1));
+            Assert.Equal(0, Cnc.CnIO.ReadAnalogInput(3));
+            Assert.Equal(0, Cnc.CnIO.ReadDigitalOut(5));
+
+            LoadConfig Cfg = Cnc.MyMaster.GetLoadConfig;
+            Cfg.FullDebug = true;
+            try
+            {
+                Assert.Null(Cn.Compile("$A=1\n$A=2\n$A=3\n$A=4\nEND_PROGRAM\n"));
+                Assert.True(Cnc.LoadCode());
+                Cnc.BreakPoint.InsertBreakPoint(2);
+                Assert.Equal(new[] { 2 }, Cnc.BreakPoint.GetAllBreakPoint());
+                Cnc.ProgramRun.ExucuteProg(0);
+                Thread.Sleep(500);
+                Assert.True(Cnc.StatusCn.IsStatusRun);
+                Assert.Equal(2, Cn.Var("A"));
+                Cnc.BreakPoint.RemoveAllBreakPoint();
+                Cnc.ProgramRun.ExucuteProg(0);
+                WaitStop();
+                Assert.Equal(4, Cn.Var("A"));
+            }
+            finally
+            {
+                Cnc.BreakPoint.RemoveAllBreakPoint();
+                Cfg.FullDebug = false;
+                if (Cnc.StatusCn.IsStatusRun) { Cnc.ProgramRun.StopProg(); WaitStop(); }
+            }
+        }
+    
+        [Fact]
+        public void GoBlockRunsWithoutMovingUpToTheLineThenGoesOn()
+        {
+            Assert.Equal(500, Cnc.MyMaster.GetLoadConfig.GetMacroGoBlock);
+            Assert.Null(Cn.Compile("$A=1\nG90 G1 X10 Y0 F1000\n$A=2\nG1 X20 Y5\n$B=$A+1\nEND_PROGRAM\n"));
+            Assert.True(Cnc.LoadCode());
+            Cnc.ProgramRun.ExucuteProg(4);
+            WaitStop();
+            Assert.Equal(3, Cn.Var("B"));
+            Assert.Equal(20, Cnc.MyMaster.GetLink.MyCpu.MyGestIstr.GetCounterAxis(0));
+            Assert.Equal(5, Cnc.MyMaster.GetLink.MyCpu.MyGestIstr.GetCounterAxis(1));
+            Assert.Null(Cnc.CnError.GetError());
+        }
+
+        [Fact]
+        public void RetraceGoesBackAndForthAlongTheExecutedPath()
+        {
+            // a session made on a thread with a synchronization context, as the program's window makes it
+            IsoNs S = NewSession();
+            try
+            {
+                var Marks = new System.Collections.Concurrent.ConcurrentQueue<int>();
+                S.MyMarkLine = n => Marks.Enqueue(n);
+                // the path ends where line 3 starts: without a board the axes stay there (demo mode), and the jogs step from it
+                Assert.Null(S.CompileFileIso("G90\nG1 X10 Y0 F1000\nG1 X0 Y0\nG1 X0 Y10\nG1 X0 Y0\nEND_PROGRAM\n"));
+                Assert.True(S.LoadCode());
+                S.Retrace.InitRetrace();
+                DateTime start = DateTime.Now;
+                Thread.Sleep(100);
+                while ((S.MyMaster.GetLink.MyCpu.ProgInRun || S.StatusCn.IsStatusRun) && (DateTime.Now - start).TotalSeconds < 10) Thread.Sleep(20);
+                int X, Y;
+                Assert.True(S.Retrace.GetPosAxisAtLine(out X, out Y, 2));
+                Assert.Equal(new[] { 10000, 0 }, new[] { X, Y });
+                Assert.True(S.Retrace.GetPosAxisAtLine(out X, out Y, 3));
+                Assert.Equal(new[] { 0, 0 }, new[] { X, Y });
+                Assert.True(S.Retrace.GetPosAxisAtLine(out X, out Y, 4));
+                Assert.Equal(new[] { 0, 10000 }, new[] { X, Y });
+                Assert.False(S.Retrace.GetPosAxisAtLine(out X, out Y, 5));
+
+                S.Retrace.GoLine(3);
+                Assert.Equal(4, NextMark(Marks));
+                S.Retrace.JogDown();
+                Assert.Equal(3, NextMark(Marks));
+                S.Retrace.StopJog();
+                S.Retrace.JogUp();
+                Assert.Equal(4, NextMark(Marks));
+                S.Retrace.StopJog();
+                Assert.Equal(3, S.Retrace.LineRetrace);
+            }
+            finally { S.EndSession(); }
+        }
+
+        private static int NextMark(System.Collections.Concurrent.ConcurrentQueue<int> Marks)
+        {
+            int n;
+            DateTime start = DateTime.Now;
+            while (!Marks.TryDequeue(out n))
+            {
+                Assert.True((DateTime.Now - start).TotalSeconds < 5, "no line marked");
+                Thread.Sleep(10);
+            }
+            Thread.Sleep(100); // the retrace hands the move to the board right after marking the line
+            return n;
+        }
+    
+        [Fact]
+        public void RunTimeAlarmTextsComeFromTheConfiguration()
+        {
+            RunProgram("$Z=0\n$A=1/$Z\n$B=1\nEND_PROGRAM\n");
+            Assert.True(Cnc.StatusCn.IsStatusError);
+            Assert.Equal(new[] { "Linea :2 (1062) Division by zero" }, Cnc.CnError.GetError());
+            string[] CnAlarms, NsAlarms;
+            Assert.True(Cnc.CnError.GetCnNsError(out CnAlarms, out NsAlarms));
+            Assert.Equal(new[] { "Linea :2 (1062) Division by zero" }, NsAlarms);
+            Assert.Null(CnAlarms);
+            RunProgram("$B=2\nEND_PROGRAM\n");
+            Assert.False(Cnc.StatusCn.IsStatusError);
+            Assert.Null(Cnc.CnError.GetError());
         }
     }
 }

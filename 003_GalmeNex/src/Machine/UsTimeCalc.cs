@@ -199,6 +199,7 @@ namespace GalmeNex {
             }
             MyCpu.MyCpuCore.TypeRun = 4;   // moto rapido
 
+            MyCpu.MyUsAfc.InitAfc();   // _TimeOutBufferMove usato da Px_Move (0 se G66 mai eseguito)
             TotalTime = 0;
             CalcPxInterp.StartPxInterp(ValSGLP, ValSGLR, ValAccLav, Tratti, _InitAxes, true, true);
             NeventLine = MyMaster.MyInterface.NewComp.TotalCodeLine / 10;  // 10% dist

@@ -28,11 +28,11 @@ namespace UsWork
         /// </summary>
         public TimeSpan GetTotalTime
         {
-            get { return TimeSpan.FromSeconds(MyIsoUs.MyMaster.GetLink.MyCpu.MyUsTimeCalc.TotalTime); }
+            get { return TimeSpan.FromMilliseconds(MyIsoUs.MyMaster.GetLink.MyCpu.MyUsTimeCalc.TotalTime); }
         }
 
         /// <summary>
-        /// Esegue il programma caricato in modo calcolo tempo (RealSimulation: con i tempi reali)
+        /// Esegue il programma caricato in modo calcolo tempo (RealSimulation: con i tempi reali), come un'esecuzione da linea 0
         /// </summary>
         internal bool _RunTime(bool RealSimulation)
         {
@@ -40,24 +40,9 @@ namespace UsWork
             if (MyIsoUs.MyMaster.PreviusRun) return false;
 
             Vcpu MyCpu = MyIsoUs.MyMaster.GetLink.MyCpu;
-            MyCpu.MyCpuCore.DemoMode = false;
-            MyCpu.MyCpuCore.Retrace = false;
-            MyCpu.MyMarker.AddMarker(null, null);
-            MyCpu.LineGoBlock = -1;
             if (RealSimulation) MyCpu.MyCpuCore.ModeRealSimulation = true;
             else MyCpu.MyCpuCore.ModeCalcTime = true;
-
-            Vcpu.ParamRun _ParamRun = new Vcpu.ParamRun();
-            _ParamRun.AddrStart = 0;
-            _ParamRun.AddrMstop = MyIsoUs.NewComp.AddrMstop;
-            _ParamRun.AddrMgoBlock = MyIsoUs.NewComp.AddrMgoBlock;
-            _ParamRun.AddrMerror = MyIsoUs.NewComp.AddrMerror;
-            _ParamRun.AddrMpause = MyIsoUs.NewComp.AddrMpause;
-            _ParamRun.AddrMgoRetrace = MyIsoUs.NewComp.AddrMgoRetrace;
-            _ParamRun.AddrMgoPause = MyIsoUs.NewComp.AddrMgoPause;
-            _ParamRun.AddrMgoStart = MyIsoUs.NewComp.AddrMstartProgram;
-            _ParamRun.AddrMgoEnd = MyIsoUs.NewComp.AddrMendProgram;
-            MyIsoUs.MyMaster.GetLink.RunProg(_ParamRun, 0);
+            MyIsoUs.MyIsoNs.ProgramRun.ExucuteProg(0);
             return true;
         }
     }

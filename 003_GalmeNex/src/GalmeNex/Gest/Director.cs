@@ -112,7 +112,7 @@ namespace GalmeNex.Gest
             MyMaster._BufferCnc = 1;
             MyCpu.MyAfc.ClearPrecVel();
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < 9; i++) // +8: the run-time error code of the last run
                 MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrAllarmi + i, 0);
 
             MyMaster.MyInterface.GoEventError(0);

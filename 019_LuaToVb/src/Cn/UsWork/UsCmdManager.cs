@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using GalmeNex;
-using GalmeNex.Vcpu;
+using static GalmeNex.Vcpu;
 using StyleProp;
 
 namespace UsWork
@@ -18,6 +18,7 @@ namespace UsWork
             MyIsoUs = _MyIsoUs;
             IsRunCmd = 0;
             CurrentCmdInRun = "";            
+            MyIsoUs.RunStopChanged += (sender, e) => { if (!e.Value) TestAfterRun(); };   // fine comando cpu0: ripristina il codice
         }
         /// <summary>
         /// Get/Set - Nome del comando in esecuzione
@@ -67,6 +68,8 @@ namespace UsWork
                 return CmdResult.ErrorCmdParameters;
             if (Cpu > 2 && !MyIsoUs.UsCnCStatusWord.IsStatusRun)
                 Cpu = 0;
+            if (Cpu > 1)    // Vcpu con cpu 0 e 1 (VarCpu[2]): nessun task cpu 2/3
+                return CmdResult.ErrorCmdParameters;
             if (Cpu == 0 && MyIsoUs.UsCnCStatusWord.IsStatusRun)
                 return CmdResult.ErrorCmdCpuInRun;
             if (Cpu == 1 && MyIsoUs.UsCnCStatusWord.IsStatusRun && !MyIsoUs.UsCnCStatusWord.IsStatusPause)
@@ -103,8 +106,6 @@ namespace UsWork
             else
             {
                 CurrentCmdInRun = "";
-                MyIsoUs.MyMaster.MyCpu3[Cpu - 2].PauseCpu3 = false;
-                MyIsoUs.MyMaster.MyCpu3[Cpu - 2].RunCpu3 = true;
             }
             MyIsoUs.GoNotifyChanged(IsoUs.UsNotifyType.UsInfo, "@_CMD RUN", CmdName);
             return CmdResult.CmdRunOk;
@@ -125,8 +126,6 @@ namespace UsWork
             CarrayCode.CopyTo(MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[_Cpu].CodeMem, 0);
             myBinaryReader.Close();
             myFileStream.Close();
-            if (_Cpu > 1)
-                MyIsoUs.MyMaster.NumberOfBytesCodeTask[_Cpu - 2] = CarrayCode.Length;
             return true;
         }
         /// <summary>
@@ -136,6 +135,7 @@ namespace UsWork
         /// <returns></returns>
         public String CombineCmdPath(String CmdName)
         {
+            _CheckFolder();
             return PathBinary + "\\" + CmdName + ".Usb";
         }
         /// <summary>
@@ -146,7 +146,7 @@ namespace UsWork
         /// <returns></returns>
         public bool SaveCmdCode(String Cmd, bool CheckFile)
         {
-            if (MyIsoUs.MyMaster.NumberOfBytesCode == 0)
+            if (MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length == 0)
                 return false;
             String TargetPath = CombineCmdPath(Cmd);
             if (File.Exists(TargetPath) & CheckFile)
@@ -159,7 +159,7 @@ namespace UsWork
             }
             Stream myFileStream = File.Create(TargetPath);
             BinaryWriter myBinaryWriter = new BinaryWriter(myFileStream);
-            for (int ii = 0; ii < MyIsoUs.MyMaster.NumberOfBytesCode; ii++)
+            for (int ii = 0; ii < MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length; ii++)
                 myBinaryWriter.Write(MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem[ii]);
             myBinaryWriter.Flush();
             myBinaryWriter.Close();
@@ -186,19 +186,15 @@ namespace UsWork
         private int _AddrM60004;
         private void BackUpCode()
         {
-            if (MyIsoUs.MyMaster.NumberOfBytesCode == 0)
+            if (MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length == 0)
             {
                 _SaveCode = null;
                 return;
             }
-            _SaveCode = new byte[MyIsoUs.MyMaster.NumberOfBytesCode];
-            Array.Copy(MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem, _SaveCode, MyIsoUs.MyMaster.NumberOfBytesCode);
+            _SaveCode = new byte[MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length];
+            Array.Copy(MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem, _SaveCode, MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length);
             _AddrM50003 = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM50003;
             _AddrM50004 = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM50004;
-            _AddrM60001 = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM60001;
-            _AddrM60002 = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM60002;
-            _AddrM60003 = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM60003;
-            _AddrM60004 = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM60004;
             _AddrMendProgram = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoEnd;
             _AddrMerror = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrMerror;
             _AddrMgoBlock = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoBlock;
@@ -232,10 +228,6 @@ namespace UsWork
             _SaveCode = null;
             MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM50003 = _AddrM50003;
             MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM50004 = _AddrM50004;
-            MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM60001 = _AddrM60001;
-            MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM60002 = _AddrM60002;
-            MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM60003 = _AddrM60003;
-            MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM60004 = _AddrM60004;
             MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoEnd = _AddrMendProgram;
             MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrMerror = _AddrMerror;
             MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoBlock = _AddrMgoBlock;

@@ -152,7 +152,7 @@ namespace UsHoming
                     }
                     // Index shift.
                     if (MyHome.MyGestUsHoming.MyManager.MyIsoUs.UsAxesHomingEnable.ReadEncoderIndexShift(AxisIndex, 
-                        ref ValMSOF) == false) 
+                        out ValMSOF) == false) 
                     {
                         IndexPhase.Content = "....";
                         return;

@@ -7,9 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using UsPlugIn;
 using UsWork;
-using UsWork.MasterSetting;
-using UsWork.IsoUs;
-using UsWork.IsoUs.Parameters;
+using static UsWork.IsoUs;
 using StyleProp;
 using Compiler;
 

@@ -1548,7 +1548,7 @@ namespace GalmeNex.Gest
 		/// <param name="sender">Funzione chiamante</param>
 		private void Syncronyze(string sender)
 		{
-			if (MyMaster.GetLink.IsDemoVersion)
+			if (MyMaster.GetLink.IsDemoVersion && MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmd)==0) // no board: the virtual CPU still answers
 			{
 				MyMaster.Enabled=true;
 				return;
