@@ -719,7 +719,7 @@ namespace MelleTia
 
         }
 
-        internal void GoProgram()
+        public void GoProgram()
         {
             GalmeNex.Vcpu.ParamRun param = new GalmeNex.Vcpu.ParamRun();
             param.AddrStart = 0;

@@ -59,8 +59,13 @@ namespace IsoNsRun
                 }
                 else
                 {
-                    if (mode == "time") Cn.MyMaster.GetLink.MyCpu.MyCpuCore.ModeCalcTime = true;
-                    Cn.ProgramRun.ExucuteProg(0);
+                    if (mode == "time")
+                    {
+                        // come UsWork.UsCalcTimeCs: la Vcpu esegue il programma in modo calcolo tempo
+                        Cn.MyMaster.GetLink.MyCpu.MyCpuCore.ModeCalcTime = true;
+                        Cn.GoProgram();
+                    }
+                    else Cn.ProgramRun.ExucuteProg(0);
                 }
                 Thread.Sleep(100);
                 while (Cn.StatusCn.IsStatusRun) Thread.Sleep(20);
@@ -74,7 +79,7 @@ namespace IsoNsRun
                     Console.WriteLine("$" + v + " = " + val);
                 }
                 if (mode == "time")
-                    Console.WriteLine("Cycle time: " + TimeSpan.FromMilliseconds(Cn.MyMaster.GetLink.MyCpu.MyUsTimeCalc.TotalTime));
+                    Console.WriteLine("Cycle time: " + TimeSpan.FromSeconds(Cn.MyMaster.GetLink.MyCpu.MyUsTimeCalc.TotalTime));
                 return 0;
             }
             finally

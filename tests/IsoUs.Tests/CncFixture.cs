@@ -23,6 +23,8 @@ namespace IsoUs.Tests
             SetInstall(InstallPath);
             Directory.CreateDirectory(Path.Combine(InstallPath, "Data_M"));
             Directory.CreateDirectory(Path.Combine(InstallPath, "Data_HM"));
+            // The program makes the CNC on its UI thread: IsoNs and the VCPU post their notifications to that context
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             Cnc = new IsoNs();
             Cnc.SetCn(0);
         }

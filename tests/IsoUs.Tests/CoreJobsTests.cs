@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Simulation;
 using Xunit;
@@ -111,10 +110,6 @@ namespace IsoUs.Tests
             p.MyArcTo = (pt, sense, i, j, r, line, vel) => moves.Add("G" + sense + " " + pt[0] + " " + pt[1] + " " + i + " " + j);
             Cn.Cnc.MyMaster.SetClassSimula(sim);
 
-            // The program makes the CNC on its UI thread: the VCPU posts the end of the simulation (Piano.CentraInCanvas)
-            // to that thread's SynchronizationContext, which the fixture's thread lacks.
-            FieldInfo Ctx = typeof(GalmeNex.Vcpu).GetField("mContext", BindingFlags.NonPublic | BindingFlags.Instance);
-            if (Ctx.GetValue(Cn.Cnc.MyMaster.GetLink.MyCpu) == null) Ctx.SetValue(Cn.Cnc.MyMaster.GetLink.MyCpu, new SynchronizationContext());
 
             Cn.WaitEnd();
             Assert.Null(Cn.Compile(Moves));
@@ -134,20 +129,10 @@ namespace IsoUs.Tests
             Cn.WaitEnd();
             Assert.Null(Cn.Compile("G90\nG1 X0 Y0 F1000\nG1 X100 Y0\nEND_PROGRAM\n"));
             Assert.True(Cn.Cnc.LoadCode());
-            // As UsWork.UsCalcTimeCs._RunTime: time mode on, then RunProg (ExucuteProg would reset the mode to a real run)
+            // As UsWork.UsCalcTimeCs._RunTime: time mode on, then GoProgram (ExucuteProg would reset the mode to a real run)
             GalmeNex.Vcpu Cpu = Cn.Cnc.MyMaster.GetLink.MyCpu;
             Cpu.MyCpuCore.ModeCalcTime = true;
-            var Run = new GalmeNex.Vcpu.ParamRun();
-            Run.AddrStart = 0;
-            Run.AddrMstop = Cn.Cnc.NewComp.AddrMstop;
-            Run.AddrMgoBlock = Cn.Cnc.NewComp.AddrMgoBlock;
-            Run.AddrMerror = Cn.Cnc.NewComp.AddrMerror;
-            Run.AddrMpause = Cn.Cnc.NewComp.AddrMpause;
-            Run.AddrMgoRetrace = Cn.Cnc.NewComp.AddrMgoRetrace;
-            Run.AddrMgoPause = Cn.Cnc.NewComp.AddrMgoPause;
-            Run.AddrMgoStart = Cn.Cnc.NewComp.AddrMstartProgram;
-            Run.AddrMgoEnd = Cn.Cnc.NewComp.AddrMendProgram;
-            Cn.Cnc.MyMaster.GetLink.RunProg(Run, 0);
+            Cn.Cnc.GoProgram();
             DateTime Start = DateTime.Now;
             while (Cpu.MyCpuCore.ModeCalcTime && (DateTime.Now - Start).TotalMilliseconds < 10000) Thread.Sleep(20);
             Assert.False(Cpu.MyCpuCore.ModeCalcTime, "cycle time still in progress");

@@ -38,30 +38,7 @@ namespace IsoUs.Tests
             return new[] { Mem(Fx.AddrCmdPar1), Mem(Fx.AddrCmdPar2) };
         }
 
-        [Fact]
-        public void JogMoveAndStopReachTheVirtualCpu()
-        {
-            Assert.True(Cnc.MyMaster.GetLink.GetVeryLink.IsDemoVersion);
-            Assert.Equal(new[] { 1, 3 }, Command(() => Cnc.JogAxis.SelectAxisAndMolt(1, 3)));
-            Assert.Equal(1, Cnc.JogAxis.SelectAxisForJog);
-            Assert.Equal(1, Command(() => Cnc.JogAxis.Jog(true))[0]);
-            Assert.Equal(0, Command(() => Cnc.JogAxis.Jog(false))[0]);
-            Assert.Equal(new[] { 12500, 1 }, Command(() => Cnc.JogAxis.MoveAxis(12.5, 1)));
-            Command(() => Cnc.JogAxis.StopMove());
-            Cnc.JogAxis.FeedAxis = 50;
-            Assert.Equal(60, Cnc.MyMaster.WriteVper);
-        }
-
-        [Fact]
-        public void EnableAndHomingReachTheVirtualCpu()
-        {
-            Assert.Equal(new[] { 2, 1 }, Command(() => Cnc.Homing.EnableAxis(2, true)));
-            Assert.Equal(new[] { 2, 0 }, Command(() => Cnc.Homing.EnableAxis(2, false)));
-            Assert.Equal(new[] { 0, 1, 2 }, Cnc.Homing.GetSeqHoming);
-            Assert.Equal(1, Command(() => Cnc.Homing.StartHoming(1))[0]);
-            Command(() => Cnc.Homing.StopHoming());
-        }
-            /// <summary>
+        /// <summary>
         /// Compiles, loads and runs a program, waiting until the virtual CPU has left the run (its run bit, set before
         /// ExucuteProg returns) and the polled status shows it stopped, ready for the next start (RunCs.RunIsOk).
         /// </summary>
@@ -90,6 +67,45 @@ namespace IsoUs.Tests
             return Session;
         }
 
+        private static int NextMark(System.Collections.Concurrent.ConcurrentQueue<int> Marks)
+        {
+            int n;
+            DateTime start = DateTime.Now;
+            while (!Marks.TryDequeue(out n))
+            {
+                Assert.True((DateTime.Now - start).TotalSeconds < 5, "no line marked");
+                Thread.Sleep(10);
+            }
+            Thread.Sleep(100); // the retrace hands the move to the board right after marking the line
+            return n;
+        }
+
+        [Fact]
+        public void JogMoveAndStopReachTheVirtualCpu()
+        {
+            Assert.True(Cnc.MyMaster.GetLink.GetVeryLink.IsDemoVersion);
+            Assert.Equal(new[] { 1, 3 }, Command(() => Cnc.JogAxis.SelectAxisAndMolt(1, 3)));
+            Assert.Equal(1, Cnc.JogAxis.SelectAxisForJog);
+            Assert.Equal(1, Command(() => Cnc.JogAxis.Jog(true))[0]);
+            Assert.Equal(0, Command(() => Cnc.JogAxis.Jog(false))[0]);
+            Assert.Equal(new[] { 12500, 1 }, Command(() => Cnc.JogAxis.MoveAxis(12.5, 1)));
+            Command(() => Cnc.JogAxis.StopMove());
+            Cnc.JogAxis.FeedAxis = 50;
+            Assert.Equal(60, Cnc.MyMaster.WriteVper); // 50% of MaxOverride 120
+            Cnc.JogAxis.FeedAxis = 100;
+            Assert.Equal(new[] { 0, 1 }, Command(() => Cnc.JogAxis.SelectAxisAndMolt(0, 1)));
+        }
+
+        [Fact]
+        public void EnableAndHomingReachTheVirtualCpu()
+        {
+            Assert.Equal(new[] { 2, 0 }, Command(() => Cnc.Homing.EnableAxis(2, false)));
+            Assert.Equal(new[] { 2, 1 }, Command(() => Cnc.Homing.EnableAxis(2, true)));
+            Assert.Equal(new[] { 0, 1, 2 }, Cnc.Homing.GetSeqHoming);
+            Assert.Equal(1, Command(() => Cnc.Homing.StartHoming(1))[0]);
+            Command(() => Cnc.Homing.StopHoming());
+        }
+
         [Fact]
         public void OriginsAndOffsetsAreSavedAndReadBackByANewSession()
         {
@@ -106,7 +122,7 @@ namespace IsoUs.Tests
             Z.OffsetDisable(5);
             Assert.Equal(new double[3], Z.GetOffsetPosition(5));
 
-            string[] File7 = System.IO.File.ReadAllLines(System.IO.Path.Combine(Cn.InstallPath, "zeri.val")).Skip(7 * 10).Take(4).ToArray();
+            string[] File7 = File.ReadAllLines(Path.Combine(Cn.InstallPath, "zeri.val")).Skip(7 * 10).Take(4).ToArray();
             Assert.Equal(new[] { "INDEX", "10.5", "4", Actual.ToString(System.Globalization.CultureInfo.InvariantCulture) }, File7);
             IsoNs Next = NewSession();
             try { Assert.Equal(new[] { 10.5, 4.0, Actual }, Next.ZeroPezzo.GetZeriByFile(7)); }
@@ -178,11 +194,10 @@ namespace IsoUs.Tests
                 T.SelectHd = -1;
             }
         }
-    
+
         [Fact]
         public void GeneratedMAndHMMacrosAreCalledByAProgram()
         {
-            CncFixture.SetInstall(Cn.InstallPath);
             string M = Path.Combine(Cn.InstallPath, "Data_M", "M_123.isx");
             string HM = Path.Combine(Cn.InstallPath, "Data_HM", "HM_7.isx");
             File.Delete(M);
@@ -204,11 +219,10 @@ namespace IsoUs.Tests
                 File.Delete(HM);
             }
         }
-    
+
         [Fact]
         public void VariablesByNameAndAddressAndPersistentVariables()
         {
-            CncFixture.SetInstall(Cn.InstallPath);
             string Saved = Path.Combine(Cnc.SaveVar.PatVarPerm, "PEZZI.DAT");
             File.Delete(Saved);
             try
@@ -240,7 +254,11 @@ namespace IsoUs.Tests
                 Assert.Equal(new[] { 12, 345 }, Command(() => Cnc.ParamUserGeneric.WriteParamUser(12, 345)));
                 Assert.Equal(0, Cnc.ParamUserGeneric.ReadParamUser(12));
             }
-            finally { File.Delete(Saved); }
+            finally
+            {
+                File.Delete(Saved);
+                Cnc.SaveVar.VarSave.Clear();
+            }
         }
 
         [Fact]
@@ -263,7 +281,7 @@ namespace IsoUs.Tests
                 Assert.Equal(new[] { 2 }, Cnc.BreakPoint.GetAllBreakPoint());
                 Cnc.ProgramRun.ExucuteProg(0);
                 Thread.Sleep(500);
-                Assert.True(Cnc.StatusCn.IsStatusRun);
+                Assert.True(Cnc.MyMaster.GetLink.MyCpu.ProgInRun); // held at the break point, before line 3 ($A=3)
                 Assert.Equal(2, Cn.Var("A"));
                 Cnc.BreakPoint.RemoveAllBreakPoint();
                 Cnc.ProgramRun.ExucuteProg(0);
@@ -277,7 +295,7 @@ namespace IsoUs.Tests
                 if (Cnc.StatusCn.IsStatusRun) { Cnc.ProgramRun.StopProg(); WaitStop(); }
             }
         }
-    
+
         [Fact]
         public void GoBlockRunsWithoutMovingUpToTheLineThenGoesOn()
         {
@@ -304,10 +322,8 @@ namespace IsoUs.Tests
                 // the path ends where line 3 starts: without a board the axes stay there (demo mode), and the jogs step from it
                 Assert.Null(S.CompileFileIso("G90\nG1 X10 Y0 F1000\nG1 X0 Y0\nG1 X0 Y10\nG1 X0 Y0\nEND_PROGRAM\n"));
                 Assert.True(S.LoadCode());
-                S.Retrace.InitRetrace();
-                DateTime start = DateTime.Now;
-                Thread.Sleep(100);
-                while ((S.MyMaster.GetLink.MyCpu.ProgInRun || S.StatusCn.IsStatusRun) && (DateTime.Now - start).TotalSeconds < 10) Thread.Sleep(20);
+                S.Retrace.InitRetrace(); // runs the program recording its path, without moving
+                StartupFolderSession.WaitStop(S);
                 int X, Y;
                 Assert.True(S.Retrace.GetPosAxisAtLine(out X, out Y, 2));
                 Assert.Equal(new[] { 10000, 0 }, new[] { X, Y });
@@ -330,18 +346,6 @@ namespace IsoUs.Tests
             finally { S.EndSession(); }
         }
 
-        private static int NextMark(System.Collections.Concurrent.ConcurrentQueue<int> Marks)
-        {
-            int n;
-            DateTime start = DateTime.Now;
-            while (!Marks.TryDequeue(out n))
-            {
-                Assert.True((DateTime.Now - start).TotalSeconds < 5, "no line marked");
-                Thread.Sleep(10);
-            }
-            Thread.Sleep(100); // the retrace hands the move to the board right after marking the line
-            return n;
-        }
     
         [Fact]
         public void RunTimeAlarmTextsComeFromTheConfiguration()
@@ -356,6 +360,124 @@ namespace IsoUs.Tests
             RunProgram("$B=2\nEND_PROGRAM\n");
             Assert.False(Cnc.StatusCn.IsStatusError);
             Assert.Null(Cnc.CnError.GetError());
+        }
+
+        // ---- the rules and error paths the jobs rest on ----
+
+        [Fact]
+        public void ValuesOutOfRangeAreRefused()
+        {
+            Assert.Equal("Axis [3] Not configured", Assert.Throws<Exception>(() => Cnc.JogAxis.MoveAxis(1, 3)).Message);
+            Assert.Equal("Feed [101] Not Correct", Assert.Throws<Exception>(() => Cnc.JogAxis.FeedAxis = 101).Message);
+            Assert.Equal("No Axis", Assert.Throws<Exception>(() => Cnc.Homing.PresetAbsEnc(3)).Message);
+            Assert.Equal("Index zero out of range", Assert.Throws<Exception>(() => Cnc.ZeroPezzo.SetToPosition(new double[3], 256)).Message);
+            Assert.Equal("Numero Assi Non Configurato", Assert.Throws<Exception>(() => Cnc.ZeroPezzo.SetToPosition(new double[2], 1)).Message);
+            Assert.Equal("Tool Table Number not available", Assert.Throws<Exception>(() => Cnc.ParTabUtHd.SelectTabUt = 1).Message);
+            Assert.Equal("Head not available", Assert.Throws<Exception>(() => Cnc.ParTabUtHd.WriteParTHead(1, 0, 1)).Message);
+            Assert.Equal(100, Cnc.JogAxis.FeedAxis);
+        }
+
+        [Fact]
+        public void UnknownParametersAndVariablesAreNotFound()
+        {
+            Cnc.Param.DownLoadPara();
+            Assert.False(Cnc.Param.WritePara("NO_SUCH_PAR", 1, true));
+            Assert.False(Cnc.Param.WritePara(Cnc.Param.Npar, 1, true));
+            Assert.Equal("Parameter :NO_SUCH_PAR not found", Assert.Throws<Exception>(() => Cnc.MyMaster.GetLoadConfig.GetValueParByName("NO_SUCH_PAR")).Message);
+            RunProgram("$A=1\nEND_PROGRAM\n");
+            double Val;
+            Assert.Equal(-1, Cnc.VarIsoNs.GetAddrVar("NOSUCH"));
+            Assert.False(Cnc.VarIsoNs.ReadVarIsoNs("NOSUCH", out Val));
+            Assert.False(Cnc.VarIsoNs.WriteVarIsoNs("NOSUCH", 1));
+            Assert.Null(Cnc.VarIsoNs.GetNomerVar(Cnc.VarIsoNs.AllVarIso.Count));
+        }
+
+        [Fact]
+        public void OriginsFileIsRestoredFromItsBackup()
+        {
+            string Val = Path.Combine(Cn.InstallPath, "zeri.val");
+            Cnc.ZeroPezzo.SetToPosition(new[] { 1.0, 2.0, 3.0 }, 9);
+            Assert.True(File.Exists(Path.Combine(Cn.InstallPath, "zeri.bck")));
+            File.Delete(Val);
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, Cnc.ZeroPezzo.GetZeriByFile(9));
+            Assert.True(File.Exists(Val));
+            Cnc.ZeroPezzo.SetToPosition(new double[3], 9);
+        }
+
+        [Fact]
+        public void NewOriginsParameterGivesEachCncItsOriginsFile()
+        {
+            string Install = Path.Combine(Path.GetTempPath(), "IsoUsNewOrigins");
+            if (Directory.Exists(Install)) Directory.Delete(Install, true);
+            Directory.CreateDirectory(Install);
+            string Cfg = File.ReadAllText(Path.Combine(Cn.InstallPath, "IsoUs.cfg"));
+            Assert.Contains("<ParMac Name=\"NEW_ORIGINS\" DefaultValue=\"0\"", Cfg);
+            File.WriteAllText(Path.Combine(Install, "IsoUs.cfg"), Cfg.Replace("<ParMac Name=\"NEW_ORIGINS\" DefaultValue=\"0\"", "<ParMac Name=\"NEW_ORIGINS\" DefaultValue=\"1\""));
+            File.Copy(Path.Combine(Cn.InstallPath, "Simulation.dll"), Path.Combine(Install, "Simulation.dll"));
+            CncFixture.SetInstall(Install);
+            IsoNs S = new IsoNs();
+            try
+            {
+                S.SetCn(0);
+                S.ZeroPezzo.SetToPosition(new[] { 5.0, 6.0, 7.0 }, 4);
+                Assert.Equal(new[] { 5.0, 6.0, 7.0 }, S.ZeroPezzo.GetZeriByFile(4));
+                Assert.True(File.Exists(Path.Combine(Install, "Origins_0.val")));
+                Assert.True(File.Exists(Path.Combine(Install, "Origins_0.bck")));
+                Assert.False(File.Exists(Path.Combine(Install, "zeri.val")));
+            }
+            finally
+            {
+                if (S.MyMaster != null) S.EndSession();
+                CncFixture.SetInstall(Cn.InstallPath);
+            }
+        }
+
+        [Fact]
+        public void MacroWithErrorsIsNotGenerated()
+        {
+            string M = Path.Combine(Cn.InstallPath, "Data_M", "M_124.isx");
+            File.Delete(M);
+            IsoNs.ErrorCompiler[] Err;
+            Assert.False(Cnc.GestFunzMHM.GenerateM(124, "$A=1\nFOO 3\n", out Err));
+            Assert.Equal(2, Err[0].Nlinea);
+            Assert.False(File.Exists(M));
+            Assert.Equal(-1, Cnc.NewComp.FuncM);
+        }
+
+        [Fact]
+        public void LoadingAMissingVariableFileStopsWithItsAlarm()
+        {
+            File.Delete(Path.Combine(Cnc.SaveVar.PatVarPerm, "NOFILE.DAT"));
+            RunProgram("$R=0\nLOAD_VAR NOFILE.DAT\n$R=1\nEND_PROGRAM\n");
+            Assert.Equal(new[] { "Linea :2 (1025) Variable file not found" }, Cnc.CnError.GetError());
+            Assert.Equal(0, Cn.Var("R"));
+        }
+
+        [Fact]
+        public void BreakPointsNeedTheDebugMode()
+        {
+            Assert.False(Cnc.MyMaster.GetLoadConfig.FullDebug);
+            Assert.Equal(2, Cnc.BreakPoint.CheckInsertBreakPoint(2));
+            Cnc.BreakPoint.InsertBreakPoint(2);
+            Assert.Null(Cnc.BreakPoint.GetAllBreakPoint());
+            RunProgram("$A=1\n$A=2\n$A=3\nEND_PROGRAM\n");
+            Assert.Equal(3, Cn.Var("A"));
+        }
+
+        [Fact]
+        public void GoBlockWithoutItsMacroStopsWithItsAlarm()
+        {
+            string M = Path.Combine(Cn.InstallPath, "Data_M", "M_500.isx");
+            File.Move(M, M + ".off");
+            try
+            {
+                Assert.Null(Cn.Compile("$A=1\nG90 G1 X10 Y0 F1000\n$B=2\nEND_PROGRAM\n"));
+                Assert.True(Cnc.LoadCode());
+                Cnc.ProgramRun.ExucuteProg(2);
+                WaitStop();
+                Assert.Equal(new[] { "Linea :3 (1102) M GOBLOCK Not Found" }, Cnc.CnError.GetError());
+            }
+            finally { File.Move(M + ".off", M); }
         }
     }
 }

@@ -28,11 +28,11 @@ namespace UsWork
         /// </summary>
         public TimeSpan GetTotalTime
         {
-            get { return TimeSpan.FromMilliseconds(MyIsoUs.MyMaster.GetLink.MyCpu.MyUsTimeCalc.TotalTime); }
+            get { return TimeSpan.FromSeconds(MyIsoUs.MyMaster.GetLink.MyCpu.MyUsTimeCalc.TotalTime); }
         }
 
         /// <summary>
-        /// Esegue il programma caricato in modo calcolo tempo (RealSimulation: con i tempi reali), come un'esecuzione da linea 0
+        /// Esegue il programma caricato in modo calcolo tempo (RealSimulation: con i tempi reali)
         /// </summary>
         internal bool _RunTime(bool RealSimulation)
         {
@@ -40,9 +40,14 @@ namespace UsWork
             if (MyIsoUs.MyMaster.PreviusRun) return false;
 
             Vcpu MyCpu = MyIsoUs.MyMaster.GetLink.MyCpu;
+            MyCpu.MyCpuCore.DemoMode = false;
+            MyCpu.MyCpuCore.Retrace = false;
+            MyCpu.MyMarker.AddMarker(null, null);
+            MyCpu.LineGoBlock = -1;
             if (RealSimulation) MyCpu.MyCpuCore.ModeRealSimulation = true;
             else MyCpu.MyCpuCore.ModeCalcTime = true;
-            MyIsoUs.MyIsoNs.ProgramRun.ExucuteProg(0);
+
+            MyIsoUs.MyIsoNs.GoProgram();
             return true;
         }
     }
