@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using UsWork;
 using StyleProp;
 using UsGcodeEditor;
+using CmdObj = UsExtendedPanelJog.CmdObj;
 
 namespace UsCommands
 {

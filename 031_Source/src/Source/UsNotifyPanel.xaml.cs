@@ -7,6 +7,7 @@ namespace UsNotify {
     using System.Windows.Data;
     using StyleProp;
     using UsWork;
+    using CmdObj = UsExtendedPanelJog.CmdObj;
 
     /// <summary>
     /// Pannello notifiche: mostra l'ultima notifica IsoUs (UsNotifyChanged) e apre il log (ShowLogWindow)

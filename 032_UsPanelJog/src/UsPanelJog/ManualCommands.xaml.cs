@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using StyleProp;
 using UsWork;
+using CmdObj = UsExtendedPanelJog.CmdObj;
 namespace UsPanelJog
 {
     /// <summary>

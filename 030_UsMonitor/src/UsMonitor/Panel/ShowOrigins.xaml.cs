@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using StyleProp;
+using CmdObj = UsExtendedPanelJog.CmdObj;
 
 namespace UsMonitor
 {

@@ -10,6 +10,7 @@ using StyleProp;
 using UsWork;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
+using CmdObj = UsExtendedPanelJog.CmdObj;
 
 namespace UsMonitor
 {

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Windows.Data;
 using System.Windows.Media;
 using StyleProp;
+using CmdObj = UsExtendedPanelJog.CmdObj;
 
 namespace UsPanelJog
 {

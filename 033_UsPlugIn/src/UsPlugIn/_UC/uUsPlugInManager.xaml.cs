@@ -183,7 +183,7 @@ namespace UsPlugIn
                 if (MyListPlugIn == null) return false;
                 for (int i = 0; i < MyListPlugIn.Count; i++)
                 {
-                    if (MyListPlugIn[i].Name == Name && MyUsPlugIn[i] != null)
+                    if (MyListPlugIn[i].Name == Name && (MyUsPlugIn == null || MyUsPlugIn[i] != null))
                     {
                         Index = i;
                         return true;
