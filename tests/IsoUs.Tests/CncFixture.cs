@@ -45,20 +45,21 @@ namespace IsoUs.Tests
         }
 
         /// <summary>Compiles, loads and runs a program on the virtual CPU, waiting for its end.</summary>
-        public void Run(string code, int timeoutMs = 10000)
+        public void Run(string code)
         {
             Assert.Null(Compile(code));
             Assert.True(Cnc.LoadCode());
             Cnc.ProgramRun.ExucuteProg(0);
-            WaitEnd(timeoutMs);
+            WaitEnd();
         }
 
-        public void WaitEnd(int timeoutMs = 10000)
+        /// <summary>Waits until the virtual CPU has left the run and the session is ready for the next start.</summary>
+        public void WaitEnd()
         {
-            DateTime start = DateTime.Now;
             Thread.Sleep(50);
-            while (Cnc.StatusCn.IsStatusRun && (DateTime.Now - start).TotalMilliseconds < timeoutMs) Thread.Sleep(20);
-            Assert.False(Cnc.StatusCn.IsStatusRun, "program still running");
+            StartupFolderSession.WaitStop(Cnc);
+            Assert.False(Cnc.MyMaster.GetLink.MyCpu.ProgInRun, "program still running");
+            Assert.False(Cnc.StatusCn.IsStatusRun, "status still running");
         }
 
         public double Var(string name)

@@ -67,6 +67,20 @@ namespace IsoUs.Tests
         }
 
         [Fact]
+        public void NormalRunWithMovesEndsInDemoMode()
+        {
+            Cn.WaitEnd();
+            Assert.True(Cn.Cnc.MyMaster.GetLink.IsDemoVersion);
+            // Normal run (ExucuteProg): the moves go to the Link, which in demo mode takes them without a board
+            Cn.Run("G90\nG0 X0 Y0 Z5\nG1 Z0 F500\nG1 X12 Y0 F1000\nG1 X12 Y7\nG0 Z20\n$D=42\nEND_PROGRAM\n");
+            Assert.Equal(42, Cn.Var("D"));
+            // In demo mode the commanded position is the one the last move handed to the Link
+            Assert.Equal(12, Cn.Cnc.CnIO.ReadQuotaTeor(0));
+            Assert.Equal(7, Cn.Cnc.CnIO.ReadQuotaTeor(1));
+            Assert.Equal(20, Cn.Cnc.CnIO.ReadQuotaTeor(2));
+        }
+
+        [Fact]
         public void StopAndPauseAct()
         {
             Assert.Null(Cn.Compile("$N=0\n@L\n$N=$N+1\nGOTO L\nEND_PROGRAM\n"));

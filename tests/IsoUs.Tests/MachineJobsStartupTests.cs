@@ -89,7 +89,11 @@ namespace IsoUs.Tests
                     "run 2: no alarm; S=0 R=1"
                 }, Out);
             }
-            finally { CncFixture.SetInstall(Cn.InstallPath); }
+            finally
+            {
+                CncFixture.SetInstall(Cn.InstallPath);
+                Directory.Delete(Folder, true);
+            }
         }
 
         [Fact]
@@ -97,13 +101,17 @@ namespace IsoUs.Tests
         {
             string Folder = NewFolder("IsoUsLanguage");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IsNsMsg.lng"), Path.Combine(Folder, "IsNsMsg.lng"));
-            Assert.Equal(new[]
+            try
             {
-                "form WARNING !!! | button ERROR !!! | column Replace M [ | label Not in the table",
-                "partial Replace M [5] ???",
-                "escaped The following error occurred\\n",
-                "other context ATTENZIONE !!!"
-            }, RunFromFolder(Folder, "language"));
+                Assert.Equal(new[]
+                {
+                    "form WARNING !!! | button ERROR !!! | column Replace M [ | label Not in the table",
+                    "partial Replace M [5] ???",
+                    "escaped The following error occurred\\n",
+                    "other context ATTENZIONE !!!"
+                }, RunFromFolder(Folder, "language"));
+            }
+            finally { Directory.Delete(Folder, true); }
         }
 
         [Fact]

@@ -38,26 +38,6 @@ namespace IsoUs.Tests
             return new[] { Mem(Fx.AddrCmdPar1), Mem(Fx.AddrCmdPar2) };
         }
 
-        /// <summary>
-        /// Compiles, loads and runs a program, waiting until the virtual CPU has left the run (its run bit, set before
-        /// ExucuteProg returns) and the polled status shows it stopped, ready for the next start (RunCs.RunIsOk).
-        /// </summary>
-        private void RunProgram(string Code)
-        {
-            Assert.Null(Cn.Compile(Code));
-            Assert.True(Cnc.LoadCode());
-            Cnc.ProgramRun.ExucuteProg(0);
-            WaitStop();
-        }
-
-        private void WaitStop()
-        {
-            DateTime start = DateTime.Now;
-            while ((Cnc.MyMaster.GetLink.MyCpu.ProgInRun || Cnc.StatusCn.IsStatusRun || Cnc.MyMaster.PreviusRun) && (DateTime.Now - start).TotalMilliseconds < 10000) Thread.Sleep(20);
-            Assert.False(Cnc.MyMaster.GetLink.MyCpu.ProgInRun, "program still running");
-            Assert.False(Cnc.StatusCn.IsStatusRun, "status still running");
-        }
-
         /// <summary>A second session on the same install folder, as a new start of the program makes it.</summary>
         private IsoNs NewSession()
         {
@@ -210,7 +190,7 @@ namespace IsoUs.Tests
                 Assert.True(Cnc.GestFunzMHM.GenerateHM(7, "GLOBAL $MV\n$MV=$MV*2\n", out Err), "HM");
                 Assert.True(File.Exists(HM));
                 Assert.Equal(-1, Cnc.NewComp.FuncM);
-                RunProgram("$MV=1\nM123\nHM7\n$R=$MV\nEND_PROGRAM\n");
+                Cn.Run("$MV=1\nM123\nHM7\n$R=$MV\nEND_PROGRAM\n");
                 Assert.Equal(82, Cn.Var("R"));
             }
             finally
@@ -227,7 +207,7 @@ namespace IsoUs.Tests
             File.Delete(Saved);
             try
             {
-                RunProgram("$A=1.5\n$B=$A*2\nCLEAR_VAR\nADD_VAR $A\nADD_VAR $B+1\nSAVE_VAR PEZZI.DAT\nEND_PROGRAM\n");
+                Cn.Run("$A=1.5\n$B=$A*2\nCLEAR_VAR\nADD_VAR $A\nADD_VAR $B+1\nSAVE_VAR PEZZI.DAT\nEND_PROGRAM\n");
                 VariabiliCs V = Cnc.VarIsoNs;
                 int AddrB = V.GetAddrVar("b");
                 Assert.Equal("B", V.GetNomerVar(AddrB));
@@ -247,7 +227,7 @@ namespace IsoUs.Tests
                 Assert.Equal(new[] { 1.5, 4.0 }, Cnc.SaveVar.VarSave);
                 Cnc.SaveVar.VarSave[1] = 9.5;
                 Cnc.SaveVar.SaveFile("PEZZI.DAT");
-                RunProgram("CLEAR_VAR\nLOAD_VAR PEZZI.DAT\nCOUNT_VAR $N\nGET_VAR $C 1\nEND_PROGRAM\n");
+                Cn.Run("CLEAR_VAR\nLOAD_VAR PEZZI.DAT\nCOUNT_VAR $N\nGET_VAR $C 1\nEND_PROGRAM\n");
                 Assert.Equal(2, Cn.Var("N"));
                 Assert.Equal(9.5, Cn.Var("C"));
 
@@ -285,14 +265,14 @@ namespace IsoUs.Tests
                 Assert.Equal(2, Cn.Var("A"));
                 Cnc.BreakPoint.RemoveAllBreakPoint();
                 Cnc.ProgramRun.ExucuteProg(0);
-                WaitStop();
+                Cn.WaitEnd();
                 Assert.Equal(4, Cn.Var("A"));
             }
             finally
             {
                 Cnc.BreakPoint.RemoveAllBreakPoint();
                 Cfg.FullDebug = false;
-                if (Cnc.StatusCn.IsStatusRun) { Cnc.ProgramRun.StopProg(); WaitStop(); }
+                if (Cnc.StatusCn.IsStatusRun) { Cnc.ProgramRun.StopProg(); Cn.WaitEnd(); }
             }
         }
 
@@ -302,8 +282,10 @@ namespace IsoUs.Tests
             Assert.Equal(500, Cnc.MyMaster.GetLoadConfig.GetMacroGoBlock);
             Assert.Null(Cn.Compile("$A=1\nG90 G1 X10 Y0 F1000\n$A=2\nG1 X20 Y5\n$B=$A+1\nEND_PROGRAM\n"));
             Assert.True(Cnc.LoadCode());
+            // lines 0-3 run without sending their moves (sent to no board, they would never end), then the M GoBlock
+            // macro (M_500) and line 4 on
             Cnc.ProgramRun.ExucuteProg(4);
-            WaitStop();
+            Cn.WaitEnd();
             Assert.Equal(3, Cn.Var("B"));
             Assert.Equal(20, Cnc.MyMaster.GetLink.MyCpu.MyGestIstr.GetCounterAxis(0));
             Assert.Equal(5, Cnc.MyMaster.GetLink.MyCpu.MyGestIstr.GetCounterAxis(1));
@@ -319,7 +301,8 @@ namespace IsoUs.Tests
             {
                 var Marks = new System.Collections.Concurrent.ConcurrentQueue<int>();
                 S.MyMarkLine = n => Marks.Enqueue(n);
-                // the path ends where line 3 starts: without a board the axes stay there (demo mode), and the jogs step from it
+                // the path ends at X0 Y0, where line 3 (G1 X0 Y10) starts: without a board the axes stay there (demo mode),
+                // so the jogs step from it; the editor marks lines from 1 (line 3 is marked 4)
                 Assert.Null(S.CompileFileIso("G90\nG1 X10 Y0 F1000\nG1 X0 Y0\nG1 X0 Y10\nG1 X0 Y0\nEND_PROGRAM\n"));
                 Assert.True(S.LoadCode());
                 S.Retrace.InitRetrace(); // runs the program recording its path, without moving
@@ -350,14 +333,14 @@ namespace IsoUs.Tests
         [Fact]
         public void RunTimeAlarmTextsComeFromTheConfiguration()
         {
-            RunProgram("$Z=0\n$A=1/$Z\n$B=1\nEND_PROGRAM\n");
+            Cn.Run("$Z=0\n$A=1/$Z\n$B=1\nEND_PROGRAM\n");
             Assert.True(Cnc.StatusCn.IsStatusError);
             Assert.Equal(new[] { "Linea :2 (1062) Division by zero" }, Cnc.CnError.GetError());
             string[] CnAlarms, NsAlarms;
             Assert.True(Cnc.CnError.GetCnNsError(out CnAlarms, out NsAlarms));
             Assert.Equal(new[] { "Linea :2 (1062) Division by zero" }, NsAlarms);
             Assert.Null(CnAlarms);
-            RunProgram("$B=2\nEND_PROGRAM\n");
+            Cn.Run("$B=2\nEND_PROGRAM\n");
             Assert.False(Cnc.StatusCn.IsStatusError);
             Assert.Null(Cnc.CnError.GetError());
         }
@@ -384,7 +367,7 @@ namespace IsoUs.Tests
             Assert.False(Cnc.Param.WritePara("NO_SUCH_PAR", 1, true));
             Assert.False(Cnc.Param.WritePara(Cnc.Param.Npar, 1, true));
             Assert.Equal("Parameter :NO_SUCH_PAR not found", Assert.Throws<Exception>(() => Cnc.MyMaster.GetLoadConfig.GetValueParByName("NO_SUCH_PAR")).Message);
-            RunProgram("$A=1\nEND_PROGRAM\n");
+            Cn.Run("$A=1\nEND_PROGRAM\n");
             double Val;
             Assert.Equal(-1, Cnc.VarIsoNs.GetAddrVar("NOSUCH"));
             Assert.False(Cnc.VarIsoNs.ReadVarIsoNs("NOSUCH", out Val));
@@ -429,6 +412,7 @@ namespace IsoUs.Tests
             {
                 if (S.MyMaster != null) S.EndSession();
                 CncFixture.SetInstall(Cn.InstallPath);
+                Directory.Delete(Install, true);
             }
         }
 
@@ -448,7 +432,7 @@ namespace IsoUs.Tests
         public void LoadingAMissingVariableFileStopsWithItsAlarm()
         {
             File.Delete(Path.Combine(Cnc.SaveVar.PatVarPerm, "NOFILE.DAT"));
-            RunProgram("$R=0\nLOAD_VAR NOFILE.DAT\n$R=1\nEND_PROGRAM\n");
+            Cn.Run("$R=0\nLOAD_VAR NOFILE.DAT\n$R=1\nEND_PROGRAM\n");
             Assert.Equal(new[] { "Linea :2 (1025) Variable file not found" }, Cnc.CnError.GetError());
             Assert.Equal(0, Cn.Var("R"));
         }
@@ -460,7 +444,7 @@ namespace IsoUs.Tests
             Assert.Equal(2, Cnc.BreakPoint.CheckInsertBreakPoint(2));
             Cnc.BreakPoint.InsertBreakPoint(2);
             Assert.Null(Cnc.BreakPoint.GetAllBreakPoint());
-            RunProgram("$A=1\n$A=2\n$A=3\nEND_PROGRAM\n");
+            Cn.Run("$A=1\n$A=2\n$A=3\nEND_PROGRAM\n");
             Assert.Equal(3, Cn.Var("A"));
         }
 
@@ -474,7 +458,7 @@ namespace IsoUs.Tests
                 Assert.Null(Cn.Compile("$A=1\nG90 G1 X10 Y0 F1000\n$B=2\nEND_PROGRAM\n"));
                 Assert.True(Cnc.LoadCode());
                 Cnc.ProgramRun.ExucuteProg(2);
-                WaitStop();
+                Cn.WaitEnd();
                 Assert.Equal(new[] { "Linea :3 (1102) M GOBLOCK Not Found" }, Cnc.CnError.GetError());
             }
             finally { File.Move(M + ".off", M); }
