@@ -80,6 +80,36 @@ namespace IsoUs.Tests
             Assert.Equal(20, Cn.Cnc.CnIO.ReadQuotaTeor(2));
         }
 
+        // The language's rules, each checked by the values the program leaves in its variables
+        [Theory]
+        [InlineData("$A=2+3*4-6/2\n$B=(2+3)*4\n$C=2^3+ABS(0-5)\nEND_PROGRAM\n", "A", 11)]
+        [InlineData("$A=5\nIF $A > 3 && $A < 10\n$B=1\nELSE\n$B=2\nEND_IF\n$A=$B\nEND_PROGRAM\n", "A", 1)]
+        [InlineData("$A=1\nIF $A == 2\n$B=1\nELSE\n$B=2\nEND_IF\n$A=$B\nEND_PROGRAM\n", "A", 2)]
+        [InlineData("$N=0\n@LAB1\n$N=$N+1\nIF $N < 10\nGOTO LAB1\nEND_IF\nEND_PROGRAM\n", "N", 10)]
+        [InlineData("$C=0\nGOSUB SUB1\nGOSUB SUB1\nEND_PROGRAM\n@SUB1\n$C=$C+1\nRETURN\n", "C", 2)]
+        [InlineData("$S=0\nLOOP 5\n$S=$S+2\nEND_LOOP\n$CNT=3\nLOOP $CNT\n$S=$S+1\nEND_LOOP\nEND_PROGRAM\n", "S", 13)]
+        [InlineData("DIM $ARR 3\n$I=2\n$ARR[$I]=7\n$B=$ARR[2]\nEND_PROGRAM\n", "B", 7)]
+        public void LanguageRules(string code, string name, double expected)
+        {
+            Cn.Run(code);
+            Assert.Equal(expected, Cn.Var(name));
+        }
+
+        [Theory]
+        [InlineData("$A=1\nGOTO NOWHERE\nEND_PROGRAM\n", 2, "LABEL NOT FOUND")]
+        [InlineData("$A=1\nIF $A == 1\n$B=2\nEND_PROGRAM\n", 0, "IF WITHOUT END_IF")]
+        [InlineData("LOOP 3\n$B=2\nEND_PROGRAM\n", 0, "LOOP WITHOUT END_LOOP")]
+        [InlineData("$A=\nEND_PROGRAM\n", 1, "PARAMETERS ERROR")]
+        public void CompileErrors(string code, int line, string error)
+        {
+            var err = Cn.Compile(code);
+            Assert.NotNull(err);
+            // a block left open is found at the end of the program
+            if (line == 0) Assert.True(err[0].Nlinea > code.Split('\n').Length - 1, "line " + err[0].Nlinea);
+            else Assert.Equal(line, err[0].Nlinea);
+            Assert.Equal(error, err[0].TipoErr);
+        }
+
         [Fact]
         public void StopAndPauseAct()
         {

@@ -333,6 +333,7 @@ namespace GalmeNex
 
         internal byte GetValRet(byte RetVal)
         {
+            if (MyLink.IsDemoVersion) return 1; // demo: nessuna scheda, il Link prende il tratto (nessuna risposta)
             if (this.EthFastMode == false)
             {
                 _BufferCnc = 1;
