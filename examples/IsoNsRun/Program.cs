@@ -70,6 +70,8 @@ namespace IsoNsRun
                 Thread.Sleep(100);
                 while (Cn.StatusCn.IsStatusRun) Thread.Sleep(20);
 
+                for (int i = 0; i < Cn.MyMaster.GetLoadConfig.Nassi; i++)
+                    Console.WriteLine(Cn.MyMaster.GetLoadConfig.NomiAssi[i] + " = " + Cn.CnIO.ReadQuotaTeor(i));
                 string[] alarms = Cn.CnError.GetError();
                 if (alarms != null) foreach (string a in alarms) Console.WriteLine("Alarm: " + a);
                 foreach (string v in Cn.VarIsoNs.AllVarIso)
