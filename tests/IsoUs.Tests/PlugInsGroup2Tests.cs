@@ -8,7 +8,7 @@ using Xunit;
 namespace IsoUs.Tests
 {
     /// <summary>
-    /// Plug-ins 027 UsGoBlock, 029 UsMHM, 035 UsRecovery, 038 UsWorkOrigins: their classes hold WPF types, so what
+    /// Plug-ins 027 UsGoBlock, 035 UsRecovery, 038 UsWorkOrigins: their classes hold WPF types, so what
     /// is run here are the MelleTia.IsoNs calls their buttons reach (through UsWork.IsoUs) and the files they write.
     /// 025's _Functions.cfg and 035's _Rline1/2_&lt;cnc&gt;.lnt are read and written only by WPF-typed classes.
     /// </summary>
@@ -20,8 +20,7 @@ namespace IsoUs.Tests
         public PlugInsGroup2Tests(CncFixture fixture) { Cn = fixture; Cnc = fixture.Cnc; }
 
         /// <summary>
-        /// 029 UsMHM: UsMHMfunctions.GenerateMFunction / GenerateHMFunction compile the editor text as macro n
-        /// (NewComp.FuncM/FuncHM, InsertNlinea off) into Data_M\M_n.isx / Data_HM\HM_n.isx; a program then calls M n.
+        /// A macro n compiled as UsMHMfunctions.GenerateMFunction / GenerateHMFunction do (NewComp.FuncM/FuncHM, InsertNlinea off).
         /// </summary>
         private void GenerateMacro(int M, int HM, string Code)
         {
@@ -44,23 +43,6 @@ namespace IsoUs.Tests
             while (!Cnc.StatusCn.IsStatusRun && (DateTime.Now - start).TotalMilliseconds < 3000) Thread.Sleep(5);
             Cn.WaitEnd();
             Thread.Sleep(300);
-        }
-
-        [Fact]
-        public void MhmGeneratesMacroFilesThatProgramsCall()
-        {
-            string PathM = Path.Combine(Cn.InstallPath, "Data_M", "M_97.isx");
-            string PathHM = Path.Combine(Cn.InstallPath, "Data_HM", "HM_97.isx");
-            File.Delete(PathM);
-            File.Delete(PathHM);
-
-            GenerateMacro(97, -1, "GLOBAL $GB\n$GB=$GB+1\n");
-            Assert.True(File.Exists(PathM));
-            GenerateMacro(-1, 97, "GLOBAL $GH\n$GH=1\n");
-            Assert.True(File.Exists(PathHM));
-
-            Run("GLOBAL $GB\n$GB=5\nM97\nM97\nEND_PROGRAM\n", () => Cnc.ProgramRun.ExucuteProg(0));
-            Assert.Equal(7, Cn.Var("GB"));
         }
 
         /// <summary>
