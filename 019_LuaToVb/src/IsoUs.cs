@@ -832,15 +832,6 @@ namespace UsWork
         }
 
         /// <summary>
-        /// Evento cambio CnC visualizzata (indice CnC)
-        /// </summary>
-        public void GoUsInterfaceViewChanged(int CnCIndex)
-        {
-            if (UsInterfaceViewChanged != null)
-                UsInterfaceViewChanged(this, CnCIndex);
-        }
-
-        /// <summary>
         /// Notifica esecuzione funzione CNC
         /// </summary>
         /// <param name="Value">OPERATORI DI CONTROLLO / FUNZIONI MISCELLANEE ESEGUITI</param>
