@@ -1,3 +1,4 @@
+using US;
 
 namespace GalmeNex {
     public class UsTask {

@@ -1,3 +1,4 @@
+using UsUtility;
 using System;
 using System.Collections.Generic;
 using System.Threading;
