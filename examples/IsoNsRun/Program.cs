@@ -8,7 +8,8 @@ namespace IsoNsRun
 {
     /// <summary>
     /// IsoNsRun file.iso [run|simula|time]: compiles the file with the IsoNs compiler, loads the code into the
-    /// virtual CPU (no board: Link in demo mode) and runs it, simulates it, or calculates its cycle time.
+    /// virtual CPU and runs it, simulates it, or calculates its cycle time. The link reaches the board of IsoUs.cfg (the
+    /// stand-in stubs/MotionBoard when it runs), or none: then the Link is in demo mode.
     /// </summary>
     static class Program
     {
@@ -28,6 +29,7 @@ namespace IsoNsRun
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             IsoNs Cn = new IsoNs();
             Cn.SetCn(0);
+            Console.WriteLine(Cn.MyMaster.GetLink.IsDemoVersion ? "No board: demo mode" : "Board connected");
             try
             {
                 Cn.SetOptCompiler();
@@ -68,7 +70,7 @@ namespace IsoNsRun
                     else Cn.ProgramRun.ExucuteProg(0);
                 }
                 Thread.Sleep(100);
-                while (Cn.StatusCn.IsStatusRun) Thread.Sleep(20);
+                while (Cn.StatusCn.IsStatusRun || Cn.MyMaster.GetLink.MyCpu.ProgInRun || Cn.MyMaster.PreviusRun) Thread.Sleep(20);
 
                 for (int i = 0; i < Cn.MyMaster.GetLoadConfig.Nassi; i++)
                     Console.WriteLine(Cn.MyMaster.GetLoadConfig.NomiAssi[i] + " = " + Cn.CnIO.ReadQuotaTeor(i));

@@ -15,11 +15,14 @@ namespace IsoUs.Tests
     public class CncFixture : IDisposable
     {
         public const string KeyName = @"HKEY_CURRENT_USER\Software\Velrazo\ISONS\";
-        public readonly string InstallPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
+        public readonly string InstallPath;
         public readonly IsoNs Cnc;
 
-        public CncFixture()
+        public CncFixture() : this(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\')) { }
+
+        protected CncFixture(string installPath)
         {
+            InstallPath = installPath;
             SetInstall(InstallPath);
             Directory.CreateDirectory(Path.Combine(InstallPath, "Data_M"));
             Directory.CreateDirectory(Path.Combine(InstallPath, "Data_HM"));
@@ -69,7 +72,7 @@ namespace IsoUs.Tests
             return val;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Cnc.EndSession();
         }
