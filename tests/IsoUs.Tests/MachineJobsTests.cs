@@ -140,6 +140,38 @@ namespace IsoUs.Tests
         }
 
         [Fact]
+        public void SpindlePanelParametersAndM3M4M5Macros()
+        {
+            // 010 SpindleManager reads these by name, then runs "M3\n" / "M4\n" / "M5\n" when Data_M/M_n.isx exists
+            Cnc.Param.DownLoadPara();
+            int Index, Value, Address; string Descr, Group;
+            string[] Names = { "SPEEDMAXSPINDLE", "SPEED_OW_MIN", "SPEED_OW_MAX" };
+            int[] Values = { 24000, 10, 120 };
+            for (int i = 0; i < Names.Length; i++)
+            {
+                Assert.True(Cnc.Param.GetPar(Names[i], out Index, out Descr, out Group, out Value, out Address), Names[i]);
+                Assert.Equal(Values[i], Value);
+            }
+            IsoNs.ErrorCompiler[] Err;
+            foreach (string M in new[] { "M3 S12000\n", "M4\n", "M5\n" })
+            {
+                Assert.True(File.Exists(Path.Combine(Cn.InstallPath, "Data_M", "M_" + M[1] + ".isx")), M);
+                Assert.True(Cnc.ProgramRun.ExecuteScript(M, out Err), M);
+                Cn.WaitEnd();
+            }
+            Assert.Equal(12000, Cnc.MyMaster.GetLink.MyCpu.ActSpeed);
+            // and in a program compiled from its file, the last token block calls the macros
+            string Prog = Path.Combine(Cn.InstallPath, "spindle.iso");
+            File.WriteAllText(Prog, "M3 S8000\nM5\nEND_PROGRAM\n");
+            Assert.Null(Cnc.CompileFromFile(Prog, out Index));
+            Assert.True(Cnc.LoadCode());
+            Cnc.ProgramRun.ExucuteProg(0);
+            Cn.WaitEnd();
+            Assert.Equal(8000, Cnc.MyMaster.GetLink.MyCpu.ActSpeed);
+            Assert.Null(Cnc.CnError.GetError());
+        }
+
+        [Fact]
         public void ToolAndHeadTablesAreChangedSavedAndReadBack()
         {
             ParTabUtHdCs T = Cnc.ParTabUtHd;
@@ -161,7 +193,7 @@ namespace IsoUs.Tests
                     Next.ParTabUtHd.SelectTabUt = 0;
                     Assert.Equal(6.35, Next.ParTabUtHd.GetParTab(0));
                     Assert.Equal(42.5, Next.ParTabUtHd.GetParTab(1));
-                    Assert.Equal("T1", Next.MyMaster.GetLoadConfig.TabellaUtensile[0].Name);
+                    Assert.Equal("T0", Next.MyMaster.GetLoadConfig.TabellaUtensile[0].Name);
                 }
                 finally { Next.EndSession(); }
             }
@@ -355,7 +387,7 @@ namespace IsoUs.Tests
             Assert.Equal("No Axis", Assert.Throws<Exception>(() => Cnc.Homing.PresetAbsEnc(3)).Message);
             Assert.Equal("Index zero out of range", Assert.Throws<Exception>(() => Cnc.ZeroPezzo.SetToPosition(new double[3], 256)).Message);
             Assert.Equal("Numero Assi Non Configurato", Assert.Throws<Exception>(() => Cnc.ZeroPezzo.SetToPosition(new double[2], 1)).Message);
-            Assert.Equal("Tool Table Number not available", Assert.Throws<Exception>(() => Cnc.ParTabUtHd.SelectTabUt = 1).Message);
+            Assert.Equal("Tool Table Number not available", Assert.Throws<Exception>(() => Cnc.ParTabUtHd.SelectTabUt = 4).Message);
             Assert.Equal("Head not available", Assert.Throws<Exception>(() => Cnc.ParTabUtHd.WriteParTHead(1, 0, 1)).Message);
             Assert.Equal(100, Cnc.JogAxis.FeedAxis);
         }

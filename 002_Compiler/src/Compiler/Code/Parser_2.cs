@@ -203,6 +203,7 @@ namespace Compiler.Code
 
             for (int i=0;i<TokensAdd.Count;i++)
                 Tokens.Add(TokensAdd[i]);
+            TokensAdd.Clear();
         }
 
         private void _TestEndSwitch()
@@ -313,6 +314,7 @@ namespace Compiler.Code
                             }
 
                             Istr[Pos].Jump();
+                            if (ff) AllocMInsert(); //le M/HM chiamate nell'ultimo blocco di token
 
                             if (IsoNs.IsMaxError)
                             {
