@@ -114,6 +114,7 @@ namespace UsSimulation {
             mContext = SynchronizationContext.Current;
 
             MyCmdObj = new CmdObj();
+            MyGrid.DataContext = MyCmdObj;
             MyPanelStyle = new PanelStyle();
 
             SetBinding();
