@@ -1,9 +1,12 @@
 // Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.Editing, written from the calls of the G-code editor (026);
-// not the real library. TextArea is a WPF TextBox kept in step with its TextDocument (both ways).
+// not the real library. TextArea is a WPF TextBox kept in step with its TextDocument (both ways); its TextView is
+// laid over it while it is loaded and drawn again when the text or the scroll position change.
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Media;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Rendering;
 
@@ -48,6 +51,7 @@ namespace ICSharpCode.AvalonEdit.Editing
             Document = document;
             Caret = new Caret(this);
             Selection = new Selection(this);
+            TextView = new TextView(this);
             AcceptsReturn = true;
             AcceptsTab = true;
             TextWrapping = TextWrapping.NoWrap;
@@ -57,12 +61,26 @@ namespace ICSharpCode.AvalonEdit.Editing
             Text = document.Text;
             document.Changed += Document_Changed;
             CommandManager.AddPreviewExecutedHandler(this, Command_PreviewExecuted);
+            AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((s, e) => TextView.Redraw()), true);
+            Loaded += (s, e) => { if (VisualTreeHelper.GetParent(TextView) == null) AdornerLayer.GetAdornerLayer(this)?.Add(TextView); };
+            Unloaded += (s, e) => (VisualTreeHelper.GetParent(TextView) as AdornerLayer)?.Remove(TextView);
         }
 
         public TextDocument Document { get; }
         public Caret Caret { get; }
         public Selection Selection { get; }
-        public TextView TextView { get; } = new TextView();
+        public TextView TextView { get; }
+
+        /// <summary>The part of the TextBox where its text shows (its scroll viewer's viewport).</summary>
+        internal Rect TextBounds
+        {
+            get
+            {
+                ScrollViewer host = GetTemplateChild("PART_ContentHost") as ScrollViewer;
+                if (host == null) return new Rect(RenderSize);
+                return host.TransformToAncestor(this).TransformBounds(new Rect(0, 0, host.ViewportWidth, host.ViewportHeight));
+            }
+        }
 
         /// <summary>Forces typed letters to upper case.</summary>
         public bool SetUpperCase
@@ -114,6 +132,7 @@ namespace ICSharpCode.AvalonEdit.Editing
                 Document.Replace(head, oldText.Length - head - tail, newText.Substring(head, newText.Length - head - tail));
                 _FromView = false;
             }
+            TextView.Redraw();
             base.OnTextChanged(e);
         }
     }

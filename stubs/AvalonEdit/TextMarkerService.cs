@@ -1,8 +1,10 @@
 // Stand-in for SharpDevelop's TextMarkerService / ITextMarkerService as used with AvalonEdit, written from the calls
-// of the G-code editor (026); not the real code. Markers keep their data and follow the document's edits; they are
-// not drawn (the TextBox view has no per-range colours).
+// of the G-code editor (026); not the real code. Markers keep their data and follow the document's edits. Each is drawn
+// over its text range in the TextBox, line by line: its BackgroundColor as a half-transparent band, and for
+// SquigglyUnderline its MarkerColor as a straight line under the text.
 using System;
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Media;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Rendering;
@@ -39,6 +41,7 @@ namespace ICSharpCode.AvalonEdit.AddIn
     public sealed class TextMarkerService : IBackgroundRenderer, IVisualLineTransformer, ITextMarkerService
     {
         readonly List<TextMarker> _Markers = new List<TextMarker>();
+        TextView _View; // the view that drew the markers: it draws them again when they change
 
         public TextMarkerService(TextDocument document)
         {
@@ -51,17 +54,33 @@ namespace ICSharpCode.AvalonEdit.AddIn
         {
             TextMarker marker = new TextMarker { StartOffset = startOffset, Length = length };
             _Markers.Add(marker);
+            _View?.Redraw();
             return marker;
         }
 
         public void Remove(ITextMarker marker)
         {
             _Markers.Remove(marker as TextMarker);
+            _View?.Redraw();
         }
 
         public void RemoveAll(Predicate<ITextMarker> predicate)
         {
             _Markers.RemoveAll(m => predicate(m));
+            _View?.Redraw();
+        }
+
+        public void Draw(TextView textView, DrawingContext drawingContext)
+        {
+            _View = textView;
+            foreach (TextMarker m in _Markers)
+                foreach (Rect r in textView.GetRects(m.StartOffset, m.Length))
+                {
+                    if (m.BackgroundColor.HasValue)
+                        drawingContext.DrawRectangle(new SolidColorBrush(m.BackgroundColor.Value) { Opacity = 0.5 }, null, r);
+                    if (m.MarkerTypes == TextMarkerTypes.SquigglyUnderline)
+                        drawingContext.DrawLine(new Pen(new SolidColorBrush(m.MarkerColor), 1), r.BottomLeft, r.BottomRight);
+                }
         }
 
         // Markers after an edit move with the text; a marker cut by the edit shrinks to what is left of it.
