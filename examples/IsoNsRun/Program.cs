@@ -53,7 +53,7 @@ namespace IsoNsRun
                     P.MyMoveTo = (p, l, v) => Move("G0", p, l);
                     P.MyLineTo = (p, l, v, t) => Move("G1", p, l);
                     P.MyLineTo_1 = (p, l, v) => Move("G1", p, l);
-                    P.MyArcTo = (p, s, i, j, r, l, v) => Move(s == 0 ? "G2" : "G3", p, l);
+                    P.MyArcTo = (p, s, i, j, r, l, v) => Move("G" + s, p, l);
                     Cn.MyMaster.SetClassSimula(Sim);
                     Cn.Simula.StartSimul();
                 }
