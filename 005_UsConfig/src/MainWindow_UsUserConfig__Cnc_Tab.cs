@@ -399,7 +399,7 @@ namespace UsConfig
         internal void ImportData()
         {
             MyData = new List<ParTabMaster>();
-            for (int i = 0; i < MyWindow.NumberOfCnc; i++) MyData.Add(new ParTabMaster());
+            for (int i = 0; i < MyWindow.NumberOfCnc; i++) MyData.Add(new ParTabMaster() { ParTab = new List<ParTab>() });
         }
         //Metodi Lettura file
         internal void LoadData()
