@@ -137,7 +137,8 @@ namespace UsAxesView
 
         void ShowValues(AxesValueArg e)
         {
-            string[] _Abs = e.FormatRealValue;
+            // in deviazione la quota mostrata è l'errore di inseguimento
+            string[] _Abs = MyIsoUs.UsMachineParameters.AxesValueMode == UsMachineParametersCs.AxesVisType.DEVIATION__POSITION ? e.FormatSpaceErr : e.FormatRealValue;
             string[] _Rel = e.Format;
             for (int i = 0; i < _Abs.Length && i < _AxisLetter.Length; i++)
             {
