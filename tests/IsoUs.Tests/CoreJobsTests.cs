@@ -184,5 +184,23 @@ namespace IsoUs.Tests
             // TotalTime in seconds (samples * TauMicro ms / 1000): 100 mm at F1000 mm/min = 6 s, plus acceleration
             Assert.InRange(Cpu.MyUsTimeCalc.TotalTime, 6, 7);
         }
+
+        /// <summary>
+        /// Master.NumberOfBytesCode, what UsWork.UsCmdManagerCs saves as a command and backs up around one, is the length
+        /// of the program loaded on cpu 0, not of the code memory; a script loaded on cpu 1 (shorter) leaves it.
+        /// </summary>
+        [Fact]
+        public void LoadedCodeLengthIsTheProgramOnCpu0()
+        {
+            Cn.WaitEnd();
+            Assert.Null(Cn.Compile(Moves));
+            Assert.True(Cn.Cnc.LoadCode());
+            int len = Cn.Cnc.NewComp.CodeOut.Count;
+            Assert.Equal(len, Cn.Cnc.MyMaster.NumberOfBytesCode);
+            MelleTia.IsoNs.ErrorCompiler[] err;
+            Assert.True(Cn.Cnc.ProgramRun.ExecuteScript("$S=1\n", out err));
+            Assert.Equal(len, Cn.Cnc.MyMaster.NumberOfBytesCode);
+            WaitRunReported();
+        }
     }
 }

@@ -117,6 +117,7 @@ namespace GalmeNex
         private bool m_ResetOnlyQ = false;
         internal int CountTempo = 0;  //Wp4
         public int TotalMillisec = 0;
+        public int NumberOfBytesCode = 0;  //lunghezza del codice caricato nel cpu 0 (LoadCode)
         private bool ReqLoadCode = false;
         private bool m_WriteVper;
         private int m_ValueVper;
@@ -1699,6 +1700,7 @@ namespace GalmeNex
             try
             {
                 CodeOut.CopyTo(MyLink.MyCpu.VarCpu[Process].CodeMem, 0);
+                if (Process == 0) NumberOfBytesCode = CodeOut.Count;
             }
             catch
             {

@@ -146,7 +146,7 @@ namespace UsWork
         /// <returns></returns>
         public bool SaveCmdCode(String Cmd, bool CheckFile)
         {
-            if (MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length == 0)
+            if (MyIsoUs.MyMaster.NumberOfBytesCode == 0)
                 return false;
             String TargetPath = CombineCmdPath(Cmd);
             if (File.Exists(TargetPath) & CheckFile)
@@ -159,7 +159,7 @@ namespace UsWork
             }
             Stream myFileStream = File.Create(TargetPath);
             BinaryWriter myBinaryWriter = new BinaryWriter(myFileStream);
-            for (int ii = 0; ii < MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length; ii++)
+            for (int ii = 0; ii < MyIsoUs.MyMaster.NumberOfBytesCode; ii++)
                 myBinaryWriter.Write(MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem[ii]);
             myBinaryWriter.Flush();
             myBinaryWriter.Close();
@@ -186,13 +186,13 @@ namespace UsWork
         private int _AddrM60004;
         private void BackUpCode()
         {
-            if (MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length == 0)
+            if (MyIsoUs.MyMaster.NumberOfBytesCode == 0)
             {
                 _SaveCode = null;
                 return;
             }
-            _SaveCode = new byte[MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length];
-            Array.Copy(MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem, _SaveCode, MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem.Length);
+            _SaveCode = new byte[MyIsoUs.MyMaster.NumberOfBytesCode];
+            Array.Copy(MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].CodeMem, _SaveCode, MyIsoUs.MyMaster.NumberOfBytesCode);
             _AddrM50003 = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM50003;
             _AddrM50004 = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrM50004;
             _AddrMendProgram = MyIsoUs.MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoEnd;
