@@ -1299,11 +1299,6 @@ namespace UsWork
             get { return m_Compiler; }
         }
 
-        public Compiler.CodeIsoNs NewComp
-        {
-            get { return MyIsoNs.NewComp; }
-        }
-
         public UsMultiProcess MultiProcess
         {
             get { return m_MultiProcess; }

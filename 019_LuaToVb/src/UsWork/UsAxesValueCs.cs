@@ -42,13 +42,5 @@ namespace UsWork
         {
             return MyIsoUs.MyIsoNs.CnIO.ReadQuotaTeor(AxisIndex);
         }
-
-        /// <summary>
-        /// Quota reale dell'asse in unità reali
-        /// </summary>
-        public double ReadRealPosition(int AxisIndex)
-        {
-            return MyIsoUs.MyIsoNs.CnIO.ReadQuotaReal(AxisIndex);
-        }
     }
 }

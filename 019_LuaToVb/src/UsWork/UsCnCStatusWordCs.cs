@@ -31,11 +31,6 @@ namespace UsWork
             get { return MyIsoUs.MyIsoNs.StatusCn.IsStatusStepMode; }
         }
 
-        public bool IsStatusAxesMove
-        {
-            get { return MyIsoUs.MyIsoNs.StatusCn.IsStatusMove; }
-        }
-
         /// <summary>
         /// Stato abilitazione per asse
         /// </summary>

@@ -71,11 +71,6 @@ namespace UsWork
             return _Result(MyIsoUs.MyIsoNs.CompileFromBlock(PathFile, out TotalLines), LoadInCnC);
         }
 
-        internal IsoUs.UsErrorCompiler[] _CompileFileIso(string Gcode)
-        {
-            return MyIsoUs.GetErrorCompile(MyIsoUs.MyIsoNs.CompileFileIso(Gcode));
-        }
-
         /// <summary>
         /// Carica nella CnC l'ultimo codice compilato senza errori
         /// </summary>

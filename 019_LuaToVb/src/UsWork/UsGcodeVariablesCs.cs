@@ -36,15 +36,5 @@ namespace UsWork
             Ok = MyIsoUs.MyIsoNs.VarIsoNs.ReadVarIsoNs(Name, out Value);
             return Value;
         }
-
-        public bool WriteVariableByAddress(int Address, double Value)
-        {
-            return MyIsoUs.MyIsoNs.VarIsoNs.WriteVarIsoNs(Address, Value);
-        }
-
-        public bool WriteVariableByName(string Name, double Value)
-        {
-            return MyIsoUs.MyIsoNs.VarIsoNs.WriteVarIsoNs(Name, Value);
-        }
     }
 }

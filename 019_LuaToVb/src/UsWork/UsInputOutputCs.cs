@@ -32,11 +32,6 @@ namespace UsWork
             return MyIsoUs.MyIsoNs.CnIO.ReadDigitalInput(Input) != 0;
         }
 
-        public bool ReadDigitalOutput(int Output)
-        {
-            return MyIsoUs.MyIsoNs.CnIO.ReadDigitalOut(Output) != 0;
-        }
-
         /// <summary>
         /// Set / reset di una uscita digitale
         /// </summary>
