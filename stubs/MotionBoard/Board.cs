@@ -50,16 +50,14 @@ namespace MotionBoard
         public byte[] Read(int Addr, int Len)
         {
             byte[] Buff = new byte[Len];
-            lock (MyMemory)
-                for (int i = 0; i < Len; i++) MyMemory.TryGetValue(Addr + i, out Buff[i]);
+            for (int i = 0; i < Len; i++) MyMemory.TryGetValue(Addr + i, out Buff[i]);
             return Buff;
         }
 
         /// <summary>Writes what Link sends, then acts as the board on its command word and M handshake.</summary>
         public void Write(int Addr, byte[] Data, int Start, int Len)
         {
-            lock (MyMemory)
-                for (int i = 0; i < Len; i++) MyMemory[Addr + i] = Data[Start + i];
+            for (int i = 0; i < Len; i++) MyMemory[Addr + i] = Data[Start + i];
             if (Addr <= FIX_CMD && FIX_CMD < Addr + Len && ReadInt32(FIX_CMD) != 0) ExecuteCmd(ReadInt32(FIX_CMD));
             if (Addr <= FIX_FUNZM && FIX_FUNZM < Addr + Len) WriteInt32(FIX_FUNZM, 0); // funzione M eseguita
         }
@@ -68,8 +66,7 @@ namespace MotionBoard
 
         public void WriteInt32(int Addr, int Val)
         {
-            lock (MyMemory)
-                for (int i = 0; i < 4; i++) MyMemory[Addr + i] = (byte)(Val >> (8 * i));
+            for (int i = 0; i < 4; i++) MyMemory[Addr + i] = (byte)(Val >> (8 * i));
         }
 
         private void SetBit(int Addr, int Mask, bool Stato) =>
