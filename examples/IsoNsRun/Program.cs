@@ -45,30 +45,25 @@ namespace IsoNsRun
                 Cn.LoadCode();
 
                 Cn.MyGoEventNlinea = n => Console.WriteLine("  line " + (n + 1));
-                if (mode == "simula")
+                // il disegno della simulazione, impostato per ogni modo come fa la vista 3D di IsoUs (Simulation3d.SetDelegate)
+                SimulIso Sim = new SimulIso();
+                Piano P = Sim.MyPiano;
+                P.MyClearListAll = () => { }; P.MyBeginScene = () => { }; P.MyEndScene = () => { };
+                P.MySetWorkPlane = p => { }; P.MyAddToolOffsetError = l => { }; P.MyDrawCompensa = () => { };
+                P.MyShowList = () => { }; P.MySelectH = (p, l) => { }; P.MySetAxisZ = a => { }; P.MyToolDiameter = d => { };
+                P.MyMoveTo = (p, l, v) => Move("G0", p, l);
+                P.MyLineTo = (p, l, v, t) => Move("G1", p, l);
+                P.MyLineTo_1 = (p, l, v) => Move("G1", p, l);
+                P.MyArcTo = (p, s, i, j, r, l, v) => Move("G" + s, p, l);
+                Cn.MyMaster.SetClassSimula(Sim);
+                if (mode == "simula") Cn.Simula.StartSimul();
+                else if (mode == "time")
                 {
-                    SimulIso Sim = new SimulIso();
-                    Piano P = Sim.MyPiano;
-                    P.MyClearListAll = () => { }; P.MyBeginScene = () => { }; P.MyEndScene = () => { };
-                    P.MySetWorkPlane = p => { }; P.MyAddToolOffsetError = l => { }; P.MyDrawCompensa = () => { };
-                    P.MyShowList = () => { }; P.MySelectH = (p, l) => { }; P.MySetAxisZ = a => { }; P.MyToolDiameter = d => { };
-                    P.MyMoveTo = (p, l, v) => Move("G0", p, l);
-                    P.MyLineTo = (p, l, v, t) => Move("G1", p, l);
-                    P.MyLineTo_1 = (p, l, v) => Move("G1", p, l);
-                    P.MyArcTo = (p, s, i, j, r, l, v) => Move("G" + s, p, l);
-                    Cn.MyMaster.SetClassSimula(Sim);
-                    Cn.Simula.StartSimul();
+                    // come UsWork.UsCalcTimeCs: la Vcpu esegue il programma in modo calcolo tempo
+                    Cn.MyMaster.GetLink.MyCpu.MyCpuCore.ModeCalcTime = true;
+                    Cn.GoProgram();
                 }
-                else
-                {
-                    if (mode == "time")
-                    {
-                        // come UsWork.UsCalcTimeCs: la Vcpu esegue il programma in modo calcolo tempo
-                        Cn.MyMaster.GetLink.MyCpu.MyCpuCore.ModeCalcTime = true;
-                        Cn.GoProgram();
-                    }
-                    else Cn.ProgramRun.ExucuteProg(0);
-                }
+                else Cn.ProgramRun.ExucuteProg(0);
                 Thread.Sleep(100);
                 while (Cn.StatusCn.IsStatusRun || Cn.MyMaster.GetLink.MyCpu.ProgInRun || Cn.MyMaster.PreviusRun) Thread.Sleep(20);
 

@@ -167,11 +167,11 @@ namespace IsoUs.Tests
                          moves.ToArray());
         }
 
-        [Fact]
-        public void CycleTimeOfTheProgram()
+        /// <summary>Calculates the cycle time of a program and returns it, in seconds.</summary>
+        double CycleTime(string code)
         {
             Cn.WaitEnd();
-            Assert.Null(Cn.Compile("G90\nG1 X0 Y0 F1000\nG1 X100 Y0\nEND_PROGRAM\n"));
+            Assert.Null(Cn.Compile(code));
             Assert.True(Cn.Cnc.LoadCode());
             // As UsWork.UsCalcTimeCs._RunTime: time mode on, then GoProgram (ExucuteProg would reset the mode to a real run)
             GalmeNex.Vcpu Cpu = Cn.Cnc.MyMaster.GetLink.MyCpu;
@@ -181,8 +181,37 @@ namespace IsoUs.Tests
             while (Cpu.MyCpuCore.ModeCalcTime && (DateTime.Now - Start).TotalMilliseconds < 10000) Thread.Sleep(20);
             Assert.False(Cpu.MyCpuCore.ModeCalcTime, "cycle time still in progress");
             WaitRunReported();
+            return Cpu.MyUsTimeCalc.TotalTime;
+        }
+
+        [Fact]
+        public void CycleTimeOfTheProgram()
+        {
             // TotalTime in seconds (samples * TauMicro ms / 1000): 100 mm at F1000 mm/min = 6 s, plus acceleration
-            Assert.InRange(Cpu.MyUsTimeCalc.TotalTime, 6, 7);
+            Assert.InRange(CycleTime("G90\nG1 X0 Y0 F1000\nG1 X100 Y0\nEND_PROGRAM\n"), 6, 7);
+        }
+
+        [Fact]
+        public void DemoRunsTakeTheSpindle()
+        {
+            // simulation, time, GoBlock and retrace runs assign as the demo: the spindle's operand too
+            CycleTime("$B=0\n$SPINDLE_2=100\n$B=1\nEND_PROGRAM\n");
+            Assert.Equal(1, Cn.Var("B"));
+        }
+
+        [Fact]
+        public void GCodeExtensionsReachTheirHandlers()
+        {
+            // G106.n: the extension is the axis whose smoothing G106 sets
+            Cn.Run("G106.1 X1\n$B=1\nEND_PROGRAM\n");
+            Assert.Equal(1, Cn.Var("B"));
+            // G108 without extension is G108.0: master X with slave Y on pair 0, then released by G108 0
+            Cn.Run("G108 X Y\nEND_PROGRAM\n");
+            GalmeNex.UsMasterSlave Pair = Cn.Cnc.MyMaster.MyMasterSlave[0];
+            Assert.Equal(0, Pair.Master);
+            Assert.Equal(new[] { 101 }, Pair.Slaves);
+            Cn.Run("G108 0\nEND_PROGRAM\n");
+            Assert.Equal(-1, Pair.Master);
         }
 
         /// <summary>

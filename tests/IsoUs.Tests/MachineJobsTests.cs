@@ -377,6 +377,25 @@ namespace IsoUs.Tests
             Assert.Null(Cnc.CnError.GetError());
         }
 
+        [Fact]
+        public void UserAlarmTextsAndTheLinesOfLaterAlarms()
+        {
+            // ERROR n below 1000: the text n of <DefineAlarms>, as UsWork.IsoUs reads it, not the core's own alarm n
+            Cnc.MyMaster.GetLoadConfig.DefineError.Add("(E0) Door open");
+            try
+            {
+                Cn.Run("ERROR 1\n$B=1\nEND_PROGRAM\n");
+                Assert.Equal(new[] { "(E0) Door open" }, Cnc.CnError.GetError());
+                string[] CnAlarms, NsAlarms;
+                Assert.True(Cnc.CnError.GetCnNsError(out CnAlarms, out NsAlarms));
+                Assert.Equal(new[] { "(E0) Door open" }, NsAlarms);
+            }
+            finally { Cnc.MyMaster.GetLoadConfig.DefineError.RemoveAt(0); }
+            // LIB.CLOSEFORM and G108.4/.7/.9 keep the line count: the alarm is at the RETURN's own line
+            Cn.Run("$A=1\nLIB.CLOSEFORM\nG108.4 X\nG108.7 XY\nG108.9\nRETURN\nEND_PROGRAM\n");
+            Assert.Equal(new[] { "Linea :6 (1007) RETURN without GOSUB" }, Cnc.CnError.GetError());
+        }
+
         // ---- the rules and error paths the jobs rest on ----
 
         [Fact]

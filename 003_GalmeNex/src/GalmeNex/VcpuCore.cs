@@ -1634,6 +1634,7 @@ namespace GalmeNex
 						NVar = MyCpu.FetchByte;
 						MyStack.Pop();
 						break;
+					case VAR_SPINDLE: // Spindle
 					case VAR_ANALOG_OUTPUT: // Uscita analogica
 						NVar = MyCpu.FetchByte;
 						MyStack.Pop();

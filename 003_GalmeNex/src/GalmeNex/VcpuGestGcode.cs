@@ -877,7 +877,7 @@ namespace GalmeNex {
 
         internal void IsoG108() {
             if (IfMove) return;
-            int SavePar = GetCodeGExt();
+            int SavePar = System.Math.Max(GetCodeGExt(), 0); //G108 senza estensione: G108.0
             switch (SavePar) {
                 case 0:
                 case 1:

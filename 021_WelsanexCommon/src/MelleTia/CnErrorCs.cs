@@ -38,7 +38,7 @@ namespace MelleTia
                 }
                 else
                 {
-                    Messaggi[0] = MyIsoNs.MyMaster.GetLoadConfig.GetInternalError(er - 1);
+                    Messaggi[0] = MyIsoNs.MyMaster.GetLoadConfig.GetDefineError(er - 1);
                 }
                 return Messaggi;
             }
@@ -86,7 +86,7 @@ namespace MelleTia
                 }
                 else
                 {
-                    NsError[0] = MyIsoNs.MyMaster.GetLoadConfig.GetInternalError(er - 1);
+                    NsError[0] = MyIsoNs.MyMaster.GetLoadConfig.GetDefineError(er - 1);
                 }
                 esito = true;
             }

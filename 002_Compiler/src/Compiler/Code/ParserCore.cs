@@ -89,7 +89,7 @@ namespace Compiler.Code
 
         static readonly string[] NOMI_ASSI = { "X", "Y", "Z", "A", "B", "C", "U", "V", "W" };
         //Codici G che ammettono l'estensione col punto (G0.1, G54.1 ...)
-        static readonly int[] G_CON_PUNTO = { 0, 4, 18, 19, 44, 49, 54, 71, 107, 108, 1000, 1051 };
+        static readonly int[] G_CON_PUNTO = { 0, 4, 18, 19, 44, 49, 54, 71, 106, 107, 108, 1000, 1051 };
 
         #endregion
 

@@ -935,10 +935,12 @@ namespace Compiler.Code
                         break;
                     case "SHOWFORM":
                         Exp = null;
+                        Index--; //lascia l'indice prima di EOB
                         Lib2String(Exp, 0, 0, 2);
                         break;
                     case "CLOSEFORM":
                         Exp = null;
+                        Index--; //lascia l'indice prima di EOB
                         Lib2String(Exp, 0, 0, 7);
                         break;
                     case "HMESSAGE":

@@ -191,6 +191,7 @@ namespace Compiler.Code
                     IsoNs.AddError(Nlinea, "PARAMETERS ERROR", "");
                     return;
                 }
+                Index--; //lascia l'indice prima di EOB
             }
             catch { IsoNs.AddError(Nlinea, "PARAMETERS ERROR", ""); return; }
 
@@ -396,6 +397,7 @@ namespace Compiler.Code
                 IsoNs.AddError(Nlinea, "PARAMETERS ERROR", "");
                 return;
             }
+            Index--; //lascia l'indice prima di EOB
 
             IsoNs.CodeOut.Add(226);
         }
@@ -462,6 +464,7 @@ namespace Compiler.Code
                     IsoNs.AddError(Nlinea, "PARAMETERS ERROR", "");
                     return;
                 }
+                Index--; //lascia l'indice prima di EOB
             }
             catch { IsoNs.AddError(Nlinea, "PARAMETERS ERROR", ""); return; }
 
