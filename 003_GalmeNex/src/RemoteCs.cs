@@ -124,6 +124,9 @@ namespace GalmeNex
                 case 17:
                     RemoteReadVarName(nrClient);
                     break;
+                case 18:
+                    RemoteWriteVarName(nrClient);
+                    break;
                 case 19:
                     RemoteCmd(nrClient);
                     break;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -30,7 +31,7 @@ namespace IsoUs.Tests
         }
 
         /// <summary>Starts StartupFolderSession.Main(job) from an executable placed in Folder; returns its output lines.</summary>
-        private string[] RunFromFolder(string Folder, string Job)
+        private string[] RunFromFolder(string Folder, string Job, string Program = "")
         {
             string Exe = Path.Combine(Folder, "IsoUsSession.exe");
             AssemblyBuilder Ab = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("IsoUsSession"), AssemblyBuilderAccess.Save, Folder);
@@ -46,7 +47,7 @@ namespace IsoUs.Tests
             Ab.Save("IsoUsSession.exe");
 
             ProcessStartInfo Psi = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName,
-                "--debug \"" + Exe + "\" " + Job + " \"" + Cn.InstallPath + "\"");
+                "--debug \"" + Exe + "\" " + Job + " \"" + Cn.InstallPath + "\" \"" + Program + "\"");
             Psi.UseShellExecute = false;
             Psi.RedirectStandardOutput = true;
             Psi.RedirectStandardError = true;
@@ -69,16 +70,24 @@ namespace IsoUs.Tests
             return Folder;
         }
 
+        /// <summary>A new folder whose ClientNs.cfg names, as CNC 1 of CNC 0, a free port of this machine.</summary>
+        private static string ClientFolder(string Name, out int Port)
+        {
+            TcpListener Free = new TcpListener(IPAddress.Loopback, 0);
+            Free.Start();
+            Port = ((IPEndPoint)Free.LocalEndpoint).Port;
+            Free.Stop();
+            string Folder = NewFolder(Name);
+            File.WriteAllLines(Path.Combine(Folder, "ClientNs.cfg"), new[] { "[USER_CN 0]", "CN1=127.0.0.1," + Port, "" });
+            return Folder;
+        }
+
         [Fact]
         public void RemoteStatementCompletesOnAClientInDemoMode()
         {
             // a port on this machine where nothing listens
-            TcpListener Free = new TcpListener(IPAddress.Loopback, 0);
-            Free.Start();
-            int Port = ((IPEndPoint)Free.LocalEndpoint).Port;
-            Free.Stop();
-            string Folder = NewFolder("IsoUsRemote");
-            File.WriteAllLines(Path.Combine(Folder, "ClientNs.cfg"), new[] { "[USER_CN 0]", "CN1=127.0.0.1," + Port, "" });
+            int Port;
+            string Folder = ClientFolder("IsoUsRemote", out Port);
             try
             {
                 string[] Out = RunFromFolder(Folder, "remote");
@@ -93,6 +102,34 @@ namespace IsoUs.Tests
             {
                 CncFixture.SetInstall(Cn.InstallPath);
                 Directory.Delete(Folder, true);
+            }
+        }
+
+        [Fact]
+        public void RemoteStatementsReachTheRemoteCncStandIn()
+        {
+            int Port;
+            string Folder = ClientFolder("IsoUsRemoteCnc", out Port);
+            File.WriteAllText(Path.Combine(Folder, "remote.iso"), "$A=7\nREMOTE.WRITEVARNAME 0 $A NAME\nREMOTE.READVARNAME 0 $C NAME\n" +
+                "REMOTE.WRITEOUT 0 3 $A\nREMOTE.READOUT 0 3 $D\nREMOTE.RUN 0\nREMOTE.STATUS 0 $S\n$R=1\nEND_PROGRAM\n");
+            ProcessStartInfo Psi = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName,
+                "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RemoteCnc.exe") + "\" " + Port);
+            Psi.UseShellExecute = false;
+            Psi.RedirectStandardOutput = true;
+            using (Process Remote = Process.Start(Psi))
+            {
+                try
+                {
+                    Remote.StandardOutput.ReadLine(); // listening
+                    // what is written reads back; STATUS after RUN has the run bit (Master.BIT_RUNSTOP)
+                    Assert.Equal("run 1: no alarm; A=7 C=7 D=7 S=1 R=1", RunFromFolder(Folder, "remote", Path.Combine(Folder, "remote.iso"))[1]);
+                }
+                finally
+                {
+                    Remote.Kill();
+                    CncFixture.SetInstall(Cn.InstallPath);
+                    Directory.Delete(Folder, true);
+                }
             }
         }
 
@@ -170,7 +207,7 @@ namespace IsoUs.Tests
                 S.SetCn(0); // Master reads Application.StartupPath\ClientNs.cfg
                 List<GalmeNex.ClientCs> Clients = S.Remote.GetClients;
                 Console.WriteLine("clients " + Clients.Count + (Clients.Count > 0 ? " " + Clients[0].IpAddr + ":" + Clients[0].Port : ""));
-                string Code = "$S=-1\nREMOTE.STATUS 0 $S\n$R=1\nEND_PROGRAM\n";
+                string Code = Args[2] != "" ? File.ReadAllText(Args[2]) : "$S=-1\nREMOTE.STATUS 0 $S\n$R=1\nEND_PROGRAM\n";
                 for (int Run = 1; Run <= 2; Run++)
                 {
                     S.SetOptCompiler();
@@ -178,13 +215,12 @@ namespace IsoUs.Tests
                     S.ProgramRun.ExucuteProg(0);
                     WaitStop(S);
                     string[] Alarm = S.CnError.GetError();
-                    double Sv, Rv;
-                    S.VarIsoNs.ReadVarIsoNs("S", out Sv);
-                    S.VarIsoNs.ReadVarIsoNs("R", out Rv);
+                    double Val;
                     if (Alarm != null)
                         Console.WriteLine("run " + Run + ": " + string.Join("|", Alarm) + "; client connected " + Clients[0].IsConnect);
                     else
-                        Console.WriteLine("run " + Run + ": no alarm; S=" + Sv + " R=" + Rv);
+                        Console.WriteLine("run " + Run + ": no alarm; " + string.Join(" ", S.VarIsoNs.AllVarIso.Where(v => !v.StartsWith("VAR_M_"))
+                            .Select(v => v + "=" + (S.VarIsoNs.ReadVarIsoNs(v, out Val) ? Val : double.NaN))));
                 }
                 S.EndSession();
                 Environment.Exit(0);
