@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using MelleTia;
 using Xunit;
@@ -63,6 +66,28 @@ namespace IsoUs.Tests
             StartupFolderSession.WaitStop(Cnc);
             Assert.False(Cnc.MyMaster.GetLink.MyCpu.ProgInRun, "program still running");
             Assert.False(Cnc.StatusCn.IsStatusRun, "status still running");
+        }
+
+        /// <summary>A port of this machine where nothing listens now.</summary>
+        public static int FreePort()
+        {
+            TcpListener Free = new TcpListener(IPAddress.Loopback, 0);
+            Free.Start();
+            int Port = ((IPEndPoint)Free.LocalEndpoint).Port;
+            Free.Stop();
+            return Port;
+        }
+
+        /// <summary>Starts a stand-in of stubs/ (MotionBoard.exe, RemoteCnc.exe) as its own process on Port, once it listens.</summary>
+        public static Process StartStandIn(string Exe, int Port)
+        {
+            ProcessStartInfo Psi = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName,
+                "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Exe) + "\" " + Port);
+            Psi.UseShellExecute = false;
+            Psi.RedirectStandardOutput = true;
+            Process StandIn = Process.Start(Psi);
+            StandIn.StandardOutput.ReadLine(); // listening
+            return StandIn;
         }
 
         public double Var(string name)

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Threading;
@@ -73,10 +71,7 @@ namespace IsoUs.Tests
         /// <summary>A new folder whose ClientNs.cfg names, as CNC 1 of CNC 0, a free port of this machine.</summary>
         private static string ClientFolder(string Name, out int Port)
         {
-            TcpListener Free = new TcpListener(IPAddress.Loopback, 0);
-            Free.Start();
-            Port = ((IPEndPoint)Free.LocalEndpoint).Port;
-            Free.Stop();
+            Port = CncFixture.FreePort();
             string Folder = NewFolder(Name);
             File.WriteAllLines(Path.Combine(Folder, "ClientNs.cfg"), new[] { "[USER_CN 0]", "CN1=127.0.0.1," + Port, "" });
             return Folder;
@@ -112,15 +107,10 @@ namespace IsoUs.Tests
             string Folder = ClientFolder("IsoUsRemoteCnc", out Port);
             File.WriteAllText(Path.Combine(Folder, "remote.iso"), "$A=7\nREMOTE.WRITEVARNAME 0 $A NAME\nREMOTE.READVARNAME 0 $C NAME\n" +
                 "REMOTE.WRITEOUT 0 3 $A\nREMOTE.READOUT 0 3 $D\nREMOTE.RUN 0\nREMOTE.STATUS 0 $S\n$R=1\nEND_PROGRAM\n");
-            ProcessStartInfo Psi = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName,
-                "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RemoteCnc.exe") + "\" " + Port);
-            Psi.UseShellExecute = false;
-            Psi.RedirectStandardOutput = true;
-            using (Process Remote = Process.Start(Psi))
+            using (Process Remote = CncFixture.StartStandIn("RemoteCnc.exe", Port))
             {
                 try
                 {
-                    Remote.StandardOutput.ReadLine(); // listening
                     // what is written reads back; STATUS after RUN has the run bit (Master.BIT_RUNSTOP)
                     Assert.Equal("run 1: no alarm; A=7 C=7 D=7 S=1 R=1", RunFromFolder(Folder, "remote", Path.Combine(Folder, "remote.iso"))[1]);
                 }

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
@@ -20,22 +18,14 @@ namespace IsoUs.Tests
 
         private static string StartBoard()
         {
-            TcpListener Free = new TcpListener(IPAddress.Loopback, 0);
-            Free.Start();
-            int Port = ((IPEndPoint)Free.LocalEndpoint).Port;
-            Free.Stop();
+            int Port = FreePort();
             string Here = AppDomain.CurrentDomain.BaseDirectory;
             string Folder = Path.Combine(Path.GetTempPath(), "IsoUsBoard");
             Directory.CreateDirectory(Folder);
             File.Copy(Path.Combine(Here, "Simulation.dll"), Path.Combine(Folder, "Simulation.dll"), true); // MoveSimula reads its version
             File.WriteAllText(Path.Combine(Folder, "IsoUs.cfg"),
                 File.ReadAllText(Path.Combine(Here, "IsoUs.cfg")).Replace("Port=\"6000\"", "Port=\"" + Port + "\""));
-            ProcessStartInfo Psi = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName,
-                "\"" + Path.Combine(Here, "MotionBoard.exe") + "\" " + Port);
-            Psi.UseShellExecute = false;
-            Psi.RedirectStandardOutput = true;
-            Board = Process.Start(Psi);
-            Board.StandardOutput.ReadLine(); // listening
+            Board = StartStandIn("MotionBoard.exe", Port);
             return Folder;
         }
 
