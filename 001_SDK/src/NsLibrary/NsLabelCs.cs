@@ -45,7 +45,7 @@ namespace IsoNsLib
             if (MyLbl == null)
                 // Labe not exist
                 return true;
-            int ValI = Convert.ToInt32(Value);
+            int ValI = 0;
             if (string.IsNullOrEmpty(FormatValue))
                 return false;
             if (FormatValue[0] != 'I' && FormatValue[0] != 'F')
@@ -79,6 +79,8 @@ namespace IsoNsLib
             }
             try
             {
+                if (IsInt)
+                    ValI = Convert.ToInt32(Value);
                 this.MyGest.mContext.Send((o) =>
                 {
                     if (IsInt)
