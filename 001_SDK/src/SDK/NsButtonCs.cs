@@ -151,7 +151,7 @@ namespace IsoNsLib
             string[] Separ = new string[] { ";" };
             string[] Tags = MyBtn.Tag.ToString().Split(Separ, StringSplitOptions.None);
 
-            if (AddrVarDest > MyGest.MyMaster.GetLink.MyCpu.VarCpu[0].VarIsoNs.Length) return false;
+            if (AddrVarDest >= MyGest.MyMaster.GetLink.MyCpu.VarCpu[0].VarIsoNs.Length) return false;
 
             if (AddrVarDest <= 0)
             {
@@ -180,7 +180,7 @@ namespace IsoNsLib
             {
                 if (AddrVarSource < 0) return false;
 
-                if (AddrVarSource > MyGest.MyMaster.GetLink.MyCpu.VarCpu[0].VarIsoNs.Length) return false;
+                if (AddrVarSource >= MyGest.MyMaster.GetLink.MyCpu.VarCpu[0].VarIsoNs.Length) return false;
 
                 Val = "$" + AddrVarSource.ToString();
             }
@@ -234,7 +234,7 @@ namespace IsoNsLib
             Button MyBtn = MyGest.MyNsForm.IfButtonExists(ButtonName);
             if (MyBtn == null) return true;
 
-            int ValI = Convert.ToInt32(Value);
+            int ValI = 0;
 
             if ((FormatValue[0] != 'I') && (FormatValue[0] != 'F')) return false;
 
@@ -266,7 +266,7 @@ namespace IsoNsLib
 
             try
             {
-                
+                if (IsInt) ValI = Convert.ToInt32(Value);
                 MyGest.mContext.Send
                     (o =>
                     {
