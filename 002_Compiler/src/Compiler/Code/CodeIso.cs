@@ -24,7 +24,7 @@ namespace Compiler
 
         public IList<Parser.Lbl> MyLabel; //Label
         
-        SynchronizationContext mContext = SynchronizationContext.Current;
+        SynchronizationContext mContext = SynchronizationContext.Current ?? new SynchronizationContext();
 
         const int NUM_EVENT_FOR_BLOCK = 20;
         internal int NumEventForBlock = NUM_EVENT_FOR_BLOCK;
@@ -221,7 +221,7 @@ namespace Compiler
                 _GcodeLinesBlock.CopyTo(_Temp, 0);
                 if (PuntGcodeLinesBlock != NblockCompiler)
                 {
-                    int m = PuntGcodeLinesBlock - 1;
+                    int m = PuntGcodeLinesBlock;
                     for (int q = m; q < NblockCompiler; q++) _Temp[q] = "";
                 }
                 mContext.Send(delegate
