@@ -192,7 +192,7 @@ namespace Compiler.Code {
 						if (ch == '\r') {//Change from cnc version N12
 							Read();
 							ch = (char)Peek();
-							Nlinea++;
+							if (ch != '\n') Nlinea++;
 						} else {
 							vr.Append(ch);
 							Read();
@@ -239,7 +239,7 @@ namespace Compiler.Code {
                     string DefName = IsoNs.GetDefine(vr.ToString().ToUpper());
                     if (DefName == "") {
                         result.Add(vr.ToString().ToUpper());
-                        if (vr.ToString() == "GOTO" || vr.ToString() == "GOSUB") ParseNormal = true;
+                        if (vr.ToString().ToUpper() == "GOTO" || vr.ToString().ToUpper() == "GOSUB") ParseNormal = true;
                     } else {
                         if (!IsIntNumber(DefName))//is a variable
                             result.Add("$");//add variable placeholder
