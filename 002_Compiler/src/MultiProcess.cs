@@ -115,6 +115,10 @@ namespace Compiler
 				return;
 			}
 			
+			if ( _Data > byte.MaxValue )
+			{   MyParser._AddErrPar();
+				return;
+			}
 			string[] _Exp = { Exp[3], Exp[4] };
 			MyParser.IsoNs.CodeOut.Add( 232 );
 			MyParser.IsoNs.CodeOut.Add( _Code );
