@@ -59,6 +59,7 @@ namespace GalmeNex
             {
                 try
                 {
+                    IsConnect = false;
                     MySock.Disconnect(false);
                     MySock.Close();
                     return true;
