@@ -192,7 +192,7 @@ namespace GalmeNex
                 else
                     AxisAccMax[n] = MyMaster.GetLoadConfig.ParametriM[_Acc_Max_Index[n]].Valore;
                 _OldAcc[n] = -1;
-                double dblArray = MyMaster.GetLink.MyCpu.MyGestIO.ReadQuotaTeor(0);
+                double dblArray = MyMaster.GetLink.MyCpu.MyGestIO.ReadQuotaTeor(n);
                 dblArray *= MyMaster.GetLink.MyCpu.ResQuote;
                 _InitAxes[n] = (int)dblArray;
             }
@@ -482,6 +482,7 @@ namespace GalmeNex
                 if (MyMaster.GetLink.MyCpu.AxisTang != -1)
                     MyMaster.GetLink.MyCpu.VarCpu[0].LhK[_Index - 1].AxisCounter[MyMaster.GetLink.MyCpu.AxisTang] = _Tymax;
                 MyMaster.GetLink.MyCpu.VarCpu[0].LhK.RemoveAt(_Index);
+                return;
             }
             MyMaster.GetLink.MyCpu.VarCpu[0].LhK.RemoveAt(_Index);
         }
@@ -792,7 +793,7 @@ namespace GalmeNex
                     if (_Join1(n))
                     {
                         _CountList = MyMaster.GetLink.MyCpu.VarCpu[0].LhK.Count;
-                        n = 0;
+                        n = -1;
                         SetInitCount();
                         continue;
                     }
@@ -805,7 +806,7 @@ namespace GalmeNex
                     if (MyMaster.GetLink.MyCpu.VarCpu[0].LhK.Count!=_CountList)
                     {
                         _CountList = MyMaster.GetLink.MyCpu.VarCpu[0].LhK.Count;
-                        n = 0;
+                        n = -1;
                         SetInitCount();
                         continue;
                     }
