@@ -491,7 +491,10 @@ public class ComandVcpu
         {
             int Val = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
             if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun > 0)
+            {
+                MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
                 return;
+            }
             if (Val < 0) Val = 0;
             if (Val > 1024) Val = 1024;
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.FixedOwSpindle, Val);
@@ -543,10 +546,16 @@ public class ComandVcpu
 
             // in DEMO su macchina non attivo i comandi :(
             if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun > 0)
+            {
+                MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
                 return;
+            }
 
             if (MyMaster.GetLoadConfig.SpindleAnalogBitRes == -1 || MyMaster.GetLoadConfig.SpindleAnalogCh == -1)
+            {
+                MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
                 return; // no configuration
+            }
             //manage limit   
             if (Val < 0) Val = 0;
             if (Val > MyMaster.GetLoadConfig.SpindleAnalogBitRes) 
