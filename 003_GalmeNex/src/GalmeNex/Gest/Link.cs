@@ -304,6 +304,7 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 
 			while(LenRead<LenDati) {
 				Valore=Ng35Connect.Receive(Buffer1,LenDati,SocketFlags.None);
+				if(Valore==0) throw new SocketException((int)SocketError.ConnectionReset);
 				for(int i=0; i<Valore;i++) {
 					BuffIn[LenRead++]=Buffer1[i];
 					}
@@ -817,8 +818,7 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 		int j=0;
 		for(int i=0;i<LenData;i++)	{
 		  BuffTxByte[j]=(byte)BuffTx[i];
-		  BuffTx[i]=(short)(BuffTx[i]>>8);
-		  BuffTxByte[j+1]=(byte)BuffTx[i];
+		  BuffTxByte[j+1]=(byte)(BuffTx[i]>>8);
 		  j+=2;
 		}
 
@@ -842,8 +842,7 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 		int j=0;
 		for(int i=0;i<LenData;i++)	{
 		  BuffTxByte[j]=(byte)BuffTx[i];
-		  BuffTx[i]=(short)(BuffTx[i]>>8);
-		  BuffTxByte[j+1]=(byte)BuffTx[i];
+		  BuffTxByte[j+1]=(byte)(BuffTx[i]>>8);
 		  j+=2;
 		}
 		LenData*=2;
@@ -884,12 +883,9 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 		int j=0;
 		for(int i=0;i<LenData;i++)	{
 		  BuffTxByte[j]=(byte)BuffTx[i];
-		  BuffTx[i]=BuffTx[i]>>8;
-		  BuffTxByte[j+1]=(byte)BuffTx[i];
-		  BuffTx[i]=BuffTx[i]>>8;
-		  BuffTxByte[j+2]=(byte)BuffTx[i];
-		  BuffTx[i]=BuffTx[i]>>8;
-		  BuffTxByte[j+3]=(byte)BuffTx[i];
+		  BuffTxByte[j+1]=(byte)(BuffTx[i]>>8);
+		  BuffTxByte[j+2]=(byte)(BuffTx[i]>>16);
+		  BuffTxByte[j+3]=(byte)(BuffTx[i]>>24);
 		  j+=4;
 		}
 
@@ -913,12 +909,9 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 		int j=0;
 		for(int i=0;i<LenData;i++)	{
 		  BuffTxByte[j]=(byte)BuffTx[i];
-		  BuffTx[i]=BuffTx[i]>>8;
-		  BuffTxByte[j+1]=(byte)BuffTx[i];
-		  BuffTx[i]=BuffTx[i]>>8;
-		  BuffTxByte[j+2]=(byte)BuffTx[i];
-		  BuffTx[i]=BuffTx[i]>>8;
-		  BuffTxByte[j+3]=(byte)BuffTx[i];
+		  BuffTxByte[j+1]=(byte)(BuffTx[i]>>8);
+		  BuffTxByte[j+2]=(byte)(BuffTx[i]>>16);
+		  BuffTxByte[j+3]=(byte)(BuffTx[i]>>24);
 		  j+=4;
 		}
 		LenData*=4;
