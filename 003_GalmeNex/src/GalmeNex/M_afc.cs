@@ -266,7 +266,7 @@ namespace GalmeNex
 
 
 
-                int DiffVel=Math.Abs(V - Vok);
+                int DiffVel=V - Vok;
 
                 double Sx=(Spa * 100/sa);
                 double Vx = DiffVel * Sx / 100;
@@ -292,6 +292,7 @@ namespace GalmeNex
 
             PianoX = MyMaster.GetLink.MyCpu.VarCpu[0].PianoLav[0];
             PianoY = MyMaster.GetLink.MyCpu.VarCpu[0].PianoLav[1];
+            Force3D = false;
 
             for (int Count = 0; Count < MyMaster.GetLink.MyCpu.VarCpu[0].LhK.Count - 1; Count++)
             {
@@ -334,6 +335,7 @@ namespace GalmeNex
                 SpaceXu = MyMaster.GetLink.MyCpu.VarCpu[0].LhK[Count].Vel;
                 MyMaster.GetLink.MyCpu.VarCpu[0].LhK[Count].AfcFerma = false;
                 CalulatedFrena = false;
+                Force3D = false;
                 if (MyMaster.GetLink.MyCpu.TipoInterpLine == 3 && Count > 1)
                 {
                     if (!CrInPiano(Count))
