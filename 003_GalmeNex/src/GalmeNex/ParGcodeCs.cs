@@ -10,6 +10,7 @@ namespace GalmeNex
         int AddrMgoEnd;
         int AddrMInterruptTime;
         int AddrMgoPause;
+        int AddrMgoRetrace;
         int AddrMInterruptDI;
         int AddrMInterruptDO;
         int AddrM50003;
@@ -102,6 +103,7 @@ namespace GalmeNex
             AddrMerror = MyMaster.GetLink.MyCpu.VarCpu[0].AddrMerror;
             AddrMpause = MyMaster.GetLink.MyCpu.VarCpu[0].AddrMpause;
             AddrMgoPause = MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoPause;
+            AddrMgoRetrace = MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoRetrace;
             AddrMgoEnd = MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoEnd;
             AddrMInterruptTime = MyMaster.GetLink.MyCpu.VarCpu[0].AddrMInterruptTime;
             AddrMInterruptDI = MyMaster.GetLink.MyCpu.VarCpu[0].AddrMInterruptDI;
@@ -393,6 +395,7 @@ namespace GalmeNex
             MyMaster.GetLink.MyCpu.VarCpu[0].AddrMerror =  AddrMerror;
             MyMaster.GetLink.MyCpu.VarCpu[0].AddrMpause =  AddrMpause;
             MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoPause = AddrMgoPause;
+            MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoRetrace = AddrMgoRetrace;
             MyMaster.GetLink.MyCpu.VarCpu[0].AddrMgoEnd = AddrMgoEnd;
             MyMaster.GetLink.MyCpu.VarCpu[0].AddrMInterruptTime = AddrMInterruptTime;
             MyMaster.GetLink.MyCpu.VarCpu[0].AddrMInterruptDI = AddrMInterruptDI;
