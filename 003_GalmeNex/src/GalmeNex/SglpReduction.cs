@@ -119,8 +119,8 @@ namespace GalmeNex
                         {
                             double LenSpezza = (act * PERC_TRATTO_SPEZZATO) / 100.0;
                             SpezzaTratto(act, LenSpezza, MiniBuff[0].StartPoint, MiniBuff[0].EndPoint);
+                            return 1;
                         }
-                        return 1;
                     }
                 }
             }
@@ -242,6 +242,9 @@ namespace GalmeNex
 
         private void CrSgl3D(double Xf, double Yf)
         {
+            LastXSglp = Xf;
+            LastYSglp = Yf;
+
             double Perc = GetSgl3D();
             if (Perc == Double.MinValue)
             {
