@@ -322,6 +322,11 @@ namespace GalmeNex
 
             double EulideTemp2 = _DistTotalLine(Euclide);
 
+            if (EulideTemp1 == 0)
+            {
+                return Actmove.Vel;
+            }
+
             double Tcomp = EulideTemp1 / Actmove.Vel;
             double NewVel = EulideTemp2 / Tcomp;
 
