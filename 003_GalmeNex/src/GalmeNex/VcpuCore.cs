@@ -1768,7 +1768,10 @@ namespace GalmeNex
 		private void PushPreviewParamater()
 		{
 			byte QParam=MyCpu.FetchByte;
-			if(MyCpu.MyPreviewReadPar==null) return;
+			if(MyCpu.MyPreviewReadPar==null){
+				MyStack.Push(0);
+				return;
+				}
 			double data=MyCpu.MyPreviewReadPar(QParam);
 			MyStack.Push(data);
 		}
