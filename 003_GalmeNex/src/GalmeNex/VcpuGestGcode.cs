@@ -265,6 +265,7 @@ namespace GalmeNex {
                 //Se non ha terminato l'ultimo dopo il loop
                 System.Threading.Thread.Sleep(5);
                 MyCpu.VarCpu[MyCpu.ActualProcess].ProgramCounter--;
+                return false;
             }
 
             if (!MyCpu.TestMove()) {
@@ -953,7 +954,7 @@ namespace GalmeNex {
 
             if (_Index == 7) {
                 for (int i = 0; i < MyG108ChangeUs.Count; i++) {
-                    if (MyG108ChangeUs[i].Master == FindAxes[1] && MyG108ChangeUs[i].Master == FindAxes[0] ||
+                    if (MyG108ChangeUs[i].Master == FindAxes[1] || MyG108ChangeUs[i].Master == FindAxes[0] ||
                         MyG108ChangeUs[i].Slave==FindAxes[1] ||  MyG108ChangeUs[i].Slave==FindAxes[0]){
                         MyCpu.RunTimeError = 1018;
                         return;
@@ -973,8 +974,8 @@ namespace GalmeNex {
             }
             else {
                 for (int i = 0; i < MyG108ChangeUs.Count; i++) {
-                    if (MyG108ChangeUs[i].Master == FindAxes[1] && MyG108ChangeUs[i].Slave == FindAxes[0]) {                    
-                        _ChangeLimits(MyG108ChangeUs.Count - 1);
+                    if (MyG108ChangeUs[i].Master == FindAxes[0] && MyG108ChangeUs[i].Slave == FindAxes[1]) {                    
+                        _ChangeLimits(i);
                         MyCpu.MyCommand.CommandSetChange(false);
                         MyG108ChangeUs.RemoveAt(i);
                         if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun > 0) return;
@@ -1587,7 +1588,7 @@ namespace GalmeNex {
 
                     MyCpu.VarCpu[0].AxisZeri[MyCpu.PuntZeroPezzo[i]].Count[i] = Val;
                     MyCpu.VarCpu[1].AxisZeri[MyCpu.PuntZeroPezzo[i]].Count[i] = Val;
-                    MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrZeri + i, (int)(MyCpu.ParzVar[i] * MyCpu.ResQuote));
+                    MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrZeri + i, (int)(Val * MyCpu.ResQuote));
                 }
             }
             MyCpu.AbilitaZeri = true;
@@ -1707,7 +1708,7 @@ namespace GalmeNex {
 
                     MyCpu.VarCpu[0].AxisOffset[MyCpu.VarCpu[0].PuntOffset].Count[i] = Val;
                     MyCpu.VarCpu[1].AxisOffset[MyCpu.VarCpu[1].PuntOffset].Count[i] = Val;
-                    MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrOffset + i, (int)(MyCpu.ParzVar[i] * MyCpu.ResQuote));
+                    MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrOffset + i, (int)(Val * MyCpu.ResQuote));
                 }
             }
             MyCpu.AbilitaOffset = true;
@@ -1982,7 +1983,7 @@ namespace GalmeNex {
         }
 
         public void IsoG71() {
-            if (IfMove && MyCpu.HomeInCorso == -1) return;
+            if (MyCpu.HomeInCorso == -1 && IfMove) return;
             int Axis;
             int SavePar = GetCodeGExt();
             if (SavePar == 1 || SavePar == 2) {
