@@ -47,7 +47,7 @@ namespace GalmeNex
             int Axi = MyVar.PianoLav[0];
             int Axj = MyVar.PianoLav[1];            
             double Ecx, Ecy, Ecz;
-            if (PrimaLen)
+            if (PrimaLen || Idx == 0)
             {
                 PrimaLen = false;                         
                 Ecx = Math.Abs(MyVar.LhK[0].AxisCounter[Axi] - OldAxesCount[0]);
@@ -120,8 +120,11 @@ namespace GalmeNex
             else OldAxesCount[2] = 0;            
             if (MyVar.LhK.Count < 2) return;
             for (int i = 0; i < MyVar.LhK.Count; i++)
+            {
+                bool Analizzata = MyVar.LhK[i].SmoothAnalize;
                 for (int Naxis = 0; Naxis < MyMaster.GetLoadConfig.Nassi; Naxis++)
-                    if (m_AxisSmoothEnable[Naxis]) SmoothAxis(Naxis,i);                 
+                    if (m_AxisSmoothEnable[Naxis]) { MyVar.LhK[i].SmoothAnalize = Analizzata; SmoothAxis(Naxis,i); }
+            }
         }
 
         private void SmoothAxis(int Naxis,int Idx)
