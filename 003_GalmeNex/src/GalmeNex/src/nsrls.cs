@@ -121,6 +121,14 @@ namespace GalmeNex
 				LhKTemp.Add(MyMaster.GetLink.MyCpu.VarCpu[0].LhK[i]);
 				
 			}
+			if (LhkTempMemory.Count == 1)
+				LhKTemp.Add(LhkTempMemory[0]);
+			else if (LhkTempMemory.Count > 0)
+			{
+				AddTemp(ref LhkTempMemory, ref LhKTemp, OldEcx, OldEcy);
+				LhkTempMemory.Clear();
+				TotLen = 0.0;
+			}
 			return LhKTemp;
 
 		}
