@@ -257,11 +257,11 @@ namespace GalmeNex
                 else
                 {
                     double[] tempAx = new double[AxReal.Length];
-                    tempAx[0] = MyCpu.VarCpu[0].LastCounter.AxisCounter[0] + i * (AxReal[0] - MyCpu.VarCpu[0].LastCounter.AxisCounter[0]) / nrot;
-                    tempAx[1] = MyCpu.VarCpu[0].LastCounter.AxisCounter[1] + i * (AxReal[1] - MyCpu.VarCpu[0].LastCounter.AxisCounter[1]) / nrot;
-                    tempAx[2] = MyCpu.VarCpu[0].LastCounter.AxisCounter[2] + i * (AxReal[2] - MyCpu.VarCpu[0].LastCounter.AxisCounter[2]) / nrot;
-                    tempAx[3] = MyCpu.VarCpu[0].LastCounter.AxisCounter[3] + i * (AxReal[3] - MyCpu.VarCpu[0].LastCounter.AxisCounter[3]) / nrot;
-                    tempAx[4] = MyCpu.VarCpu[0].LastCounter.AxisCounter[4] + i * (AxReal[4] - MyCpu.VarCpu[0].LastCounter.AxisCounter[4]) / nrot;
+                    tempAx[0] = MyCpu.VarCpu[0].LastCounter.AxisCounter[0] * MyCpu.ResQuote + i * (AxReal[0] - MyCpu.VarCpu[0].LastCounter.AxisCounter[0] * MyCpu.ResQuote) / nrot;
+                    tempAx[1] = MyCpu.VarCpu[0].LastCounter.AxisCounter[1] * MyCpu.ResQuote + i * (AxReal[1] - MyCpu.VarCpu[0].LastCounter.AxisCounter[1] * MyCpu.ResQuote) / nrot;
+                    tempAx[2] = MyCpu.VarCpu[0].LastCounter.AxisCounter[2] * MyCpu.ResQuote + i * (AxReal[2] - MyCpu.VarCpu[0].LastCounter.AxisCounter[2] * MyCpu.ResQuote) / nrot;
+                    tempAx[3] = MyCpu.VarCpu[0].LastCounter.AxisCounter[3] * MyCpu.ResQuote + i * (AxReal[3] - MyCpu.VarCpu[0].LastCounter.AxisCounter[3] * MyCpu.ResQuote) / nrot;
+                    tempAx[4] = MyCpu.VarCpu[0].LastCounter.AxisCounter[4] * MyCpu.ResQuote + i * (AxReal[4] - MyCpu.VarCpu[0].LastCounter.AxisCounter[4] * MyCpu.ResQuote) / nrot;
                     RtcpReal = MyMaster.MyUsRtcp.GetRtcpAxes(tempAx);
                 }
                 j = MyMaster.GetLoadConfig.Nassi;
@@ -468,11 +468,13 @@ namespace GalmeNex
                 Step *= MyCpu.ResQuote;
                 RealX1 *= MyCpu.ResQuote;
 
-                RealAxes[0] = (int)Step;
-                RealAxes[1] = (int)RealX1;
-                RealAxes[2] = MyCpu.VarCpu[0].LastCounter.AxisCounter[2] + n * (InterpAxes[2] - MyCpu.VarCpu[0].LastCounter.AxisCounter[2]) / Segments;
-                RealAxes[3] = MyCpu.VarCpu[0].LastCounter.AxisCounter[3] + n * (InterpAxes[3] - MyCpu.VarCpu[0].LastCounter.AxisCounter[3]) / Segments;
-                RealAxes[4] = MyCpu.VarCpu[0].LastCounter.AxisCounter[4] + n * (InterpAxes[4] - MyCpu.VarCpu[0].LastCounter.AxisCounter[4]) / Segments;
+                RealAxes[0] = MyCpu.VarCpu[0].LastCounter.AxisCounter[0] * MyCpu.ResQuote + n * (InterpAxes[0] - MyCpu.VarCpu[0].LastCounter.AxisCounter[0] * MyCpu.ResQuote) / Segments;
+                RealAxes[1] = MyCpu.VarCpu[0].LastCounter.AxisCounter[1] * MyCpu.ResQuote + n * (InterpAxes[1] - MyCpu.VarCpu[0].LastCounter.AxisCounter[1] * MyCpu.ResQuote) / Segments;
+                RealAxes[2] = MyCpu.VarCpu[0].LastCounter.AxisCounter[2] * MyCpu.ResQuote + n * (InterpAxes[2] - MyCpu.VarCpu[0].LastCounter.AxisCounter[2] * MyCpu.ResQuote) / Segments;
+                RealAxes[3] = MyCpu.VarCpu[0].LastCounter.AxisCounter[3] * MyCpu.ResQuote + n * (InterpAxes[3] - MyCpu.VarCpu[0].LastCounter.AxisCounter[3] * MyCpu.ResQuote) / Segments;
+                RealAxes[4] = MyCpu.VarCpu[0].LastCounter.AxisCounter[4] * MyCpu.ResQuote + n * (InterpAxes[4] - MyCpu.VarCpu[0].LastCounter.AxisCounter[4] * MyCpu.ResQuote) / Segments;
+                RealAxes[MyCpu.VarCpu[0].PianoLav[0]] = (int)Step;
+                RealAxes[MyCpu.VarCpu[0].PianoLav[1]] = (int)RealX1;
 
                 RtcpAxes = MyMaster.MyUsRtcp.GetRtcpAxes(RealAxes);
 
