@@ -80,8 +80,10 @@ namespace GalmeNex {
     //supporto  punta al primo punto
     public void SetFirstLine() {
       if (MyList.Count == 0) return;
-      int l=GetLineAtPunt(0);
-      if (l == -1)return;
+      int p = 0;
+      int l=GetLineAtPunt(p);
+      while (l == -2 && ++p < MyList.Count) l = GetLineAtPunt(p);
+      if (l < 0)return;
       LineInUse = l;
     }
     //
@@ -102,6 +104,7 @@ namespace GalmeNex {
     }
     //punta all'ulitmo punto della seluta 
     public void SetEndLine() {
+      if (MyList.Count == 0) return;
       int l = GetLineAtPunt(MyList.Count-1);
       if (l<0)return;
       LineInUse = l;    
