@@ -1667,7 +1667,7 @@ namespace GalmeNex
 			int num = (int)value;
 			if (num <= 0)
 			{
-				this.MinFeed = 60 / (int)this.TauMicro;
+				this.MinFeed = (int)(60.0 / this.TauMicro);
 			}
 		}
 
@@ -3998,15 +3998,8 @@ namespace GalmeNex
 				if (this.MyG100[i].Nlinea < NlineaOut)
 				{
 					this.MyInterpola.Px_Cmd(this.MyG100[i].Cmd);
-					if (i > 0)
-					{
-						this.MyG100.RemoveRange(0, i + 1);
-						i = 0;
-					}
-					else
-					{
-						this.MyG100.RemoveAt(i);
-					}
+					this.MyG100.RemoveAt(i);
+					i--;
 				}
 			}
 		}
@@ -4111,7 +4104,7 @@ namespace GalmeNex
 			}
 			if (this.AttivaCorrG43 && !this.SospendiCorrL)
 			{
-				axisc.AxisCounter[this.VarCpu[0].CorrettoreLungh.QualeAsse] -= (double)Convert.ToInt32(this.VarCpu[0].CorrettoreLungh.Lunghezza * (double)this.ResQuote);
+				axisc.AxisCounter[this.VarCpu[0].CorrettoreLungh.QualeAsse] -= this.VarCpu[0].CorrettoreLungh.Lunghezza;
 			}
 			if (this.SelectHd != -1 && !this.SospendiOffsetTestaInterno)
 			{
@@ -4174,7 +4167,7 @@ namespace GalmeNex
 				if (this.AttivaG45)
 				{
 					double value = Count.AxisCounter[this.VarCpu[this.ActualCpu].ParG45.QualeAsse] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].ParG45.QualeAsse];
-					double parTab = this.GetParTab(1);
+					double parTab = this.GetParTab(1) * (double)this.ResQuote;
 					if (value > 0.0)
 					{
 						if (this.VarCpu[this.ActualCpu].ParG45.Senso)
@@ -5867,7 +5860,7 @@ namespace GalmeNex
 			int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.FixedRealFeed);
 			double num = (double)veryLink;
 			num *= 60.0 / this.TauMicro;
-			double num2 = (double)(this.ResQuote / 1000);
+			double num2 = (double)this.ResQuote / 1000.0;
 			num /= num2;
 			this.MyMaster.TempRFeed = Convert.ToInt32(num);
 		}

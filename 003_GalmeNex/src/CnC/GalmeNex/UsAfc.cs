@@ -173,7 +173,7 @@ namespace GalmeNex
         }
         internal void InitAfc()
         {
-            _TimeOutBufferMove = NSECBUFFERTIMEOUT / (int)MyMaster.GetLink.MyCpu.TauMicro;
+            _TimeOutBufferMove = (int)(NSECBUFFERTIMEOUT / MyMaster.GetLink.MyCpu.TauMicro);
             _AxisZindex = MyMaster.GetLink.MyCpu.GetAsseZ;
 
             if (MyMaster.GetLink.MyCpu.GetMyFixed.BufferLen > 0) Tratti = MyMaster.GetLink.MyCpu.GetMyFixed.BufferLen;
