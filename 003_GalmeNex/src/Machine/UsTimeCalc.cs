@@ -174,6 +174,9 @@ namespace GalmeNex {
         internal void Init() {
 
             CalcTimeInProgress = true;
+            ParzLine = 0;
+            LastLine = 0;
+            TotalPerc = 0;
             if (TimeCalcPrecision > 0)
                 SetTime(TimeCalcPrecision);  // da parametro globale
             else
