@@ -137,7 +137,7 @@ namespace GalmeNex
                             Angolo = Math.Abs(AngleL - AngleAct);
                             if (Angolo >= Fnoise.MinAng)
                             {
-                                if (LenLast < Fnoise.MinLen && LenAct < Fnoise.MinLen)
+                                if (i > 0 && LenLast < Fnoise.MinLen && LenAct < Fnoise.MinLen)
                                 {
                                     _CopyVel(ref Tmp, i - 1, i);
                                     Tmp.RemoveAt(i - 1);
@@ -152,7 +152,7 @@ namespace GalmeNex
 
                         if (!Fnoise.RemoveOnlyVar)
                         {
-                            if (LenLast < Fnoise.MinLen && LenAct < Fnoise.MinLen)
+                            if (i > 0 && LenLast < Fnoise.MinLen && LenAct < Fnoise.MinLen)
                             {
                                 _CopyVel(ref Tmp, i - 1, i);
                                 Tmp.RemoveAt(i - 1);
@@ -163,7 +163,7 @@ namespace GalmeNex
                                 break;
                             }
                         }
-                        if (LenLast < Fnoise.MinLen)
+                        if (i > 0 && LenLast < Fnoise.MinLen)
                         {
                             _CopyVel(ref Tmp, i - 1, i);
                             Tmp.RemoveAt(i - 1);
@@ -278,7 +278,7 @@ namespace GalmeNex
                             Angolo3 = Math.Abs(AngleL3 - AngleAct3);
                             if (Angolo1 >= Fnoise.MinAng || Angolo2 >= Fnoise.MinAng || Angolo3 >= Fnoise.MinAng)
                             {
-                                if (LenLast < Fnoise.MinLen && LenAct < Fnoise.MinLen)
+                                if (i > 0 && LenLast < Fnoise.MinLen && LenAct < Fnoise.MinLen)
                                 {
                                     _CopyVel(ref Tmp, i - 1, i);
                                     Tmp.RemoveAt(i - 1);
@@ -293,7 +293,7 @@ namespace GalmeNex
 
                         if (!Fnoise.RemoveOnlyVar)
                         {
-                            if (LenLast < Fnoise.MinLen && LenAct < Fnoise.MinLen)
+                            if (i > 0 && LenLast < Fnoise.MinLen && LenAct < Fnoise.MinLen)
                             {
                                 _CopyVel(ref Tmp, i - 1, i);
                                 Tmp.RemoveAt(i - 1);
@@ -304,7 +304,7 @@ namespace GalmeNex
                                 break;
                             }
                         }
-                        if (LenLast < Fnoise.MinLen)
+                        if (i > 0 && LenLast < Fnoise.MinLen)
                         {
                             _CopyVel(ref Tmp, i - 1, i);
                             Tmp.RemoveAt(i - 1);
