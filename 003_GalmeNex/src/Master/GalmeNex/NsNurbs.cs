@@ -74,13 +74,8 @@ namespace GalmeNex
 
             //Copia elementi nurbs-analizzati iniziali
             if (k > 3) k -= 3;
-            if (k > 1) for (int i = 0; i < k; i++) _Continua.Add(MyMaster.GetLink.MyCpu.VarCpu[0].LhK[i]);
+            if (k > 0) for (int i = 0; i < k; i++) _Continua.Add(MyMaster.GetLink.MyCpu.VarCpu[0].LhK[i]);
 
-            //L'entita puo essere interpolata?
-            if (MyMaster.GetLink.MyCpu.VarCpu[0].LhK[k].m_CodeG == 1)
-                _Interpola.Add(MyMaster.GetLink.MyCpu.VarCpu[0].LhK[k]);
-            else
-                _Continua.Add(MyMaster.GetLink.MyCpu.VarCpu[0].LhK[k]);
             LastX = MyMaster.GetLink.MyCpu.VarCpu[0].LhK[k].AxisCounter[px];
             LastY = MyMaster.GetLink.MyCpu.VarCpu[0].LhK[k].AxisCounter[py];
             if (assez != -1)
@@ -315,6 +310,7 @@ namespace GalmeNex
 
             double plinetmp = TotLen / Fnurbs.LenMinSegmentSpline;
             plines = (int)plinetmp;
+            if (plines < 2) plines = 2;
 
             w = new double[plines * 3 + 1];
             for (i = 1; i <= 3 * plines; i++) w[i] = 0;
