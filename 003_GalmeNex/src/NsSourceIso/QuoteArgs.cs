@@ -47,7 +47,7 @@ namespace GalmeNex
 			string[] Ret = new string[value.Length];
 			for(int axis = 0; axis < value.Length; axis++)
 			{
-				Ret[axis] = value[axis].ToString();
+				Ret[axis] = value[axis].ToString().TrimStart('-');
 				if(Ret[axis].Length >= ndecimal[axis])
 				{
 					Temp1 = "";
@@ -66,6 +66,7 @@ namespace GalmeNex
 						Ret[axis] = Temp2 + Temp1 + Ret[axis];
 					}else Ret[axis] = Temp1 + Ret[axis];
 				}
+				if(value[axis] < 0)Ret[axis] = "-" + Ret[axis];
 
 			}
 			
