@@ -36,7 +36,7 @@ namespace GalmeNex
 
         private string GetFormat(int value)
         {
-            Temp = value.ToString();
+            Temp = Math.Abs((long)value).ToString();
 
             if (Temp.Length >= ndecimal)
             {
@@ -62,7 +62,7 @@ namespace GalmeNex
                 Temp = Temp2 + Temp1 + Temp;
             }
 
-            return Temp;
+            return value < 0 ? "-" + Temp : Temp;
         }
 
         public string Format
