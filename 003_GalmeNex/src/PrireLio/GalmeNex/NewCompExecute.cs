@@ -213,7 +213,9 @@ namespace GalmeNex
                     else
                     {
                         PrecIdx=0;
-                        ActIdx=1;
+                        while (PrecIdx < ListToComp.Count - 2 && ListToComp[PrecIdx].IsScarto)
+                            PrecIdx++;
+                        ActIdx=PrecIdx+1;
 
                         ListCompensated.Clear();
 
