@@ -333,7 +333,8 @@ namespace GalmeNex
                 if (ferma == 2)
                 {
                     ferma = 0;
-                    for (int i = ASSE_X; i < _ValAxes; i++)
+                    if (tratto[ps].lr == 0 || tratto[ps].modo > 1 || (tratto[ps].modo == 0 && modo > 1)) ferma = 1;
+                    for (int i = ASSE_X; i < _ValAxes && ferma == 0; i++)
                     {
                         double dRes = Math.Abs((tratto[pt_m].d[i] / dL) - (tratto[ps].d[i] / tratto[ps].lr));
                         if (dRes > SglSpigolo3D[i])
@@ -1127,6 +1128,7 @@ namespace GalmeNex
             pt_c = 0;
             for (int i = 0; i < _Pcf.Length; i++)
                 tratto[0].pf[i] = Convert.ToInt32(_Pcf[i]);
+            tratto[0].lr = 0;
 
             flag.move = flag.cstop = 0;
             for (int i = 0; i < Tratti; i++)
