@@ -994,12 +994,34 @@ namespace GalmeNex
             // ----------------------------
             Task _Task = Task.Run(() =>
             {
+                bool _Loaded = false;
                 MyMaster.mContext.Send((o) =>
                 {
                     if (!_LoadCode(_Path, _LoadInEditor))
                         return;
+                    _Loaded = true;
                     _RunGcode(_TypeRun);
                 }, null);
+                if (_Loaded && (_TypeRun == 2 || _TypeRun == 3))
+                {
+                    int _Start;
+                    int _Stop;
+                    _GetCnCStartStop(out _Start, out _Stop);
+                    _WaitSimulation(_Start, _Stop);
+                    if (_TypeRun == 3)
+                        MyMaster.mContext.Send((o) =>
+                        {
+                            for (int i = _Start; i < _Stop; i++)
+                            {
+                                if (i != MyMaster.IndexCn)
+                                {
+                                    MyMaster.MyInterface.MultiProcess.ActiveProcess[i].UsGcodeRun.ControlRunIsOk = false;
+                                    MyMaster.MyInterface.MultiProcess.ActiveProcess[i].UsGcodeRun.ExecuteGcode(0);
+                                    MyMaster.MyInterface.MultiProcess.ActiveProcess[i].UsGcodeRun.ControlRunIsOk = true;
+                                }
+                            }
+                        }, null);
+                }
             });
             MyCpu.SyncTask.Add(_Task);
         }
@@ -1029,23 +1051,6 @@ namespace GalmeNex
                             MyMaster.MyInterface.MultiProcess.ActiveProcess[i].MyMaster.GetLink.MyCpu.VarCpu[0].ProgramCounter = 0;
                             MyMaster.MyInterface.MultiProcess.ActiveProcess[i].UsSimulation.ExecuteSimulation();
                             break;
-                    }
-                }
-            }
-            // -----------------------------
-            if (_TypeRun == 2)
-                _WaitSimulation(_Start, _Stop);
-            // -----------------------------
-            if (_TypeRun == 3)
-            {
-                _WaitSimulation(_Start, _Stop);
-                for (int i = _Start; i < _Stop; i++)
-                {
-                    if (i != MyMaster.IndexCn)
-                    {
-                        MyMaster.MyInterface.MultiProcess.ActiveProcess[i].UsGcodeRun.ControlRunIsOk = false;
-                        MyMaster.MyInterface.MultiProcess.ActiveProcess[i].UsGcodeRun.ExecuteGcode(0);
-                        MyMaster.MyInterface.MultiProcess.ActiveProcess[i].UsGcodeRun.ControlRunIsOk = true;
                     }
                 }
             }
