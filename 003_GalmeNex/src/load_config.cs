@@ -737,7 +737,9 @@ namespace GalmeNex.Gest
                 MyTimer.Enabled = true;
             }
             catch
-            { }
+            {
+                MyTimer.Enabled = true;
+            }
 		}
 
         void TestTempCfg()
@@ -1583,7 +1585,8 @@ namespace GalmeNex.Gest
 				{
 					myReader.Close();
 					myWriter.Close();
-					return ;
+					System.IO.File.Delete(miofile + "tp");
+					throw;
 				}
 			}
 		}
@@ -2646,7 +2649,7 @@ namespace GalmeNex.Gest
 											Define[2]=Define[2] + Temp1[2+i];
 									}
 								}
-								else
+								else if(Temp1.Length > 2)
 									Define[2]=Temp1[2];
 								ListDefine.Add(Define);
 							}

@@ -1916,7 +1916,14 @@ namespace GalmeNex
 		}
 		private void SaveT()
 		{			
-			MyMaster.GetLoadConfig.SaveTabUt();
+			try
+			{
+				MyMaster.GetLoadConfig.SaveTabUt();
+			}
+			catch
+			{
+				MyCpu.RunTimeError = 1015;
+			}
 		}
 		private void ResumeT()
 		{
