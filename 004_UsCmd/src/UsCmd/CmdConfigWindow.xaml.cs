@@ -114,7 +114,8 @@ namespace UsCmd
 					MyCmd._SettedCmd[MyDataGrid.SelectedIndex].ExtOutput = TB.Text;
 					break;
 				case 6:
-					MyCmd._SettedCmd[MyDataGrid.SelectedIndex].ToolBar = int.Parse(TB.Text);
+					int _ToolBar;
+					if(int.TryParse(TB.Text, out _ToolBar)) MyCmd._SettedCmd[MyDataGrid.SelectedIndex].ToolBar = _ToolBar;
 					if(MyCmd._SettedCmd[MyDataGrid.SelectedIndex].ToolBar < -1) MyCmd._SettedCmd[MyDataGrid.SelectedIndex].ToolBar = -1;
 					if(MyCmd._SettedCmd[MyDataGrid.SelectedIndex].ToolBar > 14) MyCmd._SettedCmd[MyDataGrid.SelectedIndex].ToolBar = 14;
 					break;
