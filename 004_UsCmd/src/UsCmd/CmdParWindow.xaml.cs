@@ -108,7 +108,7 @@ namespace UsCmd
 
         private void _CopyPar()
         {
-            for (int i = 0; i < MyCfg.CmdParamatersValue.Length; i++)
+            for (int i = 0; MyCfg.CmdParamatersValue != null && i < MyCfg.CmdParamatersValue.Length; i++)
             {
                 try
                 {
