@@ -464,8 +464,9 @@ namespace UsCmd
                 RestoreHwCommands();
                 _FirstInsert = true;
             }
-            catch
+            catch (System.Exception er)
             {
+                MessageBox.Show(er.Message, Locale.Instance["@_ERROR"], MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
