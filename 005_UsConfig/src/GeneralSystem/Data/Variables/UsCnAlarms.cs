@@ -292,10 +292,11 @@ namespace UsConfig
                     int plc = _Codigo - 1 + 500;
                     string _ErrorCode = "(E" + (plc).ToString() + ")";
                     string _WarningCode = "(W" + (plc).ToString() + ")";                    
-                    string _AlarmDescription = MyWindow._MyIsoNsCfg[cnc]._CnAlarms[i].Replace(_ErrorCode, "").Trim();
+                    string _AlarmDescription = MyWindow._MyIsoNsCfg[cnc]._CnAlarms[i].Replace(_ErrorCode, "").Replace(_WarningCode, "").Trim();
 
                     if (_Codigo <= MyData[cnc].CnParAlarm.Count)
                     {                        
+                        MyData[cnc].CnParAlarm[i].CnIsWarning = MyWindow._MyIsoNsCfg[cnc]._CnAlarms[i][1] != 'E';
                         if (_AlarmDescription != MyData[cnc].CnParAlarm[i].CnAlarmDescription)
                             MyData[cnc].CnParAlarm[i].CnAlarmDescription = _AlarmDescription;                        
                     }
