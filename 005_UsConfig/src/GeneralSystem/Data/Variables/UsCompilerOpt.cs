@@ -24,7 +24,7 @@ namespace UsConfig
 
         private void SaveData(int _CncNumber)
         {
-            if (_CncNumber == -1) return;
+            if (_CncNumber == -1 || _LastCncSelect == -1) return;
 
             MyData[_LastCncSelect].BlockNumber = MyWindow.TextBlocks.Text;
             MyData[_LastCncSelect].CodeMemory = MyWindow.ComboCodeMem.Text;
