@@ -58,7 +58,7 @@ namespace UsConfig
         public MainWindow()
         {
             InitializeComponent();
-            _PathCfg = (string)Registry.GetValue(KeyNameUs, "ISONS", Environment.CurrentDirectory) + "\\" + NomeConfig;
+            _PathCfg = ((string)Registry.GetValue(KeyNameUs, "ISONS", Environment.CurrentDirectory) ?? Environment.CurrentDirectory) + "\\" + NomeConfig;
             SetBinding();
             SetAllStyleBinding(MyObjBind);
             InitStyle();

@@ -49,7 +49,7 @@ namespace UsConfig
         {
             //Se non esiste lo creo di default altrimenti uso quello utente !
 
-            string PFile = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Velrazo\ISONS\InstallPathUs", "ISONS", Environment.CurrentDirectory);
+            string PFile = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\Velrazo\ISONS\InstallPathUs", "ISONS", Environment.CurrentDirectory) ?? Environment.CurrentDirectory;
             PFile += @"\Environment\UsDefault.xml";
 
             if (!File.Exists(PFile))

@@ -115,7 +115,7 @@ namespace UsConfig
         private void _LoadDefaultAlarms()
         {
             string strPath = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Velrazo\ISONS\InstallPathUs", "ISONS",
-                                       Environment.CurrentDirectory);
+                                       Environment.CurrentDirectory) ?? Environment.CurrentDirectory;
 
             strPath += "\\Environment\\UsDefault.xml";
 

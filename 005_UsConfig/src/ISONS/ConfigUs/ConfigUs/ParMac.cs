@@ -363,7 +363,7 @@ namespace UsConfig
         #region Manage Default Parameters
         private void _LoadDefaultPar()
         {
-            string _Path = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Velrazo\ISONS\InstallPathUs", "ISONS", Environment.CurrentDirectory);
+            string _Path = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Velrazo\ISONS\InstallPathUs", "ISONS", Environment.CurrentDirectory) ?? Environment.CurrentDirectory;
             _Path += @"\Environment\UsDefault.xml";
             if (!File.Exists(_Path))
             {
