@@ -91,7 +91,7 @@ namespace UsConfig
         {
             //Descrizione : Modifica gli stili e le immagini dell'interfaccia
             string _RegistryKey = @"HKEY_CURRENT_USER\Software\Velrazo\ISONS\InstallPathUs";
-            string _Path = (string)Microsoft.Win32.Registry.GetValue(_RegistryKey, "ISONS", Environment.CurrentDirectory);
+            string _Path = (string)Microsoft.Win32.Registry.GetValue(_RegistryKey, "ISONS", Environment.CurrentDirectory) ?? Environment.CurrentDirectory;
             UsStyles.Instance.MyUsEnvironment.SetValue("Style", NameStyle, 0);
             //Style
             object UsDefaultStyle = MyWindow.MyPanelStyle[NameStyle]["MainGridStyle"];
