@@ -166,8 +166,8 @@ namespace UsConfig
             MyWindow.TextTimeoutRs232.Text = MyData[MyWindow.CncSelect].TimeOutRs232;
             //
             MyWindow.ComboTimeScanner.Text = MyData[MyWindow.CncSelect].TimerScanner;
-            MyWindow.TextFixed.Text = MyData[MyWindow.CncSelect].AddressFixed;
             MyWindow.ComboCpuType.Text = MyData[MyWindow.CncSelect].CncType;
+            MyWindow.TextFixed.Text = MyData[MyWindow.CncSelect].AddressFixed;
 
             CncType _CncFisso = GetFixedByCpuName(MyData[MyWindow.CncSelect].CncType);
             SetTypeCom(_CncFisso, MyData[MyWindow.CncSelect].ComType);
@@ -175,13 +175,15 @@ namespace UsConfig
             MyWindow.ComboProcess.IsEnabled = _CncFisso.UseMultiProcess;
             MyWindow.RadioEthernet.IsEnabled = _CncFisso.UseEthernet;
 
-            int _iFixed = int.Parse(MyData[MyWindow.CncSelect].AddressFixed);
+            int _iFixed;
+            int.TryParse(MyData[MyWindow.CncSelect].AddressFixed, out _iFixed);
             MyWindow.ComboProcess.Text = MyData[MyWindow.CncSelect].SegmentFixed;
         }
         //-------------------------------------------------------
         private void ShowType()
         {
             if (_FirstTime) { _FirstTime = false; return; }
+            if (MyWindow.ComboCpuType.SelectedIndex < 0) return;
             string _CpuName = MyWindow.ComboCpuType.Items[MyWindow.ComboCpuType.SelectedIndex].ToString();
             CncType _MyType = GetFixedByCpuName(_CpuName);
             MyWindow.GroupEthernet.IsEnabled = _MyType.UseEthernet;
