@@ -159,7 +159,7 @@ namespace UsConfig
 
         void SaveData(int _CncNumber)
         {
-            if (_CncNumber == -1) return;
+            if (_CncNumber == -1 || _LastCncSelect == -1) return;
             MyData[this._LastCncSelect].TimeOutHoming=MyWindow.TextTimeOutHoming.Text;
             MyData[this._LastCncSelect].TimeOutEnable = MyWindow.TextTimeOutEnable.Text;
 

@@ -90,7 +90,7 @@ namespace UsConfig
         //-------------------------------------------------------
         private void SaveData(int _CncNumber)
         {
-            if (_CncNumber == -1) return;
+            if (_CncNumber == -1 || _LastCncSelect == -1) return;
             MyData[_LastCncSelect].CncType  = MyWindow.ComboCpuType.Text;
             MyData[_LastCncSelect].ComRs232 = MyWindow.ComboCom.Text;
             MyData[_LastCncSelect].Buad = MyWindow.ComboBaud.Text;

@@ -122,7 +122,7 @@ namespace UsConfig
         //-------------------------------------------------------------------
         private void SaveData(int _CncNumber)
         {
-            if (_CncNumber == -1) return;
+            if (_CncNumber == -1 || _LastCncSelect == -1) return;
             if(MyWindow.ComboNvaUser.Text == "0") MyData[_LastCncSelect].NvarUser = ""; else MyData[_LastCncSelect].NvarUser = MyWindow.ComboNvaUser.Text;
             MyData[_LastCncSelect].Inputs = GetNinputs();
             MyData[_LastCncSelect].MaxOverride = MyWindow.ComboMaxOverride.Text;
@@ -214,11 +214,13 @@ namespace UsConfig
                 }
                  //
                 _Split = MyWindow._GetSplit(MyWindow._MyIsoNsCfg[i]._GeneralParameters, "MAXVPER");
-                _MyData.MaxOverride = _Split[1];
+                _MyData.MaxOverride = "1024";
+                if (_Split.Length > 1) _MyData.MaxOverride = _Split[1];
 
                 _Split = MyWindow._GetSplit(MyWindow._MyIsoNsCfg[i]._GeneralParameters, "NDECIMALQUOTE");
+                _MyData.VisuaZeri = "";
                 for (int i2 = 1; i2 < _Split.Length; i2++) _MyData.VisuaZeri = _MyData.VisuaZeri + _Split[i2] + ",";
-                _MyData.VisuaZeri = _MyData.VisuaZeri.Remove(_MyData.VisuaZeri.Length - 1);
+                if (_MyData.VisuaZeri.Length > 0) _MyData.VisuaZeri = _MyData.VisuaZeri.Remove(_MyData.VisuaZeri.Length - 1);
                 _MyData.LogDimension = "100000";
                 MyData.Add(_MyData);
             }
