@@ -597,7 +597,8 @@ namespace UsExtendedPanelJog {
         private void BtnGoMan_Click(object sender, RoutedEventArgs e) {
             if (GoManValue.Text == "") return;
 
-            double _v = double.Parse(GoManValue.Text, MyIsoUs.NewProvider);
+            double _v;
+            if (!double.TryParse(GoManValue.Text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, MyIsoUs.NewProvider, out _v)) return;
 
             MyIsoUs.UsAxesManualJog.MoveAxisToTarget(_v, _SelAxisMan);
         }
