@@ -84,7 +84,7 @@ namespace UsKeyBoard
                     TimerFind.Stop();
                     break;
                 case "UP":
-                    if (MyDataGrid.SelectedIndex == 0) return;
+                    if (MyDataGrid.SelectedIndex <= 0) return;
                     MyDataGrid.SelectedIndex--;
                     MyDataGrid.ScrollIntoView(MyDataGrid.Items[MyDataGrid.SelectedIndex]);
                     break;
