@@ -159,6 +159,7 @@ namespace UsRunList
         private void RunList_Win_Closing(object sender, CancelEventArgs e)
         {
             SaveCfg();
+            TimerRun.Stop();
             MyUsRunList.MyManager.MyIsoUs.RunStopChangedWithType -= MyIsoUs_RunStopChangedWithType;
             MyUsRunList.MyUsEditor.ErrorCompiler -= MyUsEditor_ErrorCompiler;
             MyUsRunList.MySimulation.UsDraw.UsEndSimulation -= UsDraw_UsEndSimulation;
@@ -403,6 +404,9 @@ namespace UsRunList
             if (!_StartList)
                 return;
             _StartList = false;
+            TimerRun.Stop();
+            MyUsRunList.MyManager.MyIsoUs.RunStopChangedWithType -= MyIsoUs_RunStopChangedWithType;
+            MyUsRunList.MyManager.MyIsoUs.RunStopChangedWithType += MyIsoUs_RunStopChangedWithType;
             MyUsRunList.MyManager.MyIsoUs.UsGcodeRun.StopGcode();
             BtnStart.IsEnabled = true;
             MyUsRunList.MyManager.MyIsoUs.GoNotifyChanged(UsWork.IsoUs.UsNotifyType.Info, "@_STOP FROM LIST PRESSED", null);
