@@ -145,6 +145,7 @@ namespace UsShowVar
                 _List.RemoveAt(GridVar.SelectedIndex);
                 GridVar.ItemsSource = null;
                 GridVar.ItemsSource = _List;
+                _FlgSave = false;
             }
             catch
             { 
@@ -467,9 +468,10 @@ namespace UsShowVar
                 return;
             }
 
+            string MyUg;
             for (int i = 0; i < _List.Count; i++)
             {
-                if (  _List[i].VarName == MyVn || _List[i].VarName == MyAd )
+                if (  _List[i].VarName == "$" + MyVn || _List[i].VarName == ":" + MyAd || (GetUserGeneric(MyVn, out MyUg) && _List[i].VarName == MyUg) )
                 {
                     string MyText = Locale.Instance["@_VARIABLE ALREADY INSERTED"];
                     string MyCaption = Locale.Instance["@_ERROR"];
