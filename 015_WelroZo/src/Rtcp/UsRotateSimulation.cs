@@ -403,16 +403,16 @@ namespace UsSimulation
             //******************************************
             if (LinearAxisIndex == 0)
             {
-                GG.AxisY = _GetRadius(GG.StartZ) * Math.Cos((GG.AxisY * Math.PI) / 180.0);
-                GG.AxisZ = _GetRadius(GG.StartZ) * Math.Sin((AxisY * Math.PI) / 180.0);
+                GG.AxisY = _GetRadius(AxisZ) * Math.Cos((GG.AxisY * Math.PI) / 180.0);
+                GG.AxisZ = _GetRadius(AxisZ) * Math.Sin((AxisY * Math.PI) / 180.0);
                 GG.StartX = _Points.StartX;
                 GG.StartY = _GetRadius(GG.StartZ) * Math.Cos((_Points.StartY * Math.PI) / 180.0);
                 GG.StartZ = _GetRadius(GG.StartZ) * Math.Sin((_Points.StartY * Math.PI) / 180.0);
             }
             else
             {
-                GG.AxisX = _GetRadius(GG.StartZ) * Math.Cos((GG.AxisX * Math.PI) / 180.0);
-                GG.AxisZ = _GetRadius(GG.StartZ) * Math.Sin((AxisX * Math.PI) / 180.0);
+                GG.AxisX = _GetRadius(AxisZ) * Math.Cos((GG.AxisX * Math.PI) / 180.0);
+                GG.AxisZ = _GetRadius(AxisZ) * Math.Sin((AxisX * Math.PI) / 180.0);
                 GG.StartY = _Points.StartY;
                 GG.StartX = _GetRadius(GG.StartZ) * Math.Cos((_Points.StartX * Math.PI) / 180.0);
                 GG.StartZ = _GetRadius(GG.StartZ) * Math.Sin((_Points.StartX * Math.PI) / 180.0);
@@ -434,7 +434,7 @@ namespace UsSimulation
             //******************************************
             for (int i = 0; i < Cnt; i++)
             {
-                double X, Y, Z;
+                double X, Y, Z, RotZ;
                 //*************************************
                 // ???? ??? ????????? ?????????
                 //*************************************
@@ -461,7 +461,7 @@ namespace UsSimulation
                 if (LinearAxisIndex == 0)
                 {
                     Y = _GetRadius(Z) * Math.Cos((Y * Math.PI) / 180.0);
-                    GG.AxisZ = _GetRadius(Z) * Math.Sin((BufY * Math.PI) / 180.0);
+                    RotZ = _GetRadius(Z) * Math.Sin((BufY * Math.PI) / 180.0);
                 }
                 //*************************************
                 // ???????? ??? X ??? Y
@@ -469,12 +469,12 @@ namespace UsSimulation
                 else
                 {
                     X = _GetRadius(Z) * Math.Cos((X * Math.PI) / 180.0);
-                    GG.AxisZ = _GetRadius(Z) * Math.Sin((BufX * Math.PI) / 180.0);
+                    RotZ = _GetRadius(Z) * Math.Sin((BufX * Math.PI) / 180.0);
                 }
                 //*************************************
                 // ??????? ????? ????????
                 //*************************************
-                GG.Points[i] = new System.Windows.Media.Media3D.Point3D(X, Y, GG.AxisZ + RotateCenterZ);
+                GG.Points[i] = new System.Windows.Media.Media3D.Point3D(X, Y, RotZ + RotateCenterZ);
             }
         }
         #endregion
