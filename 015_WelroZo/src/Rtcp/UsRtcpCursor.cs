@@ -117,6 +117,7 @@ namespace UsSimulation
         {
             GetRtcpPar();
             _GetParameters();
+            if (BoxAAxis == null || Tool == null) return;
             _GetDimAxisA();
             SetAxesValues(_LastAxesPos);
         }
