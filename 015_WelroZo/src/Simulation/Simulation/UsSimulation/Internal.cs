@@ -112,10 +112,10 @@ namespace UsSimulation
             Ti.Scale = 0.5f;
             float al = MySimulation3D.MyUsMaterialAndColors.DrawLineNumberTextColor.A;
             float al2 = al / 255;
-            Ti.Foreground = new Color4(MySimulation3D.MyUsMaterialAndColors.DrawLineNumberTextColor.R, MySimulation3D.MyUsMaterialAndColors.DrawLineNumberTextColor.G, MySimulation3D.MyUsMaterialAndColors.DrawLineNumberTextColor.B, al2);
+            Ti.Foreground = new Color4(MySimulation3D.MyUsMaterialAndColors.DrawLineNumberTextColor.R / 255f, MySimulation3D.MyUsMaterialAndColors.DrawLineNumberTextColor.G / 255f, MySimulation3D.MyUsMaterialAndColors.DrawLineNumberTextColor.B / 255f, al2);
             al = MySimulation3D.MyUsMaterialAndColors.DrawLineNumberBackTextColor.A;
             al2 = al / 255;
-            Ti.Background = new Color4(MySimulation3D.MyUsMaterialAndColors.DrawLineNumberBackTextColor.R, MySimulation3D.MyUsMaterialAndColors.DrawLineNumberBackTextColor.G, MySimulation3D.MyUsMaterialAndColors.DrawLineNumberBackTextColor.B, al2);
+            Ti.Background = new Color4(MySimulation3D.MyUsMaterialAndColors.DrawLineNumberBackTextColor.R / 255f, MySimulation3D.MyUsMaterialAndColors.DrawLineNumberBackTextColor.G / 255f, MySimulation3D.MyUsMaterialAndColors.DrawLineNumberBackTextColor.B / 255f, al2);
             _MyLinesNumber.TextInfo.Add(Ti);
         }
 
