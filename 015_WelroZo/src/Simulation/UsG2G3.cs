@@ -258,7 +258,7 @@ namespace UsSimulation
                 double lx = _EndX - _LastX;
                 double ly = _EndY - _LastY;
                 double lz = _EndZ - _LastZ;
-                Len3D = Math.Sqrt(lx * lx + ly * ly + lz * lz);
+                Len3D += Math.Sqrt(lx * lx + ly * ly + lz * lz);
                 m_Points[Index++] = new Point3D(
                     _EndX,
                     _EndY,
