@@ -401,7 +401,7 @@ namespace UsSimulation
                      break;
                  case "HORIGIN":
                      _Temp = _GeneralInfo[5] + '\n' + AxesName[0] + " [" + _Data[1] + "]\n" + AxesName[1] + " [" +
-                     _Data[2] + "]\n" + AxesName[2] + " [" + _Data[3] + "]\n" + "H [" + _Data[4] + "]";                     
+                     _Data[2] + "]\n" + (AxesName.Length > 2 ? AxesName[2] + " [" + _Data[3] + "]\n" : "") + "H [" + _Data[4] + "]";
                      SetString(_Temp);
                      return;
                  case "FILEORIGIN":
@@ -412,7 +412,7 @@ namespace UsSimulation
                      return;
              }
              _Temp += AxesName[0] + " [" + _Data[1] + "]\n" + AxesName[1] + " [" +
-             _Data[2] + "]\n" + AxesName[2] + " [" + _Data[3] + "]";             
+             _Data[2] + "]" + (AxesName.Length > 2 ? "\n" + AxesName[2] + " [" + _Data[3] + "]" : "");             
              SetString(_Temp);
         }
         
