@@ -174,7 +174,7 @@ namespace UsSimulation {
             MyDrawCs.MySimulation3D.MyRealTimeMarker.AddInList(new CsRealMarker(_G2G3.NLine, _G2G3.Points, _G2G3.Points.Length));
 
             for (int _C = 0; _C < _G2G3.Points.Length - 1; _C++) {
-                AddMeshPoints(_G2G3.Points[_C].X, _G2G3.Points[_C].Y, _G2G3.Points[_C].Z, _G2G3.Points[_C + 1].X, _G2G3.Points[_C + 1].Y, _G2G3.Points[_C + 1].Z, PreviewToolDiameter);
+                AddMeshPoints(_G2G3.Points[_C].X, _G2G3.Points[_C].Y, _G2G3.Points[_C].Z, _G2G3.Points[_C + 1].X, _G2G3.Points[_C + 1].Y, _G2G3.Points[_C + 1].Z, PreviewToolDiameter / 2d);
             }
         }
 
@@ -210,12 +210,12 @@ namespace UsSimulation {
                 _P[0] = new Point3D(_G1.StartX, _G1.StartY, _G1.StartZ);
                 _P[1] = new Point3D(_G1.AxisX, _G1.AxisY, _G1.AxisZ);
                 MyDrawCs.MySimulation3D.MyRealTimeMarker.AddInList(new CsRealMarker(_G1.NLine, _P, 2));
-                AddMeshPoints(_G1.StartX, _G1.StartY, _G1.StartZ, _G1.AxisX, _G1.AxisY, _G1.AxisZ, PreviewToolDiameter);
+                AddMeshPoints(_G1.StartX, _G1.StartY, _G1.StartZ, _G1.AxisX, _G1.AxisY, _G1.AxisZ, PreviewToolDiameter / 2d);
             }
             else {
                 MyDrawCs.MySimulation3D.MyRealTimeMarker.AddInList(new CsRealMarker(_G1.NLine, _G1.Points, _G1.Points.Length));
                 for (int _C = 0; _C < _G1.Points.Length - 1; _C++)
-                    AddMeshPoints(_G1.Points[_C].X, _G1.Points[_C].Y, _G1.Points[_C].Z, _G1.Points[_C + 1].X, _G1.Points[_C + 1].Y, _G1.Points[_C + 1].Z, PreviewToolDiameter);
+                    AddMeshPoints(_G1.Points[_C].X, _G1.Points[_C].Y, _G1.Points[_C].Z, _G1.Points[_C + 1].X, _G1.Points[_C + 1].Y, _G1.Points[_C + 1].Z, PreviewToolDiameter / 2d);
             }
         }
 
