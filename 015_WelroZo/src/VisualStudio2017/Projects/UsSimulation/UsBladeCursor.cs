@@ -180,7 +180,7 @@ namespace UsSimulation
             this._XYZPos.OffsetY = Values[1];
             if (MySimulation3D.MyIsoUs.UsConfig.NumberOfAxes > 2)
                 this._XYZPos.OffsetZ = Values[2];
-            this._PivotA.Angle = myA;
+            this._PivotA.Angle = myA + OffsetBlade;
 
             Values.CopyTo(_LastAxesPos, 0);
         }
