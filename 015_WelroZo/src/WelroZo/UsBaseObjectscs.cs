@@ -50,7 +50,7 @@ namespace UsSimulation
                     _Opacity = value;
                     PhongMaterial MyM = (PhongMaterial)Material;
                     System.Windows.Media.Color MyC = (MyM.DiffuseColor).ToColor();
-                    MyM.DiffuseColor = new SharpDX.Color4((float)MyC.R, (float)MyC.G, (float)MyC.B, _Opacity);
+                    MyM.DiffuseColor = new SharpDX.Color4(MyC.R / 255f, MyC.G / 255f, MyC.B / 255f, _Opacity);
                     Material = MyM;
                 }
                 catch { }
