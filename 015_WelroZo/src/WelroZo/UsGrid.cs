@@ -76,16 +76,16 @@ namespace UsSimulation
 
             double aa = MySimulation3D.MyUsMaterialAndColors.DrawGridTextColor.A;
             float myfa = (float)aa / 255.0f;
-            _MyTxt.Foreground = new Color4(MySimulation3D.MyUsMaterialAndColors.DrawGridTextColor.R,
-                MySimulation3D.MyUsMaterialAndColors.DrawGridTextColor.G,
-                (float)MySimulation3D.MyUsMaterialAndColors.DrawGridTextColor.B, myfa);
+            _MyTxt.Foreground = new Color4((float)MySimulation3D.MyUsMaterialAndColors.DrawGridTextColor.R / 255.0f,
+                (float)MySimulation3D.MyUsMaterialAndColors.DrawGridTextColor.G / 255.0f,
+                (float)MySimulation3D.MyUsMaterialAndColors.DrawGridTextColor.B / 255.0f, myfa);
 
             aa = MySimulation3D.MyUsMaterialAndColors.DrawGridBackTextColor.A;
             myfa = (float)aa / 255.0f;
 
-            _MyTxt.Background = new Color4(MySimulation3D.MyUsMaterialAndColors.DrawGridBackTextColor.R,
-                MySimulation3D.MyUsMaterialAndColors.DrawGridBackTextColor.G,
-                (float)MySimulation3D.MyUsMaterialAndColors.DrawGridBackTextColor.B, myfa);
+            _MyTxt.Background = new Color4((float)MySimulation3D.MyUsMaterialAndColors.DrawGridBackTextColor.R / 255.0f,
+                (float)MySimulation3D.MyUsMaterialAndColors.DrawGridBackTextColor.G / 255.0f,
+                (float)MySimulation3D.MyUsMaterialAndColors.DrawGridBackTextColor.B / 255.0f, myfa);
 
             MySimulation3D.MyViewport3D.Items.Add(_MyTxt.GetText());
         }
