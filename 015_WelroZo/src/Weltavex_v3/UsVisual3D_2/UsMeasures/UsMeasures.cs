@@ -172,22 +172,28 @@ namespace UsSimulation
             //case 1
             if ((_FirstPointIndex == -1) && (_SecondPointIndex == -1))
             {
+                _FirstPointIndex = _FirstPoint.Index;
+                _SecondPointIndex = _SecondPoint.Index;
+                Vector3 StartV = _FirstPoint.Point.Center;
+                Vector3 EndV = _SecondPoint.Point.Center;
                 if(_FirstPointIndex > _SecondPointIndex)
                 {
                     Swap = _SecondPointIndex;
                     _SecondPointIndex = _FirstPointIndex;
                     _FirstPointIndex = Swap;
+                    StartV = _SecondPoint.Point.Center;
+                    EndV = _FirstPoint.Point.Center;
                 }
                 Temp = _SecondPointIndex - _FirstPointIndex;
                 I = (int)Temp;
                 I += 2;
 
                 _Data.Vect = new Vector3[I];
-                _Data.Vect[0] = _FirstPoint.Point.Center;
+                _Data.Vect[0] = StartV;
                 Idx = 1;
-                for (J = _FirstPointIndex + 1; J < _SecondPointIndex; J++, Idx++)
+                for (J = _FirstPointIndex; J < _SecondPointIndex; J++, Idx++)
                     _Data.Vect[Idx] = _Data.Points[J];
-                _Data.Vect[I - 1] = _SecondPoint.Point.Center;
+                _Data.Vect[I - 1] = EndV;
                 _Data.LenWithG0 = _Data.LenWithOutG0 = _GetLen(_Data.Vect);
 
                 return;
