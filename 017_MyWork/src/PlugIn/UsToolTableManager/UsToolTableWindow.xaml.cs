@@ -76,7 +76,7 @@ namespace UsToolTableManager
             MyTableManager.MyManager.MyIsoUs.RunStopChanged += new EventHandler<BoolArgs>(MyIsoUs_RunStopChanged);
             if (MyTableManager.MyManager.MyIsoUs.UsCnCStatusWord.IsStatusRun)
                 MyCmdObj.UsToolEnable = false;
-            if (PassWord.PassWordLevelOk < 1) MyCmdObj.UsToolEnable = false;
+            else if (PassWord.PassWordLevelOk < 1) MyCmdObj.UsToolEnable = false;
             else MyCmdObj.UsToolEnable = true;
         }
         #endregion
@@ -126,9 +126,10 @@ namespace UsToolTableManager
             if (!_FirstTime)
             {
                 _FirstTime = true;
-                ToolList.Insert(0, _PosZero);
             }
+            ToolList.Insert(0, _PosZero);
             SaveTab();
+            ToolList.RemoveAt(0);
         }
 
         public void SaveTab()
