@@ -153,7 +153,7 @@ namespace UsWork
             {
                 String str = Locale.Instance["@_REPLACE CMD"] + Cmd;
                 String str1 = (Locale.Instance["@_WARNING"]);
-                System.Windows.MessageBoxResult _Result = System.Windows.MessageBox.Show(str, str1, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                System.Windows.MessageBoxResult _Result = System.Windows.MessageBox.Show(str, str1, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Hand);
                 if (_Result == System.Windows.MessageBoxResult.No)
                     return false;
             }
