@@ -88,7 +88,7 @@ namespace UsWork
             {
                 string PathM = MyIsoUs.MyIsoNs.MyMaster.GetLoadConfig.GetPathIsoNs;
                 PathM += "\\Data_M\\M_60000.bin";
-                Stream MS = System.IO.File.OpenWrite(PathM);
+                Stream MS = System.IO.File.Create(PathM);
                 BinaryWriter bw = new BinaryWriter(MS);
                 for (int i = 0; i < MyIsoUs.UsCompiler.UsCodeCompiler.CodeOut.Count; i++) bw.Write(MyIsoUs.UsCompiler.UsCodeCompiler.CodeOut[i]);
                 bw.Close();
@@ -113,6 +113,8 @@ namespace UsWork
             MelleTia.IsoNs.ErrorCompiler[] IsoErrors;
 
             bool Esito = GenerateHM(HMfunctionNumber, GCode, out IsoErrors);
+
+            Errors = MyIsoUs.GetErrorCompile(IsoErrors);
 
 
             return Esito;
