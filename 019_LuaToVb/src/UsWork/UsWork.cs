@@ -620,6 +620,8 @@ namespace UsWork
                 AxisTarget = MyIsoUs.UsConfig.GetNegativeAxisLimit(AxisIndex);
             else
                 AxisTarget = MyIsoUs.UsConfig.GetPositiveAxisLimit(AxisIndex);
+            if (AbsoluteRelativeJog)
+                AxisTarget -= MyIsoUs.UsAxesValue.ReadDemandPosition(AxisIndex);
 
             return MoveAxisToTarget(AxisTarget, AxisIndex);
         }
