@@ -223,7 +223,8 @@ namespace MelleTia
                 {
                     MyReader.Close();
                     MyWrite.Close();
-                    break;
+                    File.Delete(this.PathCfg + "tp");
+                    throw;
                 }
             }
         }
