@@ -103,7 +103,8 @@ namespace MelleTia
 				{
 					tr1.Close();
 					tw.Close();
-					break;
+					System.IO.File.Delete(PathFileOld+"tp");
+					throw;
 				}
 			}
 		}
