@@ -180,7 +180,7 @@ namespace UsCommands
             {
                 BtnStart.IsEnabled = false;
                 MyIsoUs.GoNotifyChanged(IsoUs.UsNotifyType.Warning, "@_EXTERNAL RUN REQUEST", null);
-                RunProgram();
+                if (!RunProgram()) BtnStart.IsEnabled = true;
             }
         }
         private void MyIsoUs_StepModeChanged(object sender, BoolArgs e) {
