@@ -308,7 +308,7 @@ namespace UsGcodeEditor
                     return (Ret);
                 Ret += _Txt[i];
             }
-            return (null);
+            return (Ret);
         }
 
         private int GetNumeric(string _Txt, out string _Val)
