@@ -1010,12 +1010,12 @@ namespace UsGcodeEditor
 			if(_Perc>100){_Perc=100;}
 			if(_Perc<0){_Perc=0;}
 			UsProgress1.Value=_Perc;
-			if(_Perc<=10 && UsProgress1.Background!=Brushes.Red)
+			if(_Perc<=10)
 			{
 				UsProgress1.Background=Brushes.Red;
 				return;
 			}
-			if(_Perc>10 && _Perc<=60 && UsProgress1.Background!=Brushes.Yellow)
+			if(_Perc>10 && _Perc<=60)
 			{
 				UsProgress1.Background=Brushes.Yellow;
 				return;
