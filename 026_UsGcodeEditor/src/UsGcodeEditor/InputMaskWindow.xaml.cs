@@ -11,6 +11,7 @@ using StyleProp;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using System.Globalization;
 
 namespace UsGcodeEditor
 {
@@ -43,14 +44,20 @@ namespace UsGcodeEditor
         void _DataGrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
             UsDataInputMask Mask = (UsDataInputMask)e.EditingElement.DataContext;
+            if (e.EditAction == DataGridEditAction.Cancel) return;
 
             if (Mask.Tag.GetType() == typeof(MaskVar)) 
             {
                 MaskVar MyMask = (MaskVar)Mask.Tag;
-                double VMin = double.Parse(MyMask.ValMin);
-                double Vmax = double.Parse(MyMask.ValMax);
+                double VMin = double.Parse(MyMask.ValMin, MyUsEditor.MyIsoUs.NewProvider);
+                double Vmax = double.Parse(MyMask.ValMax, MyUsEditor.MyIsoUs.NewProvider);
                 TextBox EditingTextBox = (TextBox)e.EditingElement;
-                double EditingValue = double.Parse(EditingTextBox.Text, MyUsEditor.MyIsoUs.NewProvider);
+                double EditingValue;
+                if (!double.TryParse(EditingTextBox.Text, NumberStyles.Float | NumberStyles.AllowThousands, MyUsEditor.MyIsoUs.NewProvider, out EditingValue))
+                {
+                    EditingTextBox.Text = MyMask.ValDef;
+                    return;
+                }
                 if (EditingValue < VMin) EditingValue = VMin;
                 if (EditingValue > Vmax) EditingValue = Vmax;
                 EditingTextBox.Text = EditingValue.ToString(MyUsEditor.MyIsoUs.NewProvider);
@@ -83,7 +90,7 @@ namespace UsGcodeEditor
             {
                 MaskVar MyMask = (MaskVar)Mask.Tag;
                 NDecimalPoint = int.Parse(MyMask.Ndecimal);
-                int VMin = int.Parse(MyMask.ValMin);
+                double VMin = double.Parse(MyMask.ValMin, MyUsEditor.MyIsoUs.NewProvider);
                 if (VMin < 0) AcceptNegativeValue = true; else AcceptNegativeValue = false;
                 if (MyText != null) { MyText.PreviewTextInput -= MyText_PreviewTextInput; MyText = null;}                
                 MyText = (TextBox)e.EditingElement;
