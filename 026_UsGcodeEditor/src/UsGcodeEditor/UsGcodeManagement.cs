@@ -324,6 +324,12 @@ namespace UsGcodeEditor
                         MyUsEditor.MyTextGcode.Load(_PathGcodeFile + ".tmp");
                         File.Delete(_PathGcodeFile + ".tmp");
                     }
+                    else
+                    {
+                        ResetAllGcodeParts();
+                        IsShowVar = false;
+                        MyUsEditor.MyTextGcode.Load(_PathGcodeFile);
+                    }
                 }
 
                 MyUsEditor.CompileThreadSuspend = false;
@@ -584,7 +590,7 @@ namespace UsGcodeEditor
                         TempLine = _Input.ReadLine();
                         if (TempLine == "#END_DEFENUM")
                             break;
-                        if (TempLine.IndexOf("#ENUM=") < 0)
+                        if (TempLine == null || TempLine.IndexOf("#ENUM=") < 0)
                         {
                             System.Windows.MessageBox.Show(VarMaskError,
          CaptionError, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -601,7 +607,8 @@ namespace UsGcodeEditor
                         EnumName.Add(ValEnum[0]);
                         EnumVal.Add(ValEnum[1]);
                     }
-                    if (!MyMask[MyMask.Count - 1].AddVarEnum(Var[0], Var[1], Int32.Parse(Var[2]), EnumName, EnumVal))
+                    int DefEnumVal;
+                    if (!Int32.TryParse(Var[2], out DefEnumVal) || !MyMask[MyMask.Count - 1].AddVarEnum(Var[0], Var[1], DefEnumVal, EnumName, EnumVal))
                     {
                         System.Windows.MessageBox.Show(VarMaskError,
          CaptionError, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
