@@ -113,8 +113,10 @@ namespace UsGcodeEditor
                     File.Copy(FileName + ".tmp", FileName, true);
                     File.Delete(FileName + ".tmp");
                 }
-                catch
+                catch (Exception ex)
                 {
+                    try { File.Delete(FileName + ".tmp"); } catch { }
+                    MessageBox.Show(ex.Message, CaptionError, MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
             }
         }
