@@ -163,6 +163,7 @@ namespace UsHoming
                 }
                 catch { IndexPhase.Content = "...."; }
             }
+            else IndexPhase.Content = "....";
         }
 
         internal void SetStyle(string NameStyle)
