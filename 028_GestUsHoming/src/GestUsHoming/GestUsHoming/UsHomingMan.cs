@@ -267,10 +267,8 @@ namespace UsHoming
 
         internal void StopHomingAll()
         {
-            if (!HomeWin.CheckIfCncInRun()) return;
-            
             SeqHomingGo.Stop();
-            HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsAxesHomingEnable.StopHomingAxis();
+            if (HomeWin.CheckIfCncInRun()) HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsAxesHomingEnable.StopHomingAxis();
             
             HomeRefreshTimer(false);
             _AutoSeqHoming = false;
