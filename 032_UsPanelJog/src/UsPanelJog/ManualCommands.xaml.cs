@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -34,7 +35,8 @@ namespace UsPanelJog
        private void BtnGoMan_Click(object sender, RoutedEventArgs e)
         {
             if (GoManValue.Text == "") return;
-            double dbl_value = double.Parse(GoManValue.Text, MyJog.MyIsoUs.NewProvider);
+            double dbl_value;
+            if (!double.TryParse(GoManValue.Text, NumberStyles.Float | NumberStyles.AllowThousands, MyJog.MyIsoUs.NewProvider, out dbl_value)) return;
             MyJog.MyIsoUs.UsAxesManualJog.MoveAxisToTarget(dbl_value, MyJog.MyIsoUs.UsAxesManualJog.SelectAxisForJog);
         }
        private void GoManValue_PreviewTextInput(object sender, TextCompositionEventArgs e)
