@@ -196,14 +196,14 @@ namespace UsPlugIn
             public Boolean ShowPlugIn(String PlugInName)
             {
                 Int32 MyIndex;
-                if (!PlugInExists(PlugInName, out MyIndex)) return false;
+                if (!PlugInExists(PlugInName, out MyIndex) || MyUsPlugIn == null) return false;
                 MyUsPlugIn[MyIndex].Executes();
                 return true;
             }
             public Boolean PlugInClose(String PlugInName)
             {
                 Int32 MyIndex;
-                if (!PlugInExists(PlugInName, out MyIndex)) return false;
+                if (!PlugInExists(PlugInName, out MyIndex) || MyUsPlugIn == null) return false;
                 MyUsPlugIn[MyIndex].Close();
                 return true;
             }
