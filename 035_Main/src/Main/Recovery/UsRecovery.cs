@@ -75,6 +75,7 @@ namespace UsRecovery
             string strNumLn1;
             string strNumLn2;
             string valMarker = "";
+            string valMarker2 = "";
             string valProgr1;
             string valProgr2;
             int nNumLn1;
@@ -118,7 +119,7 @@ namespace UsRecovery
                 int i = strNumLn2.IndexOf("[");
                 if (i >= 0)
                 {
-                    valMarker = strNumLn2.Substring(i + 1);
+                    valMarker2 = strNumLn2.Substring(i + 1);
                     strNumLn2 = strNumLn2.Remove(i).TrimEnd();
                 }
 
@@ -166,7 +167,7 @@ namespace UsRecovery
 
             if(valNumProgr1 ==-1 && valNumProgr2 ==-1) return -1;
 
-            _Marker = valMarker;
+            _Marker = (valNumProgr1 != -1 && (valNumProgr2 == -1 || nNumLn1 > nNumLn2)) ? valMarker : valMarker2;
             if(valNumProgr1 !=-1 && valNumProgr2 !=-1)
             {
                 if (nNumLn1 > nNumLn2) return valNumProgr1;
