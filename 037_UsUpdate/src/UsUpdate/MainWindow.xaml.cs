@@ -55,7 +55,7 @@ namespace UsUpdate {
         }
 
         private void RemoveTempFolder () {
-            System.IO.Directory.Delete(PathFile,true);
+            if (System.IO.Directory.Exists(PathFile)) System.IO.Directory.Delete(PathFile,true);
         }
 
         private bool CheckIsoUs () {
