@@ -58,6 +58,16 @@ namespace IsoUs.Tests
         }
 
         [Fact]
+        public void ScannerErrorOfAProgramWithCrLfLineEndsReportsItsLine()
+        {
+            Cn.Cnc.SetOptCompiler();
+            var err = Cn.Cnc.CompileFileIso("$A=1\r\n$B=$A\r\n$C=$B\r\n$D=#\r\nEND_PROGRAM\r\n");
+            Assert.NotNull(err);
+            Assert.Equal("ILLEGAL TOKEN", err[0].TipoErr);
+            Assert.Equal(4, err[0].Nlinea);
+        }
+
+        [Fact]
         public void ProgramRunsOnVirtualCpu()
         {
             Cn.Run("$A=1+2*3\n$B=($A-1)/2\n$C=$B^2+SQR(16)\nEND_PROGRAM\n");
@@ -212,6 +222,45 @@ namespace IsoUs.Tests
             Assert.Equal(new[] { 101 }, Pair.Slaves);
             Cn.Run("G108 0\nEND_PROGRAM\n");
             Assert.Equal(-1, Pair.Master);
+        }
+
+        // The look-ahead filters (G69 depth): denoise G73 with a short first move, short-segment removal G74 with a short last move
+        [Theory]
+        [InlineData("G73 X1\nG69 X10\nG1 X0.1 Y0.1 F1000\nG1 X10 Y0\nG1 X10 Y10\n", 10, 10)]
+        [InlineData("G74 X1 Y0.5\nG69 X10\nG1 X10 Y0 F1000\nG1 X10 Y10\nG1 X10.1 Y10.1\n", 10.1, 10.1)]
+        public void LookAheadFiltersReachTheProgramEnd(string moves, double x, double y)
+        {
+            Cn.Run("G90\nG0 X0 Y0 Z0\n" + moves + "$B=1\nEND_PROGRAM\n");
+            Assert.Equal(1, Cn.Var("B"));
+            Assert.Equal(x, Cn.Cnc.CnIO.ReadQuotaTeor(0));
+            Assert.Equal(y, Cn.Cnc.CnIO.ReadQuotaTeor(1));
+        }
+
+        [Fact]
+        public void SmoothingActsOnEveryEnabledAxis()
+        {
+            // G106.0 and G106.1: the same filter on X and Y keeps a diagonal path on the diagonal
+            Cn.Run("G90\nG0 X0 Y0 Z0\nG106.0 X1 A0.5\nG106.1 X1 A0.5\nG69 X10\nG1 X1 Y1 F1000\nG1 X3 Y3\nG1 X4 Y4\nG1 X7 Y7\nEND_PROGRAM\n");
+            Assert.True(Cn.Cnc.CnIO.ReadQuotaTeor(0) > 1);
+            Assert.Equal(Cn.Cnc.CnIO.ReadQuotaTeor(0), Cn.Cnc.CnIO.ReadQuotaTeor(1));
+        }
+
+        [Fact]
+        public void AxesChangeIsUndoneByG108_8()
+        {
+            // G108.7 XY changes X and Y, G108.8 XY undoes that change
+            Cn.Run("$B=0\nG108.7 XY\nG108.8 XY\n$B=1\nEND_PROGRAM\n");
+            Assert.Null(Cn.Cnc.CnError.GetError());
+            Assert.Equal(1, Cn.Var("B"));
+        }
+
+        [Fact]
+        public void PreviewParameterWithoutPreviewReadsZero()
+        {
+            Cn.Run("$A=5\n$A=$PREVIEW_1+2\n$B=1\nEND_PROGRAM\n");
+            Assert.Null(Cn.Cnc.CnError.GetError());
+            Assert.Equal(2, Cn.Var("A"));
+            Assert.Equal(1, Cn.Var("B"));
         }
 
         /// <summary>

@@ -238,6 +238,20 @@ END_PROGRAM
         }
 
         [Fact]
+        public void PrintOfAValueBeyondInt32IsShownOrRefused()
+        {
+            Assert.True(Fx.MyLib.AddLabel("P1"));
+            Button MyBtn = NewButton("P2");
+            Assert.True(Fx.MyLib.LabelPrint("P1", "F2", 1e10));
+            Assert.True(Fx.MyLib.ButtonPrint("P2", "F2", 1e10));
+            Assert.Equal("10000000000", Fx.Ui(() => Fx.MyLib.MyNsForm.MyNsForm.Controls["P1"].Text));
+            Assert.Equal("10000000000", Fx.Ui(() => MyBtn.Text));
+            Assert.False(Fx.MyLib.LabelPrint("P1", "I", 1e10));
+            Assert.False(Fx.MyLib.ButtonPrint("P2", "I", 1e10));
+            Fx.MyLib.CloseForm();
+        }
+
+        [Fact]
         public void CloseFormFlagClosesTheFormOnClick()
         {
             Button MyBtn = NewButton("T3");

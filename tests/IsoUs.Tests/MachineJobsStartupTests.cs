@@ -124,6 +124,36 @@ namespace IsoUs.Tests
         }
 
         [Fact]
+        public void RemoteCncConnectsAgainAfterADisconnect()
+        {
+            int Port = CncFixture.FreePort();
+            List<GalmeNex.ClientCs> Clients = Cn.Cnc.Remote.GetClients;
+            GalmeNex.RemoteCs Sub = Cn.Cnc.Remote.GetRemoteSubFunctions;
+            using (Process Remote = CncFixture.StartStandIn("RemoteCnc.exe", Port))
+            {
+                Clients.Add(new GalmeNex.ClientCs(Cn.Cnc.MyMaster, "127.0.0.1", Port));
+                try
+                {
+                    bool Resp;
+                    double Val;
+                    Assert.True(Sub.Connect(0));
+                    Assert.True(Sub.Disconnect(0));
+                    Assert.True(Sub.Connect(0));
+                    Assert.Equal(0, Sub.RemoteWriteVarName(0, "NAME", 5, out Resp));
+                    Assert.True(Resp);
+                    Assert.Equal(0, Sub.RemoteReadVarName(0, "NAME", out Val, out Resp));
+                    Assert.Equal(5, Val);
+                    Sub.Disconnect(0);
+                }
+                finally
+                {
+                    Clients.Clear();
+                    Remote.Kill();
+                }
+            }
+        }
+
+        [Fact]
         public void WinFormsTextsAreTranslatedFromIsNsMsg()
         {
             string Folder = NewFolder("IsoUsLanguage");

@@ -115,6 +115,19 @@ namespace IsoUs.Tests
         }
 
         [Fact]
+        public void ZeroAndOffsetOnThePositionReachTheFixedMemory()
+        {
+            // G82 / G85: the origin / offset of the named axis is its present position, in the fixed memory as in the VCPU
+            try
+            {
+                Cn.Run("G90 G0 X12 Y7\nG82 X\nG85 Y\nEND_PROGRAM\n");
+                Assert.Equal(12000, Mem(Fx.AddrZeri));
+                Assert.Equal(7000, Mem(Fx.AddrOffset + 1));
+            }
+            finally { Cn.Run("G94 X0\nG93 Y0\nEND_PROGRAM\n"); }
+        }
+
+        [Fact]
         public void MachineParametersByNameReachTheVirtualCpu()
         {
             LoadConfig Cfg = Cnc.MyMaster.GetLoadConfig;
