@@ -1,4 +1,4 @@
-// Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.CodeCompletion, written from the calls of the G-code editor (026);
+// Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.CodeCompletion, written from the calls of the G-code editor (UsGcodeEditor);
 // not the real library. A plain pop-up list under the caret: it keeps the entries that start with the text typed
 // since StartOffset; Tab, Enter or double-click completes, Escape closes, Up/Down move.
 using System;

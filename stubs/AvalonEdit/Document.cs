@@ -1,4 +1,4 @@
-// Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.Document, written from the calls of the G-code editor (026);
+// Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.Document, written from the calls of the G-code editor (UsGcodeEditor);
 // not the real library. TextDocument holds the text and computes its lines (delimiters \r\n, \n, \r).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.Editing, written from the calls of the G-code editor (026);
+// Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.Editing, written from the calls of the G-code editor (UsGcodeEditor);
 // not the real library. TextArea is a WPF TextBox kept in step with its TextDocument (both ways); its TextView is
 // laid over it while it is loaded and drawn again when the text or the scroll position change.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.Highlighting(.Xshd), written from the calls and the XAML of the
-// G-code editor (026); not the real library. A definition keeps the name and the named colours of an .xshd file;
+// G-code editor (UsGcodeEditor); not the real library. A definition keeps the name and the named colours of an .xshd file;
 // the TextBox view does not colour the text.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.Rendering, written from the calls of the G-code editor (026);
+// Stand-in for AvalonEdit's ICSharpCode.AvalonEdit.Rendering, written from the calls of the G-code editor (UsGcodeEditor);
 // not the real library. The view is an adorner over the TextArea (a WPF TextBox): its background renderers draw over
 // the text there; its line transformers are kept as data.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for AvalonEdit's ICSharpCode.AvalonEdit (TextEditor and its options), written from the calls and the XAML
-// of the G-code editor (026); not the real library. TextEditor is a control holding a TextDocument and showing it
+// of the G-code editor (UsGcodeEditor); not the real library. TextEditor is a control holding a TextDocument and showing it
 // in its TextArea (a WPF TextBox).
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for SharpDevelop's TextMarkerService / ITextMarkerService as used with AvalonEdit, written from the calls
-// of the G-code editor (026); not the real code. Markers keep their data and follow the document's edits. Each is drawn
+// of the G-code editor (UsGcodeEditor); not the real code. Markers keep their data and follow the document's edits. Each is drawn
 // over its text range in the TextBox, line by line: its BackgroundColor as a half-transparent band, and for
 // SquigglyUnderline its MarkerColor as a straight line under the text.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf, written from this project's callers (015 UsSimulation); not the real library.
+// Stand-in for HelixToolkit.Wpf, written from this project's callers (UsSimulation); not the real library.
 // HelixViewport3D: a plain control hosting a WPF Viewport3D; it keeps the camera and the gestures it is given.
 using System.Windows;
 using System.Windows.Controls;

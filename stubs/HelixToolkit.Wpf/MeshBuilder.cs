@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf, written from this project's callers (015 UsSimulation); not the real library.
+// Stand-in for HelixToolkit.Wpf, written from this project's callers (UsSimulation); not the real library.
 // Collects quads and polygons (fan-triangulated) into a WPF MeshGeometry3D.
 using System.Collections.Generic;
 using System.Windows;

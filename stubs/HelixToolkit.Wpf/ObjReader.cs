@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf, written from this project's callers (015 UsSimulation); not the real library.
+// Stand-in for HelixToolkit.Wpf, written from this project's callers (UsSimulation); not the real library.
 // Reads the vertices ("v") and faces ("f", fan-triangulated) of a Wavefront .obj file; each group ("g"/"o") is one model.
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf, written from this project's callers (015 UsSimulation); not the real library.
+// Stand-in for HelixToolkit.Wpf, written from this project's callers (UsSimulation); not the real library.
 // Hit testing through WPF's own 3-D hit test; the attached Name the simulation tags its visuals with.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for HelixToolkit.Wpf, written from this project's callers (015 UsSimulation); not the real library.
+// Stand-in for HelixToolkit.Wpf, written from this project's callers (UsSimulation); not the real library.
 // The visuals: ModelVisual3D subclasses that hold the points, sizes and materials they are given and draw nothing more.
 using System.Windows.Media;
 using System.Windows.Media.Media3D;

@@ -12,7 +12,7 @@ using Xunit;
 namespace IsoUs.Tests
 {
     /// <summary>
-    /// UsConfig (005) writes IsoUs.cfg; the core reads it back with GalmeNex.Gest.LoadConfig. The test writes a file
+    /// UsConfig writes IsoUs.cfg; the core reads it back with GalmeNex.Gest.LoadConfig. The test writes a file
     /// the way UsConfig's MainWindow._SaveCfg does (the UserCnc_N skeleton, then each editor's GetCfg) and reads
     /// every section back through LoadConfig, found like the program finds it: registry InstallPathUs + NomeConfig.
     /// </summary>

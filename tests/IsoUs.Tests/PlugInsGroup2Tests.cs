@@ -8,7 +8,7 @@ using Xunit;
 namespace IsoUs.Tests
 {
     /// <summary>
-    /// Plug-ins 027 UsGoBlock, 035 UsRecovery, 038 UsWorkOrigins: their classes hold WPF types, so what
+    /// Plug-ins UsGoBlock, UsRecovery, UsWorkOrigins: their classes hold WPF types, so what
     /// is run here are the MelleTia.IsoNs calls their buttons reach (through UsWork.IsoUs) and the files they write.
     /// 025's _Functions.cfg and 035's _Rline1/2_&lt;cnc&gt;.lnt are read and written only by WPF-typed classes.
     /// </summary>
@@ -46,7 +46,7 @@ namespace IsoUs.Tests
         }
 
         /// <summary>
-        /// 027 UsGoBlock (through UsCommandsBar.RunProgram -> UsGcodeRun) and 035 UsRecovery (markers written to the
+        /// UsGoBlock (through UsCommandsBar.RunProgram -> UsGcodeRun) and UsRecovery (markers written to the
         /// .lnt buffers): the program's MARKER list; a run from a line, from a marker value, from both. The go-block
         /// macro runs once when the chosen block has been executed (it records $A there), then the program goes on.
         /// </summary>
@@ -89,7 +89,7 @@ namespace IsoUs.Tests
         }
 
         /// <summary>
-        /// 038 UsWorkOrigins: an origin set from a value (ZeroPezzo + SaveZeri when the password allows), saved as a
+        /// UsWorkOrigins: an origin set from a value (ZeroPezzo + SaveZeri when the password allows), saved as a
         /// *.uswo copy of the origins file, overwritten, then loaded back (copy + ActivateOriginFile = GetFileZeri).
         /// </summary>
         [Fact]
