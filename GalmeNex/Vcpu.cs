@@ -780,7 +780,7 @@ namespace GalmeNex
 			this.MyClearLhk = new Vcpu.DClearLhk(this.ClearLhk);
 			this.NewProvider.NumberDecimalSeparator = ".";
 			this.NewProvider.NumberGroupSeparator = ",";
-			int num = 1;
+			int bit = 1;
 			this.MyMaster = My;
 			this.MyNoise = new NsNoise(this.MyMaster);
 			this.MyNurbs = new NsNurbs(this.MyMaster);
@@ -865,19 +865,19 @@ namespace GalmeNex
 			this.VarCpu[1].CodeMem = new byte[100000];
 			this.VarCpu[0].VarIsoNs = new double[32768];
 			this.VarCpu[1].VarIsoNs = new double[32768];
-			this.BIT_STATUS_RUN_SH = num;
-			this.BIT_STATUS_ERROR_SH = num << 1;
-			this.BIT_STATUS_MOVE_SH = num << 2;
-			this.BIT_STATUS_PAUSE_SH = num << 3;
-			this.BIT_STATUS_EXTRUN_SH = num << 4;
-			this.BIT_STATUS_POTVPER_SH = num << 5;
-			this.BIT_STATUS_STEP_MODE_SH = num << 6;
-			this.BIT_STATUS_ABSREL_SH = num << 7;
-			this.BIT_STATUS_M_INCORSO_SH = num << 8;
-			this.BIT_STATUS_CMD_INCORSO_SH = num << 9;
-			this.BIT_STATUS_EXTSTOP_SH = num << 10;
-			this.BIT_STATUS_EXTPAUSE_SH = num << 12;
-			this.BIT_STATUS_ACQ_OK_SH = num << 13;
+			this.BIT_STATUS_RUN_SH = bit;
+			this.BIT_STATUS_ERROR_SH = bit << 1;
+			this.BIT_STATUS_MOVE_SH = bit << 2;
+			this.BIT_STATUS_PAUSE_SH = bit << 3;
+			this.BIT_STATUS_EXTRUN_SH = bit << 4;
+			this.BIT_STATUS_POTVPER_SH = bit << 5;
+			this.BIT_STATUS_STEP_MODE_SH = bit << 6;
+			this.BIT_STATUS_ABSREL_SH = bit << 7;
+			this.BIT_STATUS_M_INCORSO_SH = bit << 8;
+			this.BIT_STATUS_CMD_INCORSO_SH = bit << 9;
+			this.BIT_STATUS_EXTSTOP_SH = bit << 10;
+			this.BIT_STATUS_EXTPAUSE_SH = bit << 12;
+			this.BIT_STATUS_ACQ_OK_SH = bit << 13;
 			this.TimerWait.Enable = false;
 			this.TimerWait.PrimaVolta = false;
 			this.TempQuote = new int[this.MyMaster.GetLoadConfig.Nassi];
@@ -909,9 +909,9 @@ namespace GalmeNex
 			}
 			else
 			{
-				string str = "\\Origins_" + this.MyMaster.IndexCn.ToString();
-				this.PathZeri = this.MyMaster.GetLoadConfig.GetPathIsoNs + str + ".val";
-				this.PathBck = this.MyMaster.GetLoadConfig.GetPathIsoNs + str + ".bck";
+				string fileOrigins = "\\Origins_" + this.MyMaster.IndexCn.ToString();
+				this.PathZeri = this.MyMaster.GetLoadConfig.GetPathIsoNs + fileOrigins + ".val";
+				this.PathBck = this.MyMaster.GetLoadConfig.GetPathIsoNs + fileOrigins + ".bck";
 			}
 			if (!File.Exists(this.PathZeri))
 			{
@@ -1206,36 +1206,36 @@ namespace GalmeNex
 
 		public double[] GetZeriAssi()
 		{
-			double[] array = new double[this.MyMaster.GetLoadConfig.Nassi];
+			double[] zeri = new double[this.MyMaster.GetLoadConfig.Nassi];
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				array[i] = this.VarCpu[0].AxisZeri[this.PuntZeroPezzo[i]].Count[i];
+				zeri[i] = this.VarCpu[0].AxisZeri[this.PuntZeroPezzo[i]].Count[i];
 			}
-			return array;
+			return zeri;
 		}
 
 		public double[] GetOffsetAssi()
 		{
-			double[] array = new double[this.MyMaster.GetLoadConfig.Nassi];
+			double[] offset = new double[this.MyMaster.GetLoadConfig.Nassi];
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				array[i] = this.VarCpu[0].AxisOffset[this.VarCpu[0].PuntOffset].Count[i];
+				offset[i] = this.VarCpu[0].AxisOffset[this.VarCpu[0].PuntOffset].Count[i];
 				if (this.MyMaster.MyExtension != null)
 				{
-					array[i] += this.MyMaster.MyExtension.GetTotalOffset(i);
+					offset[i] += this.MyMaster.MyExtension.GetTotalOffset(i);
 				}
 			}
-			return array;
+			return offset;
 		}
 
 		public int OffsetAsse(int Index)
 		{
-			double num = this.VarCpu[0].AxisOffset[this.VarCpu[0].PuntOffset].Count[Index];
+			double offset = this.VarCpu[0].AxisOffset[this.VarCpu[0].PuntOffset].Count[Index];
 			if (this.MyMaster.MyExtension != null)
 			{
-				num += this.MyMaster.MyExtension.GetTotalOffset(Index);
+				offset += this.MyMaster.MyExtension.GetTotalOffset(Index);
 			}
-			return Convert.ToInt32(num * (double)this.ResQuote);
+			return Convert.ToInt32(offset * (double)this.ResQuote);
 		}
 
 		public int GetLenUtG43(int Index)
@@ -1248,12 +1248,12 @@ namespace GalmeNex
 			{
 				return 0;
 			}
-			double num = this.VarCpu[0].CorrettoreLungh.Lunghezza;
+			double lunghezza = this.VarCpu[0].CorrettoreLungh.Lunghezza;
 			if (this.MyMaster.MyExtension != null)
 			{
-				num += this.MyMaster.MyExtension.GetTotalOffset(Index);
+				lunghezza += this.MyMaster.MyExtension.GetTotalOffset(Index);
 			}
-			return Convert.ToInt32(num * (double)this.ResQuote);
+			return Convert.ToInt32(lunghezza * (double)this.ResQuote);
 		}
 
 		public bool AbilitaZeri
@@ -1293,19 +1293,19 @@ namespace GalmeNex
 			this.VarCpu[1].m_SospendiOffsetTesta = value;
 			if (this.SimulaIso && this.SelectHd != -1)
 			{
-				int[] array = new int[this.MyMaster.GetLoadConfig.Nassi];
+				int[] offsetTesta = new int[this.MyMaster.GetLoadConfig.Nassi];
 				for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 				{
 					if (!value)
 					{
-						array[i] = 0;
+						offsetTesta[i] = 0;
 					}
 					else
 					{
-						array[i] = (int)(this.GetParHd(i) * (double)this.ResQuote);
+						offsetTesta[i] = (int)(this.GetParHd(i) * (double)this.ResQuote);
 					}
 				}
-				this.Gsimula.G87(array, this.NlineaEsec);
+				this.Gsimula.G87(offsetTesta, this.NlineaEsec);
 			}
 		}
 
@@ -1441,22 +1441,22 @@ namespace GalmeNex
 				{
 					this.MyFileZeri.Clear();
 					FileZeri fileZeri = null;
-					string[] array = File.ReadAllLines(Path);
-					int num = 0;
-					for (int i = 0; i < array.Length; i++)
+					string[] righe = File.ReadAllLines(Path);
+					int nAsse = 0;
+					for (int i = 0; i < righe.Length; i++)
 					{
-						if (array[i] == "INDEX")
+						if (righe[i] == "INDEX")
 						{
 							if (fileZeri != null)
 							{
-								num = 0;
+								nAsse = 0;
 								this.MyFileZeri.Add(fileZeri);
 							}
 							fileZeri = new FileZeri();
 						}
 						else
 						{
-							fileZeri.Axis[num++] = array[i];
+							fileZeri.Axis[nAsse++] = righe[i];
 						}
 					}
 					this.MyFileZeri.Add(fileZeri);
@@ -1492,30 +1492,30 @@ namespace GalmeNex
 
 		public double[] GetZeriByFile(int Index)
 		{
-			double[] array = new double[this.MyMaster.GetLoadConfig.Nassi];
+			double[] zeri = new double[this.MyMaster.GetLoadConfig.Nassi];
 			if (!this.LoadDefZ())
 			{
 				return null;
 			}
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				array[i] = double.Parse(this.MyFileZeri[Index].Axis[i], this.NewProvider);
+				zeri[i] = double.Parse(this.MyFileZeri[Index].Axis[i], this.NewProvider);
 			}
-			return array;
+			return zeri;
 		}
 
 		internal double[] GetZeriByFileInternal(int Index)
 		{
-			double[] array = new double[this.MyMaster.GetLoadConfig.Nassi];
+			double[] zeri = new double[this.MyMaster.GetLoadConfig.Nassi];
 			if (!this.LoadDefZ())
 			{
 				return null;
 			}
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				array[i] = double.Parse(this.MyFileZeri[Index].Axis[i], this.NewProvider);
+				zeri[i] = double.Parse(this.MyFileZeri[Index].Axis[i], this.NewProvider);
 			}
-			return array;
+			return zeri;
 		}
 
 		internal bool CrLimit(int[] AxisReal)
@@ -1628,9 +1628,9 @@ namespace GalmeNex
 			}
 			else
 			{
-				int num = (int)Acc;
-				num = this.MyCommand.ConvAcc(num);
-				result = (double)num;
+				int accConv = (int)Acc;
+				accConv = this.MyCommand.ConvAcc(accConv);
+				result = (double)accConv;
 			}
 			return result;
 		}
@@ -1757,9 +1757,9 @@ namespace GalmeNex
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
 				this.VelMaxAxis[i] = (double)this.MyMaster.GetLoadConfig.GetValueParByName(str + nomiAssi[i]);
-				double num = this.VelMaxAxis[i];
-				num *= this.TauMicro / 60.0;
-				this.IVelMaxAxis[i] = (int)num;
+				double velTau = this.VelMaxAxis[i];
+				velTau *= this.TauMicro / 60.0;
+				this.IVelMaxAxis[i] = (int)velTau;
 				this.VelMaxAxis[i] /= (double)this.ResFeed;
 			}
 		}
@@ -1912,30 +1912,30 @@ namespace GalmeNex
 			string str3 = "VMAX_P";
 			for (int i = 0; i < this.MyPosiz.Count; i++)
 			{
-				string str4 = str + i.ToString();
+				string nomePar = str + i.ToString();
 				try
 				{
-					int valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName(str4);
+					int valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
 					this.MyPosiz[i].LimiteP = valueParByName;
 				}
 				catch
 				{
 					this.MyPosiz[i].LimiteP = 9999999;
 				}
-				str4 = str2 + i.ToString();
+				nomePar = str2 + i.ToString();
 				try
 				{
-					int valueParByName2 = this.MyMaster.GetLoadConfig.GetValueParByName(str4);
+					int valueParByName2 = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
 					this.MyPosiz[i].LimiteN = valueParByName2;
 				}
 				catch
 				{
 					this.MyPosiz[i].LimiteN = 0;
 				}
-				str4 = str3 + i.ToString();
+				nomePar = str3 + i.ToString();
 				try
 				{
-					int valueParByName3 = this.MyMaster.GetLoadConfig.GetValueParByName(str4);
+					int valueParByName3 = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
 					this.MyPosiz[i].Vmax = valueParByName3;
 				}
 				catch
@@ -2099,10 +2099,10 @@ namespace GalmeNex
 
 		private double Int2Double(int Vh, int Vl)
 		{
-			long num = (long)((ulong)((uint)Vh));
-			num <<= 32;
-			num += (long)((ulong)((uint)Vl));
-			return BitConverter.Int64BitsToDouble(num);
+			long bits = (long)((ulong)((uint)Vh));
+			bits <<= 32;
+			bits += (long)((ulong)((uint)Vl));
+			return BitConverter.Int64BitsToDouble(bits);
 		}
 
 		public FixedCpuVirtual GetMyFixed
@@ -2170,9 +2170,9 @@ namespace GalmeNex
 			byte[] result;
 			try
 			{
-				byte[] array = new byte[LenData];
-				Array.Copy(this.VarCpu[this.ActualProcess].CodeMem, Addr, array, 0, LenData);
-				result = array;
+				byte[] buffer = new byte[LenData];
+				Array.Copy(this.VarCpu[this.ActualProcess].CodeMem, Addr, buffer, 0, LenData);
+				result = buffer;
 			}
 			catch
 			{
@@ -2220,9 +2220,9 @@ namespace GalmeNex
 			int[] result;
 			try
 			{
-				int[] array = new int[LenData];
-				Array.Copy(this.VarInt32, Addr, array, 0, LenData);
-				result = array;
+				int[] buffer = new int[LenData];
+				Array.Copy(this.VarInt32, Addr, buffer, 0, LenData);
+				result = buffer;
 			}
 			catch
 			{
@@ -2281,21 +2281,21 @@ namespace GalmeNex
 
 		private void CreateFileZeri()
 		{
-			List<string> list = new List<string>();
+			List<string> righe = new List<string>();
 			for (int i = 0; i < 256; i++)
 			{
-				list.Add("INDEX");
+				righe.Add("INDEX");
 				for (int j = 0; j < 9; j++)
 				{
-					list.Add("0");
+					righe.Add("0");
 				}
 			}
-			string[] array = new string[list.Count];
-			for (int k = 0; k < list.Count; k++)
+			string[] arrayRighe = new string[righe.Count];
+			for (int k = 0; k < righe.Count; k++)
 			{
-				array[k] = list[k];
+				arrayRighe[k] = righe[k];
 			}
-			File.WriteAllLines(this.PathZeri, array);
+			File.WriteAllLines(this.PathZeri, arrayRighe);
 		}
 
 		public void WriteCommand(int Value)
@@ -2315,18 +2315,18 @@ namespace GalmeNex
 
 		public void SetBitStatus(int Nbit, bool Value)
 		{
-			int num = 1;
-			num <<= Nbit - 1;
-			int num2 = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrStatus);
+			int mask = 1;
+			mask <<= Nbit - 1;
+			int status = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrStatus);
 			if (Value)
 			{
-				num2 |= num;
+				status |= mask;
 			}
 			else
 			{
-				num2 &= ~num;
+				status &= ~mask;
 			}
-			this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrStatus, num2);
+			this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrStatus, status);
 		}
 
 		public void SetInitialCount()
@@ -2399,28 +2399,28 @@ namespace GalmeNex
 
 		public void RemoveBreakPoint(int Nlinea)
 		{
-			int num = this.IsBreakPointInsert(Nlinea);
-			if (num == -1)
+			int index = this.IsBreakPointInsert(Nlinea);
+			if (index == -1)
 			{
 				return;
 			}
-			this.ListBreakPoint.RemoveAt(num);
+			this.ListBreakPoint.RemoveAt(index);
 		}
 
 		private bool ReadBitStatusCn(int Nbit)
 		{
-			int num = 1;
-			num <<= Nbit - 1;
+			int mask = 1;
+			mask <<= Nbit - 1;
 			int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetAddrStatus1);
-			return (veryLink & num) == num;
+			return (veryLink & mask) == mask;
 		}
 
 		internal bool ReadBitStatus(int Nbit)
 		{
-			int num = 1;
-			num <<= Nbit - 1;
+			int mask = 1;
+			mask <<= Nbit - 1;
 			int num2 = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrStatus);
-			return (num2 & num) == num;
+			return (num2 & mask) == mask;
 		}
 
 		public bool ProgInRun
@@ -2471,9 +2471,9 @@ namespace GalmeNex
 				{
 					this.GetStatus();
 				}
-				bool flag = this.ReadBitStatus(10);
-				this._ForceReadStatus = flag;
-				return flag;
+				bool cmdInRun = this.ReadBitStatus(10);
+				this._ForceReadStatus = cmdInRun;
+				return cmdInRun;
 			}
 		}
 
@@ -2520,13 +2520,13 @@ namespace GalmeNex
 			{
 				if (!value)
 				{
-					int num = 0;
+					int attese = 0;
 					this.StopTread = true;
 					while (this.StopTread)
 					{
 						Thread.Sleep(10);
-						num++;
-						if (num == 300)
+						attese++;
+						if (attese == 300)
 						{
 							this.RunThread.Abort();
 							break;
@@ -2587,7 +2587,7 @@ namespace GalmeNex
 			}
 			set
 			{
-				int[] array = null;
+				int[] offsetTesta = null;
 				if (value < -1 || value >= this.MyMaster.GetLoadConfig.GetNhead)
 				{
 					this.RunTimeError = 1024;
@@ -2597,7 +2597,7 @@ namespace GalmeNex
 					this.TabHdSelect = value;
 					if (this.SimulaIso)
 					{
-						array = new int[this.MyMaster.GetLoadConfig.Nassi];
+						offsetTesta = new int[this.MyMaster.GetLoadConfig.Nassi];
 					}
 					for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 					{
@@ -2606,7 +2606,7 @@ namespace GalmeNex
 							this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrOffsetTesta + i, 0);
 							if (this.SimulaIso)
 							{
-								array[i] = 0;
+								offsetTesta[i] = 0;
 							}
 						}
 						else
@@ -2614,13 +2614,13 @@ namespace GalmeNex
 							this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrOffsetTesta + i, (int)(this.GetParHd(i) * (double)this.ResQuote));
 							if (this.SimulaIso)
 							{
-								array[i] = (int)(this.GetParHd(i) * (double)this.ResQuote);
+								offsetTesta[i] = (int)(this.GetParHd(i) * (double)this.ResQuote);
 							}
 						}
 					}
 					if (this.SimulaIso)
 					{
-						this.Gsimula.SelectHn(array, this.NlineaEsec);
+						this.Gsimula.SelectHn(offsetTesta, this.NlineaEsec);
 					}
 					if (this._UpdateCount)
 					{
@@ -2649,9 +2649,9 @@ namespace GalmeNex
 
 		private double GetRel(int Index, bool Ref)
 		{
-			double num;
-			double num2;
-			this.TotalZeri(out num, out num2);
+			double zeroX;
+			double zeroY;
+			this.TotalZeri(out zeroX, out zeroY);
 			double result;
 			if (this.VarCpu[this.ActualCpu].BufferMov.Count > 0)
 			{
@@ -2661,11 +2661,11 @@ namespace GalmeNex
 			{
 				if (Ref)
 				{
-					result = this.VarCpu[this.ActualCpu].LhK[this.VarCpu[this.ActualCpu].LhK.Count - 1].AxisCounter[Index] + num;
+					result = this.VarCpu[this.ActualCpu].LhK[this.VarCpu[this.ActualCpu].LhK.Count - 1].AxisCounter[Index] + zeroX;
 				}
 				else
 				{
-					result = this.VarCpu[this.ActualCpu].LhK[this.VarCpu[this.ActualCpu].LhK.Count - 1].AxisCounter[Index] + num2;
+					result = this.VarCpu[this.ActualCpu].LhK[this.VarCpu[this.ActualCpu].LhK.Count - 1].AxisCounter[Index] + zeroY;
 				}
 			}
 			else
@@ -2807,9 +2807,9 @@ namespace GalmeNex
 				{
 					this.m_ActFeed = this.m_MaxFeed;
 				}
-				double num = (double)this.m_ActFeed;
-				num = num * this.TauMicro / 60.0;
-				this.VarCpu[this.ActualCpu].CountAxis.Vel = (int)num;
+				double vel = (double)this.m_ActFeed;
+				vel = vel * this.TauMicro / 60.0;
+				this.VarCpu[this.ActualCpu].CountAxis.Vel = (int)vel;
 			}
 		}
 
@@ -2893,11 +2893,11 @@ namespace GalmeNex
 		{
 			get
 			{
-				ushort num = (ushort)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 1];
-				num = (ushort)((uint)num << 8);
-				num += (ushort)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter];
+				ushort valore = (ushort)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 1];
+				valore = (ushort)((uint)valore << 8);
+				valore += (ushort)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter];
 				this.VarCpu[this.ActualProcess].ProgramCounter += 2;
-				return num;
+				return valore;
 			}
 		}
 
@@ -2905,15 +2905,15 @@ namespace GalmeNex
 		{
 			get
 			{
-				int num = (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 3];
-				num <<= 8;
-				num += (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 2];
-				num <<= 8;
-				num += (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 1];
-				num <<= 8;
-				num += (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter];
+				int valore = (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 3];
+				valore <<= 8;
+				valore += (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 2];
+				valore <<= 8;
+				valore += (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 1];
+				valore <<= 8;
+				valore += (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter];
 				this.VarCpu[this.ActualProcess].ProgramCounter += 4;
-				return num;
+				return valore;
 			}
 		}
 
@@ -2921,9 +2921,9 @@ namespace GalmeNex
 		{
 			get
 			{
-				int num = this.FetchInt32;
+				int vl = this.FetchInt32;
 				int vh = this.FetchInt32;
-				return this.Int2Double(vh, num);
+				return this.Int2Double(vh, vl);
 			}
 		}
 
@@ -2937,8 +2937,8 @@ namespace GalmeNex
 				this.TauMicro = 1.0;
 			}
 			this.InitAccSystem();
-			double num = (double)this.MyMaster.GetLoadConfig.GetValueParByName("FEEDDEF");
-			num /= (double)this.ResFeed;
+			double feedDef = (double)this.MyMaster.GetLoadConfig.GetValueParByName("FEEDDEF");
+			feedDef /= (double)this.ResFeed;
 			this.ActFeed = this.MyMaster.GetLoadConfig.GetValueParByName("FEEDDEF");
 			this.VarCpu[1].CountAxis.Vel = this.ActFeed;
 			this.SetAcc(this.AccLav);
@@ -3090,7 +3090,7 @@ namespace GalmeNex
 
 		private IList<byte> _LoadCodeM60000(string _Path)
 		{
-			IList<byte> list = new List<byte>();
+			IList<byte> code = new List<byte>();
 			Stream stream = File.OpenRead(_Path);
 			BinaryReader binaryReader = new BinaryReader(stream);
 			IList<byte> result;
@@ -3098,13 +3098,13 @@ namespace GalmeNex
 			{
 				try
 				{
-					list.Add(binaryReader.ReadByte());
+					code.Add(binaryReader.ReadByte());
 				}
 				catch
 				{
 					binaryReader.Close();
 					stream.Close();
-					result = list;
+					result = code;
 					break;
 				}
 			}
@@ -3117,9 +3117,9 @@ namespace GalmeNex
 			{
 				return;
 			}
-			string getPathIsoNs = this.MyMaster.GetLoadConfig.GetPathIsoNs;
-			getPathIsoNs += "\\Data_M\\M_60000.bin";
-			if (!File.Exists(getPathIsoNs))
+			string pathM60000 = this.MyMaster.GetLoadConfig.GetPathIsoNs;
+			pathM60000 += "\\Data_M\\M_60000.bin";
+			if (!File.Exists(pathM60000))
 			{
 				return;
 			}
@@ -3127,25 +3127,25 @@ namespace GalmeNex
 			{
 				return;
 			}
-			IList<byte> list = this._LoadCodeM60000(getPathIsoNs);
-			if (list.Count == 0)
+			IList<byte> code = this._LoadCodeM60000(pathM60000);
+			if (code.Count == 0)
 			{
 				return;
 			}
 			this._Trigger60000 = true;
-			this._RunM60000(list);
+			this._RunM60000(code);
 			this.MerrorInUse = true;
 		}
 
 		private bool _IsWarning()
 		{
-			int[] array = new int[8];
+			int[] allarmi = new int[8];
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.GruppiAllarm; i++)
 			{
-				array[i] = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrAllarmi + i);
+				allarmi[i] = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrAllarmi + i);
 			}
 			bool result;
-			string[] cnError = this.MyMaster.GetLoadConfig.GetCnError(array, out result);
+			string[] cnError = this.MyMaster.GetLoadConfig.GetCnError(allarmi, out result);
 			return result;
 		}
 
@@ -3499,12 +3499,12 @@ namespace GalmeNex
 			}
 			else
 			{
-				int num = this.MyMaster.TotalMillisec - this.MyInterruptMcode.MyInterruptTime.CurrentTimer;
-				if (num < 0)
+				int trascorso = this.MyMaster.TotalMillisec - this.MyInterruptMcode.MyInterruptTime.CurrentTimer;
+				if (trascorso < 0)
 				{
-					num = int.MaxValue - this.MyInterruptMcode.MyInterruptTime.CurrentTimer + this.MyMaster.TotalMillisec;
+					trascorso = int.MaxValue - this.MyInterruptMcode.MyInterruptTime.CurrentTimer + this.MyMaster.TotalMillisec;
 				}
-				if (num >= this.MyInterruptMcode.MyInterruptTime.TimerSetted)
+				if (trascorso >= this.MyInterruptMcode.MyInterruptTime.TimerSetted)
 				{
 					this.MyInterruptMcode.MyInterruptTime.IsSuspended = true;
 					this.MyInterruptMcode.MyInterruptTime.ProgramCounter = this.VarCpu[0].ProgramCounter;
@@ -3530,17 +3530,17 @@ namespace GalmeNex
 			}
 			else
 			{
-				int num = this.MyMaster.TotalMillisec - this.MyInterruptMcode.MyInterruptDI.CurrentTimer;
-				if (num < 0)
+				int trascorso = this.MyMaster.TotalMillisec - this.MyInterruptMcode.MyInterruptDI.CurrentTimer;
+				if (trascorso < 0)
 				{
-					num = int.MaxValue - this.MyInterruptMcode.MyInterruptDI.CurrentTimer + this.MyMaster.TotalMillisec;
+					trascorso = int.MaxValue - this.MyInterruptMcode.MyInterruptDI.CurrentTimer + this.MyMaster.TotalMillisec;
 				}
-				if (num >= this.MyInterruptMcode.MyInterruptDI.DelayTimer)
+				if (trascorso >= this.MyInterruptMcode.MyInterruptDI.DelayTimer)
 				{
 					this.MyInterruptMcode.MyInterruptDI.CurrentTimer = this.MyMaster.TotalMillisec;
-					double num2 = this.MyGestIO.ReadDigitalInput(this.MyInterruptMcode.MyInterruptDI.DI);
+					double ingresso = this.MyGestIO.ReadDigitalInput(this.MyInterruptMcode.MyInterruptDI.DI);
 					bool currentState = false;
-					if (num2 == 1.0)
+					if (ingresso == 1.0)
 					{
 						currentState = true;
 					}
@@ -3571,17 +3571,17 @@ namespace GalmeNex
 			}
 			else
 			{
-				int num = this.MyMaster.TotalMillisec - this.MyInterruptMcode.MyInterruptDO.CurrentTimer;
-				if (num < 0)
+				int trascorso = this.MyMaster.TotalMillisec - this.MyInterruptMcode.MyInterruptDO.CurrentTimer;
+				if (trascorso < 0)
 				{
-					num = int.MaxValue - this.MyInterruptMcode.MyInterruptDO.CurrentTimer + this.MyMaster.TotalMillisec;
+					trascorso = int.MaxValue - this.MyInterruptMcode.MyInterruptDO.CurrentTimer + this.MyMaster.TotalMillisec;
 				}
-				if (num >= this.MyInterruptMcode.MyInterruptDO.DelayTimer)
+				if (trascorso >= this.MyInterruptMcode.MyInterruptDO.DelayTimer)
 				{
 					this.MyInterruptMcode.MyInterruptDO.CurrentTimer = this.MyMaster.TotalMillisec;
-					double num2 = this.MyGestIO.ReadDigitalOut(this.MyInterruptMcode.MyInterruptDO.DO);
+					double uscita = this.MyGestIO.ReadDigitalOut(this.MyInterruptMcode.MyInterruptDO.DO);
 					bool currentState = false;
-					if (num2 == 1.0)
+					if (uscita == 1.0)
 					{
 						currentState = true;
 					}
@@ -3747,7 +3747,7 @@ namespace GalmeNex
 							if (this.MyMaster.MyInterface.NewComp.CompileBlockActive)
 							{
 								int nerr;
-								MelleTia.IsoNs.ErrorCompiler[] array = this.MyMaster.MyInterface.CompileFromBlock(this.MyMaster.MyInterface.LastFileCompiled, out nerr);
+								MelleTia.IsoNs.ErrorCompiler[] errori = this.MyMaster.MyInterface.CompileFromBlock(this.MyMaster.MyInterface.LastFileCompiled, out nerr);
 								this.MyMaster.MyInterface.LoadCode();
 							}
 							this.PreviusLimit -= 10;
@@ -3889,12 +3889,12 @@ namespace GalmeNex
 					{
 						break;
 					}
-					int num = this.MySmussiArchi.TestG33();
-					if (num == 0)
+					int esito = this.MySmussiArchi.TestG33();
+					if (esito == 0)
 					{
 						return true;
 					}
-					if (num == 1)
+					if (esito == 1)
 					{
 						if (this.VarCpu[this.ActualCpu].CompensaUt.TipoG == 0)
 						{
@@ -3903,12 +3903,12 @@ namespace GalmeNex
 					}
 					else
 					{
-						num = this.MySmussiArchi.TestG30();
-						if (num == 0)
+						esito = this.MySmussiArchi.TestG30();
+						if (esito == 0)
 						{
 							return true;
 						}
-						if (num == 1)
+						if (esito == 1)
 						{
 							if (this.VarCpu[this.ActualCpu].CompensaUt.TipoG == 0)
 							{
@@ -3980,11 +3980,11 @@ namespace GalmeNex
 
 		public void InitG30G33()
 		{
-			double num;
-			double num2;
-			this.TotalZeri(out num, out num2);
-			this.VarCpu[this.ActualCpu].LastXIns = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[0]] - num;
-			this.VarCpu[this.ActualCpu].LastYIns = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[1]] - num2;
+			double zeroX;
+			double zeroY;
+			this.TotalZeri(out zeroX, out zeroY);
+			this.VarCpu[this.ActualCpu].LastXIns = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[0]] - zeroX;
+			this.VarCpu[this.ActualCpu].LastYIns = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[1]] - zeroY;
 		}
 
 		private void TestPutG100(int NlineaOut)
@@ -4006,33 +4006,33 @@ namespace GalmeNex
 
 		private bool GoElement()
 		{
-			Axisc axisc = new Axisc();
-			bool flag = false;
-			axisc = this.VarCpu[this.ActualCpu].LhK[0];
-			this.TestPutG100(axisc.Nlinea);
-			if (axisc.m_CodeG == 0)
+			Axisc tratto = new Axisc();
+			bool eseguito = false;
+			tratto = this.VarCpu[this.ActualCpu].LhK[0];
+			this.TestPutG100(tratto.Nlinea);
+			if (tratto.m_CodeG == 0)
 			{
-				flag = this.InterpolaG0(axisc);
+				eseguito = this.InterpolaG0(tratto);
 			}
-			if (axisc.m_CodeG == 1)
+			if (tratto.m_CodeG == 1)
 			{
-				flag = this.InterpolaG1(axisc);
+				eseguito = this.InterpolaG1(tratto);
 			}
-			if (axisc.m_CodeG == 2)
+			if (tratto.m_CodeG == 2)
 			{
-				flag = this.InterpolaG2G3(axisc, 2);
+				eseguito = this.InterpolaG2G3(tratto, 2);
 			}
-			if (axisc.m_CodeG == 3)
+			if (tratto.m_CodeG == 3)
 			{
-				flag = this.InterpolaG2G3(axisc, 3);
+				eseguito = this.InterpolaG2G3(tratto, 3);
 			}
-			if (axisc.m_CodeG == 102)
+			if (tratto.m_CodeG == 102)
 			{
-				flag = this.InterpolaAcq(axisc);
+				eseguito = this.InterpolaAcq(tratto);
 				this.CodeG = this.SaveCodeG;
 			}
 			bool result;
-			if (!flag)
+			if (!eseguito)
 			{
 				Thread.Sleep(1);
 				result = false;
@@ -4044,30 +4044,30 @@ namespace GalmeNex
 					this.ForceAttMove = false;
 					this.VarCpu[this.ActualCpu].AttMov = true;
 				}
-				double num = this.VarCpu[this.ActualCpu].LhK[0].m_Count_I;
-				double num2 = this.VarCpu[this.ActualCpu].LhK[0].m_Count_J;
-				double num3;
-				double num4;
-				this.TotalZeri(out num3, out num4);
-				num += num3;
-				num2 += num4;
-				Axisc axisc2 = new Axisc();
-				axisc2.AxisCounter = new double[this.MyMaster.GetLoadConfig.Nassi];
+				double centroI = this.VarCpu[this.ActualCpu].LhK[0].m_Count_I;
+				double centroJ = this.VarCpu[this.ActualCpu].LhK[0].m_Count_J;
+				double zeroX;
+				double zeroY;
+				this.TotalZeri(out zeroX, out zeroY);
+				centroI += zeroX;
+				centroJ += zeroY;
+				Axisc trattoReale = new Axisc();
+				trattoReale.AxisCounter = new double[this.MyMaster.GetLoadConfig.Nassi];
 				for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 				{
-					axisc2.AxisCounter[i] = (double)this.AxisReal[i];
-					axisc2.AxisCounter[i] /= (double)this.ResQuote;
+					trattoReale.AxisCounter[i] = (double)this.AxisReal[i];
+					trattoReale.AxisCounter[i] /= (double)this.ResQuote;
 				}
-				axisc2.m_Count_I = num;
-				axisc2.m_Count_J = num2;
-				axisc2.m_Count_R = this.VarCpu[this.ActualCpu].LhK[0].m_Count_R;
-				axisc2.IsScarto = this.VarCpu[this.ActualCpu].LhK[0].IsScarto;
-				axisc2.LongWay = this.VarCpu[this.ActualCpu].LhK[0].LongWay;
-				axisc2.m_CodeG = this.VarCpu[this.ActualCpu].LhK[0].m_CodeG;
-				axisc2.m_Count_R = this.VarCpu[this.ActualCpu].LhK[0].m_Count_R;
-				axisc2.Nlinea = this.VarCpu[this.ActualCpu].LhK[0].Nlinea;
-				axisc2.Vel = this.VarCpu[this.ActualCpu].LhK[0].Vel;
-				this.VarCpu[this.ActualCpu].LhK[0] = axisc2;
+				trattoReale.m_Count_I = centroI;
+				trattoReale.m_Count_J = centroJ;
+				trattoReale.m_Count_R = this.VarCpu[this.ActualCpu].LhK[0].m_Count_R;
+				trattoReale.IsScarto = this.VarCpu[this.ActualCpu].LhK[0].IsScarto;
+				trattoReale.LongWay = this.VarCpu[this.ActualCpu].LhK[0].LongWay;
+				trattoReale.m_CodeG = this.VarCpu[this.ActualCpu].LhK[0].m_CodeG;
+				trattoReale.m_Count_R = this.VarCpu[this.ActualCpu].LhK[0].m_Count_R;
+				trattoReale.Nlinea = this.VarCpu[this.ActualCpu].LhK[0].Nlinea;
+				trattoReale.Vel = this.VarCpu[this.ActualCpu].LhK[0].Vel;
+				this.VarCpu[this.ActualCpu].LhK[0] = trattoReale;
 				result = true;
 			}
 			return result;
@@ -4075,49 +4075,49 @@ namespace GalmeNex
 
 		public Axisc NormalizeQuote(Axisc Count)
 		{
-			Axisc axisc = new Axisc();
-			axisc.AxisCounter = new double[Count.AxisCounter.Length];
-			Count.AxisCounter.CopyTo(axisc.AxisCounter, 0);
-			axisc.AfcAnalize = Count.AfcAnalize;
-			axisc.AfcFerma = Count.AfcFerma;
-			axisc.LongWay = Count.LongWay;
-			axisc.m_CodeG = Count.m_CodeG;
-			axisc.m_Count_I = Count.m_Count_I;
-			axisc.m_Count_J = Count.m_Count_J;
-			axisc.m_Count_R = Count.m_Count_R;
-			axisc.Nlinea = Count.Nlinea;
-			axisc.SpaceFrena = Count.SpaceFrena;
-			axisc.Vel = Count.Vel;
+			Axisc quoteNorm = new Axisc();
+			quoteNorm.AxisCounter = new double[Count.AxisCounter.Length];
+			Count.AxisCounter.CopyTo(quoteNorm.AxisCounter, 0);
+			quoteNorm.AfcAnalize = Count.AfcAnalize;
+			quoteNorm.AfcFerma = Count.AfcFerma;
+			quoteNorm.LongWay = Count.LongWay;
+			quoteNorm.m_CodeG = Count.m_CodeG;
+			quoteNorm.m_Count_I = Count.m_Count_I;
+			quoteNorm.m_Count_J = Count.m_Count_J;
+			quoteNorm.m_Count_R = Count.m_Count_R;
+			quoteNorm.Nlinea = Count.Nlinea;
+			quoteNorm.SpaceFrena = Count.SpaceFrena;
+			quoteNorm.Vel = Count.Vel;
 			if (this.AbilitaZeri && !this.SospendiZeriInterno)
 			{
 				for (int i = 0; i < Count.AxisCounter.Length; i++)
 				{
-					axisc.AxisCounter[i] -= this.VarCpu[this.ActualProcess].AxisZeri[this.PuntZeroPezzo[i]].Count[i];
+					quoteNorm.AxisCounter[i] -= this.VarCpu[this.ActualProcess].AxisZeri[this.PuntZeroPezzo[i]].Count[i];
 				}
 			}
 			if (this.AbilitaOffset && !this.SospendiOffsetInterno)
 			{
 				for (int j = 0; j < Count.AxisCounter.Length; j++)
 				{
-					axisc.AxisCounter[j] -= this.VarCpu[this.ActualProcess].AxisOffset[this.VarCpu[this.ActualProcess].PuntOffset].Count[j];
+					quoteNorm.AxisCounter[j] -= this.VarCpu[this.ActualProcess].AxisOffset[this.VarCpu[this.ActualProcess].PuntOffset].Count[j];
 				}
 			}
 			if (this.AttivaCorrG43 && !this.SospendiCorrL)
 			{
-				axisc.AxisCounter[this.VarCpu[0].CorrettoreLungh.QualeAsse] -= this.VarCpu[0].CorrettoreLungh.Lunghezza;
+				quoteNorm.AxisCounter[this.VarCpu[0].CorrettoreLungh.QualeAsse] -= this.VarCpu[0].CorrettoreLungh.Lunghezza;
 			}
 			if (this.SelectHd != -1 && !this.SospendiOffsetTestaInterno)
 			{
 				for (int k = 0; k < Count.AxisCounter.Length; k++)
 				{
-					axisc.AxisCounter[k] -= this.GetParHd(k);
+					quoteNorm.AxisCounter[k] -= this.GetParHd(k);
 				}
 			}
 			if (this.MyMaster.MyExtension != null)
 			{
-				axisc = this.MyMaster.MyExtension.NormalizeQuote(axisc);
+				quoteNorm = this.MyMaster.MyExtension.NormalizeQuote(quoteNorm);
 			}
-			return axisc;
+			return quoteNorm;
 		}
 
 		public void ConvAssi(Axisc Count)
@@ -4166,16 +4166,16 @@ namespace GalmeNex
 			{
 				if (this.AttivaG45)
 				{
-					double value = Count.AxisCounter[this.VarCpu[this.ActualCpu].ParG45.QualeAsse] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].ParG45.QualeAsse];
+					double deltaG45 = Count.AxisCounter[this.VarCpu[this.ActualCpu].ParG45.QualeAsse] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].ParG45.QualeAsse];
 					double parTab = this.GetParTab(1) * (double)this.ResQuote;
-					if (value > 0.0)
+					if (deltaG45 > 0.0)
 					{
 						if (this.VarCpu[this.ActualCpu].ParG45.Senso)
 						{
 							this.CorrezzioneLunghezza = -parTab;
 						}
 					}
-					if (value < 0.0)
+					if (deltaG45 < 0.0)
 					{
 						if (!this.VarCpu[this.ActualCpu].ParG45.Senso)
 						{
@@ -4191,13 +4191,13 @@ namespace GalmeNex
 			}
 			if (this.AttivaCorrL && !this.SospendiCorrL)
 			{
-				double value2 = Count.AxisCounter[this.VarCpu[this.ActualCpu].CorrettoreLungh.QualeAsse] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].CorrettoreLungh.QualeAsse];
-				if (value2 > 0.0 && this.VarCpu[this.ActualCpu].CorrettoreLungh.Senso)
+				double deltaCorrL = Count.AxisCounter[this.VarCpu[this.ActualCpu].CorrettoreLungh.QualeAsse] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].CorrettoreLungh.QualeAsse];
+				if (deltaCorrL > 0.0 && this.VarCpu[this.ActualCpu].CorrettoreLungh.Senso)
 				{
 					this.AxisReal[this.VarCpu[this.ActualCpu].CorrettoreLungh.QualeAsse] -= Convert.ToInt32(this.VarCpu[this.ActualCpu].CorrettoreLungh.Lunghezza * (double)this.ResQuote);
 					this.CorrezzioneLunghezza = -(this.VarCpu[this.ActualCpu].CorrettoreLungh.Lunghezza * (double)this.ResQuote);
 				}
-				if (value2 < 0.0 && !this.VarCpu[this.ActualCpu].CorrettoreLungh.Senso)
+				if (deltaCorrL < 0.0 && !this.VarCpu[this.ActualCpu].CorrettoreLungh.Senso)
 				{
 					this.AxisReal[this.VarCpu[this.ActualCpu].CorrettoreLungh.QualeAsse] += Convert.ToInt32(this.VarCpu[this.ActualCpu].CorrettoreLungh.Lunghezza * (double)this.ResQuote);
 					this.CorrezzioneLunghezza = this.VarCpu[this.ActualCpu].CorrettoreLungh.Lunghezza * (double)this.ResQuote;
@@ -4207,55 +4207,55 @@ namespace GalmeNex
 
 		public void RuotaPunti(int Xi, int Yi, out int Xp, out int Yp)
 		{
-			double num = (double)Xi;
-			num /= (double)this.ResQuote;
-			double num2 = (double)Yi;
-			num2 /= (double)this.ResQuote;
-			double num3 = this.VarCpu[this.ActualCpu].RotPlane.Gradi * 3.1415926535897931 / 180.0;
-			double num4 = this.VarCpu[this.ActualCpu].RotPlane.CentroX;
-			double num5 = this.VarCpu[this.ActualCpu].RotPlane.CentroY;
-			double num6;
-			double num7;
-			this.TotalZeri(out num6, out num7);
-			num4 += num6;
-			num5 += num7;
-			double num8 = num4 + (num - num4) * Math.Cos(num3) - (num2 - num5) * Math.Sin(num3);
-			double num9 = num5 + (num2 - num5) * Math.Cos(num3) + (num - num4) * Math.Sin(num3);
-			num8 *= (double)this.ResQuote;
-			num9 *= (double)this.ResQuote;
-			Xp = Convert.ToInt32(num8);
-			Yp = Convert.ToInt32(num9);
+			double x = (double)Xi;
+			x /= (double)this.ResQuote;
+			double y = (double)Yi;
+			y /= (double)this.ResQuote;
+			double angolo = this.VarCpu[this.ActualCpu].RotPlane.Gradi * 3.1415926535897931 / 180.0;
+			double centroX = this.VarCpu[this.ActualCpu].RotPlane.CentroX;
+			double centroY = this.VarCpu[this.ActualCpu].RotPlane.CentroY;
+			double zeroX;
+			double zeroY;
+			this.TotalZeri(out zeroX, out zeroY);
+			centroX += zeroX;
+			centroY += zeroY;
+			double ruotatoX = centroX + (x - centroX) * Math.Cos(angolo) - (y - centroY) * Math.Sin(angolo);
+			double ruotatoY = centroY + (y - centroY) * Math.Cos(angolo) + (x - centroX) * Math.Sin(angolo);
+			ruotatoX *= (double)this.ResQuote;
+			ruotatoY *= (double)this.ResQuote;
+			Xp = Convert.ToInt32(ruotatoX);
+			Yp = Convert.ToInt32(ruotatoY);
 		}
 
 		public void RuotaPunti(double Xi, double Yi, out double Xp, out double Yp)
 		{
-			double num = this.VarCpu[this.ActualCpu].RotPlane.Gradi * 3.1415926535897931 / 180.0;
-			double num2 = this.VarCpu[this.ActualCpu].RotPlane.CentroX;
-			double num3 = this.VarCpu[this.ActualCpu].RotPlane.CentroY;
-			double num4;
-			double num5;
-			this.TotalZeri(out num4, out num5);
-			num2 += num4;
-			num3 += num5;
-			Xp = num2 + (Xi - num2) * Math.Cos(num) - (Yi - num3) * Math.Sin(num);
-			Yp = num3 + (Yi - num3) * Math.Cos(num) + (Xi - num2) * Math.Sin(num);
+			double angolo = this.VarCpu[this.ActualCpu].RotPlane.Gradi * 3.1415926535897931 / 180.0;
+			double centroX = this.VarCpu[this.ActualCpu].RotPlane.CentroX;
+			double centroY = this.VarCpu[this.ActualCpu].RotPlane.CentroY;
+			double zeroX;
+			double zeroY;
+			this.TotalZeri(out zeroX, out zeroY);
+			centroX += zeroX;
+			centroY += zeroY;
+			Xp = centroX + (Xi - centroX) * Math.Cos(angolo) - (Yi - centroY) * Math.Sin(angolo);
+			Yp = centroY + (Yi - centroY) * Math.Cos(angolo) + (Xi - centroX) * Math.Sin(angolo);
 		}
 
 		public bool ConvCentro(Axisc Count, out int Centrox, out int Centroy, int CodeG)
 		{
 			Centrox = 0;
 			Centroy = 0;
-			double num = Count.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[0]];
-			double num2 = Count.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[1]];
-			double num3;
-			double num4;
-			this.TotalZeri(out num3, out num4);
-			num += num3;
-			num2 += num4;
+			double fineX = Count.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[0]];
+			double fineY = Count.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[1]];
+			double zeroX;
+			double zeroY;
+			this.TotalZeri(out zeroX, out zeroY);
+			fineX += zeroX;
+			fineY += zeroY;
 			if (!this.ForceArcRel || (Count.m_Count_R != 1.7976931348623157E+308 && Count.m_Count_I != 1.7976931348623157E+308))
 			{
-				Centrox += Convert.ToInt32(num3 * (double)this.ResQuote);
-				Centroy += Convert.ToInt32(num4 * (double)this.ResQuote);
+				Centrox += Convert.ToInt32(zeroX * (double)this.ResQuote);
+				Centroy += Convert.ToInt32(zeroY * (double)this.ResQuote);
 			}
 			this.ConvAssi(Count);
 			if (Count.m_Count_R == 1.7976931348623157E+308)
@@ -4271,16 +4271,16 @@ namespace GalmeNex
 				}
 				if (this.MyMaster.EthFastMode)
 				{
-					double num5 = (double)this.AxisReal[this.VarCpu[this.ActualCpu].PianoLav[0]];
-					double num6 = (double)this.AxisReal[this.VarCpu[this.ActualCpu].PianoLav[1]];
-					num5 /= (double)this.ResQuote;
-					num6 /= (double)this.ResQuote;
-					double num7 = (double)Centrox;
-					num7 /= (double)this.ResQuote;
-					double num8 = (double)Centroy;
-					num8 /= (double)this.ResQuote;
-					double num9;
-					if (!this.GetRadius(num7, num8, this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[0]], this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[1]], num, num2, out num9))
+					double realeX = (double)this.AxisReal[this.VarCpu[this.ActualCpu].PianoLav[0]];
+					double realeY = (double)this.AxisReal[this.VarCpu[this.ActualCpu].PianoLav[1]];
+					realeX /= (double)this.ResQuote;
+					realeY /= (double)this.ResQuote;
+					double centroMmX = (double)Centrox;
+					centroMmX /= (double)this.ResQuote;
+					double centroMmY = (double)Centroy;
+					centroMmY /= (double)this.ResQuote;
+					double raggio;
+					if (!this.GetRadius(centroMmX, centroMmY, this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[0]], this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[1]], fineX, fineY, out raggio))
 					{
 						this.RunTimeError = 1017;
 						return false;
@@ -4295,17 +4295,17 @@ namespace GalmeNex
 					double ay = this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[1]];
 					if (this.VarCpu[this.ActualCpu].AttivaRotPlane && !this.VarCpu[this.ActualCpu].SospRotPlane)
 					{
-						this.RuotaPunti(num, num2, out num, out num2);
+						this.RuotaPunti(fineX, fineY, out fineX, out fineY);
 					}
-					double num10;
-					double num11;
-					if (!this.GetCenter(ax, ay, num, num2, Count.m_Count_R, CodeG, Count.LongWay, out num10, out num11))
+					double centroMmX;
+					double centroMmY;
+					if (!this.GetCenter(ax, ay, fineX, fineY, Count.m_Count_R, CodeG, Count.LongWay, out centroMmX, out centroMmY))
 					{
 						this.RunTimeError = 1017;
 						return false;
 					}
-					Centrox = Convert.ToInt32(num10 * (double)this.ResQuote);
-					Centroy = Convert.ToInt32(num11 * (double)this.ResQuote);
+					Centrox = Convert.ToInt32(centroMmX * (double)this.ResQuote);
+					Centroy = Convert.ToInt32(centroMmY * (double)this.ResQuote);
 					return true;
 				}
 				else
@@ -4332,13 +4332,13 @@ namespace GalmeNex
 				return false;
 			}
 			int velRadius = this.GetVelRadius(Count);
-			byte b = this.MyInterpola.GetFunc.Px_ArcTo(velRadius, (byte)CodeG, this.AxisReal, centrox, centroy, Count.Nlinea);
+			byte esito = this.MyInterpola.GetFunc.Px_ArcTo(velRadius, (byte)CodeG, this.AxisReal, centrox, centroy, Count.Nlinea);
 			bool result;
-			if (b == 0)
+			if (esito == 0)
 			{
 				result = false;
 			}
-			else if (b == 1)
+			else if (esito == 1)
 			{
 				if (!this.VarCpu[this.ActualCpu].InterpolaVeloce)
 				{
@@ -4367,48 +4367,48 @@ namespace GalmeNex
 			}
 			else
 			{
-				int num = Count.Vel;
-				int num2;
+				int vel = Count.Vel;
+				int raggio;
 				if (Count.m_Count_R == 1.7976931348623157E+308)
 				{
 					double ax = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[0]];
 					double ay = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[1]];
-					double num3 = Count.AxisCounter[this.VarCpu[0].PianoLav[0]];
-					double num4 = Count.AxisCounter[this.VarCpu[0].PianoLav[1]];
-					double num5;
-					double num6;
-					this.TotalZeri(out num5, out num6);
-					num3 += num5;
-					num4 += num6;
-					int num7;
-					int num8;
-					if (!this.ConvCentro(Count, out num7, out num8, this.CodeG))
+					double fineX = Count.AxisCounter[this.VarCpu[0].PianoLav[0]];
+					double fineY = Count.AxisCounter[this.VarCpu[0].PianoLav[1]];
+					double zeroX;
+					double zeroY;
+					this.TotalZeri(out zeroX, out zeroY);
+					fineX += zeroX;
+					fineY += zeroY;
+					int centrox;
+					int centroy;
+					if (!this.ConvCentro(Count, out centrox, out centroy, this.CodeG))
 					{
 						result = Count.Vel;
 						return result;
 					}
-					double x = (double)num7;
+					double x = (double)centrox;
 					x /= (double)this.ResQuote;
-					double y = (double)num8;
+					double y = (double)centroy;
 					y /= (double)this.ResQuote;
 					if (this.VarCpu[0].AttivaRotPlane && !this.VarCpu[0].SospRotPlane)
 					{
-						this.RuotaPunti(num3, num4, out num3, out num4);
+						this.RuotaPunti(fineX, fineY, out fineX, out fineY);
 					}
-					double num9;
-					this.GetRadius(x, y, ax, ay, num3, num4, out num9);
-					if (double.IsNaN(num9))
+					double raggioMm;
+					this.GetRadius(x, y, ax, ay, fineX, fineY, out raggioMm);
+					if (double.IsNaN(raggioMm))
 					{
 						result = Count.Vel;
 						return result;
 					}
-					num2 = Convert.ToInt32(num9 * (double)this.ResQuote);
+					raggio = Convert.ToInt32(raggioMm * (double)this.ResQuote);
 				}
 				else
 				{
-					num2 = Convert.ToInt32(Count.m_Count_R * (double)this.ResQuote);
+					raggio = Convert.ToInt32(Count.m_Count_R * (double)this.ResQuote);
 				}
-				if (num2 == 0)
+				if (raggio == 0)
 				{
 					result = Count.Vel;
 				}
@@ -4416,30 +4416,30 @@ namespace GalmeNex
 				{
 					if (this.AccRadiusMax > 100)
 					{
-						double num10 = (double)(this.AccRadiusMax - 100);
-						num10 /= 10.0;
-						double num11 = (double)Count.Vel;
-						double num12 = (double)num2;
-						double num13 = num11 * num11 / num12;
-						if (num13 > num10)
+						double accMax = (double)(this.AccRadiusMax - 100);
+						accMax /= 10.0;
+						double velD = (double)Count.Vel;
+						double raggioD = (double)raggio;
+						double accCentr = velD * velD / raggioD;
+						if (accCentr > accMax)
 						{
-							num11 = Math.Sqrt(num10 * num12);
-							num = Convert.ToInt32(num11);
+							velD = Math.Sqrt(accMax * raggioD);
+							vel = Convert.ToInt32(velD);
 						}
 					}
 					else
 					{
-						int num14 = Count.Vel * Count.Vel / num2;
-						if (num14 > this.AccRadiusMax)
+						int accCentr = Count.Vel * Count.Vel / raggio;
+						if (accCentr > this.AccRadiusMax)
 						{
-							num = Convert.ToInt32(Math.Sqrt((double)this.AccRadiusMax * (double)num2));
+							vel = Convert.ToInt32(Math.Sqrt((double)this.AccRadiusMax * (double)raggio));
 						}
 					}
-					if (num < 1)
+					if (vel < 1)
 					{
-						num = 1;
+						vel = 1;
 					}
-					result = num;
+					result = vel;
 				}
 			}
 			return result;
@@ -4558,22 +4558,22 @@ namespace GalmeNex
 
 		private void _GetSingleAcc(Axisc Count)
 		{
-			int num = -1;
+			int asse = -1;
 			for (int i = 0; i < Count.AxisCounter.Length; i++)
 			{
 				if (Count.AxisCounter[i] != this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[i])
 				{
-					num = i;
+					asse = i;
 					break;
 				}
 			}
-			if (num == -1)
+			if (asse == -1)
 			{
 				this.SetAcc(this.AccG0);
 			}
 			else
 			{
-				this.SetAcc(this.MyMaster.GetLoadConfig.AccG0_1[num]);
+				this.SetAcc(this.MyMaster.GetLoadConfig.AccG0_1[asse]);
 			}
 		}
 
@@ -4604,18 +4604,18 @@ namespace GalmeNex
 				}
 				this.TestG49();
 				this.G0inUse = true;
-				int num = this.MyGestGcode.GetCodeGExt();
-				if (num == 1)
+				int codeGExt = this.MyGestGcode.GetCodeGExt();
+				if (codeGExt == 1)
 				{
-					num = -1;
+					codeGExt = -1;
 					this._GetSingleAcc(Count);
 				}
 				else
 				{
 					this.SetAcc(this.AccG0);
 				}
-				byte b = this.MyInterpola.GetFunc.Px_MoveTo(vel, 1, this.AxisReal, Count.Nlinea);
-				if (b == 0)
+				byte esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 1, this.AxisReal, Count.Nlinea);
+				if (esito == 0)
 				{
 					this.SetAcc(this.AccLav);
 					if (this.G0SetInCnc)
@@ -4627,7 +4627,7 @@ namespace GalmeNex
 					this.G0inUse = false;
 					result = false;
 				}
-				else if (b == 1)
+				else if (esito == 1)
 				{
 					this.VarCpu[this.ActualCpu].AttMov = true;
 					result = true;
@@ -4643,39 +4643,39 @@ namespace GalmeNex
 		internal int CalcolaVelG0(Axisc ActualPos)
 		{
 			double[] array = new double[this.MyMaster.GetLoadConfig.Nassi];
-			double[] array2 = new double[this.MyMaster.GetLoadConfig.Nassi];
-			double[] array3 = new double[this.MyMaster.GetLoadConfig.Nassi];
-			double num = 0.0;
-			double num2 = 1.7976931348623157E+308;
-			int[] array4 = new int[this.AxisReal.Length];
-			double[] array5 = new double[this.AxisReal.Length];
-			this.AxisReal.CopyTo(array4, 0);
+			double[] delta = new double[this.MyMaster.GetLoadConfig.Nassi];
+			double[] velAsse = new double[this.MyMaster.GetLoadConfig.Nassi];
+			double lunghezza = 0.0;
+			double velMin = 1.7976931348623157E+308;
+			int[] saveAxisReal = new int[this.AxisReal.Length];
+			double[] quoteFine = new double[this.AxisReal.Length];
+			this.AxisReal.CopyTo(saveAxisReal, 0);
 			this.ConvAssi(ActualPos);
 			for (int i = 0; i < this.AxisReal.Length; i++)
 			{
-				array5[i] = (double)this.AxisReal[i];
-				array5[i] /= (double)this.ResQuote;
+				quoteFine[i] = (double)this.AxisReal[i];
+				quoteFine[i] /= (double)this.ResQuote;
 			}
-			array4.CopyTo(this.AxisReal, 0);
+			saveAxisReal.CopyTo(this.AxisReal, 0);
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				array2[i] = array5[i] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[i];
-				num += array2[i] * array2[i];
+				delta[i] = quoteFine[i] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[i];
+				lunghezza += delta[i] * delta[i];
 			}
-			if (num == 0.0)
+			if (lunghezza == 0.0)
 			{
 				return (int)this._VelMin();
 			}
-			num = Math.Sqrt(num);
+			lunghezza = Math.Sqrt(lunghezza);
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				array3[i] = Math.Abs(num / array2[i] * this.VelMaxAxis[i]);
-				if (array3[i] < num2)
+				velAsse[i] = Math.Abs(lunghezza / delta[i] * this.VelMaxAxis[i]);
+				if (velAsse[i] < velMin)
 				{
-					num2 = array3[i];
+					velMin = velAsse[i];
 				}
 			}
-			double val = num2;
+			double val = velMin;
 			val *= this.TauMicro / 60.0;
 			val *= (double)this.ResFeed;
 			val = val * this.VmaxG0 / 100.0;
@@ -4688,17 +4688,17 @@ namespace GalmeNex
 
 		private double _VelMin()
 		{
-			double num = 1.7976931348623157E+308;
+			double velMin = 1.7976931348623157E+308;
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				if (num > this.VelMaxAxis[i])
+				if (velMin > this.VelMaxAxis[i])
 				{
-					num = this.VelMaxAxis[i];
+					velMin = this.VelMaxAxis[i];
 				}
 			}
-			num *= this.TauMicro / 60.0;
-			num *= (double)this.ResFeed;
-			return num * this.VmaxG0 / 100.0;
+			velMin *= this.TauMicro / 60.0;
+			velMin *= (double)this.ResFeed;
+			return velMin * this.VmaxG0 / 100.0;
 		}
 
 		internal bool CrFuoriPiano(Axisc Count)
@@ -4710,15 +4710,15 @@ namespace GalmeNex
 			}
 			else
 			{
-				double[] array = new double[Count.AxisCounter.Length];
+				double[] quote = new double[Count.AxisCounter.Length];
 				this.ConvAssi(Count);
-				int num = this.VarCpu[0].PianoLav[0];
-				int num2 = this.VarCpu[0].PianoLav[1];
+				int asse1 = this.VarCpu[0].PianoLav[0];
+				int asse2 = this.VarCpu[0].PianoLav[1];
 				for (int i = 0; i < Count.AxisCounter.Length; i++)
 				{
-					array[i] = (double)this.AxisReal[i];
-					array[i] /= (double)this.ResQuote;
-					if (i != num && i != num2 && array[i] != this.VarCpu[0].LastCounter.AxisCounter[i])
+					quote[i] = (double)this.AxisReal[i];
+					quote[i] /= (double)this.ResQuote;
+					if (i != asse1 && i != asse2 && quote[i] != this.VarCpu[0].LastCounter.AxisCounter[i])
 					{
 						return true;
 					}
@@ -4730,22 +4730,22 @@ namespace GalmeNex
 
 		internal bool CrInPiano(Axisc Count)
 		{
-			double[] array = new double[Count.AxisCounter.Length];
+			double[] quote = new double[Count.AxisCounter.Length];
 			this.ConvAssi(Count);
-			int num = this.VarCpu[0].PianoLav[0];
-			int num2 = this.VarCpu[0].PianoLav[1];
-			array[num] = (double)this.AxisReal[num];
-			array[num] /= (double)this.ResQuote;
+			int asse1 = this.VarCpu[0].PianoLav[0];
+			int asse2 = this.VarCpu[0].PianoLav[1];
+			quote[asse1] = (double)this.AxisReal[asse1];
+			quote[asse1] /= (double)this.ResQuote;
 			bool result;
-			if (array[num] != this.VarCpu[0].LastCounter.AxisCounter[num])
+			if (quote[asse1] != this.VarCpu[0].LastCounter.AxisCounter[asse1])
 			{
 				result = true;
 			}
 			else
 			{
-				array[num2] = (double)this.AxisReal[num2];
-				array[num2] /= (double)this.ResQuote;
-				if (array[num2] != this.VarCpu[0].LastCounter.AxisCounter[num2])
+				quote[asse2] = (double)this.AxisReal[asse2];
+				quote[asse2] /= (double)this.ResQuote;
+				if (quote[asse2] != this.VarCpu[0].LastCounter.AxisCounter[asse2])
 				{
 					result = true;
 				}
@@ -4767,71 +4767,71 @@ namespace GalmeNex
 			else
 			{
 				double[] array = new double[this.MyMaster.GetLoadConfig.Nassi];
-				double[] array2 = new double[this.MyMaster.GetLoadConfig.Nassi];
+				double[] delta = new double[this.MyMaster.GetLoadConfig.Nassi];
 				double[] array3 = new double[this.MyMaster.GetLoadConfig.Nassi];
-				double num = 0.0;
-				int[] array4 = new int[this.AxisReal.Length];
-				double[] array5 = new double[this.AxisReal.Length];
-				double[] array6 = new double[this.AxisReal.Length];
-				this.AxisReal.CopyTo(array4, 0);
+				double lunghezza = 0.0;
+				int[] saveAxisReal = new int[this.AxisReal.Length];
+				double[] quoteFine = new double[this.AxisReal.Length];
+				double[] velAsse = new double[this.AxisReal.Length];
+				this.AxisReal.CopyTo(saveAxisReal, 0);
 				this.ConvAssi(ActualPos);
 				for (int i = 0; i < this.AxisReal.Length; i++)
 				{
-					array5[i] = (double)this.AxisReal[i];
-					array5[i] /= (double)this.ResQuote;
+					quoteFine[i] = (double)this.AxisReal[i];
+					quoteFine[i] /= (double)this.ResQuote;
 				}
-				array4.CopyTo(this.AxisReal, 0);
+				saveAxisReal.CopyTo(this.AxisReal, 0);
 				int[] axisGantry = this.MyMaster.GetLoadConfig.AxisGantry;
 				for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 				{
 					if (axisGantry[i] == i)
 					{
-						array2[i] = array5[i] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[i];
-						num += array2[i] * array2[i];
+						delta[i] = quoteFine[i] - this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[i];
+						lunghezza += delta[i] * delta[i];
 					}
 				}
-				if (num == 0.0)
+				if (lunghezza == 0.0)
 				{
 					result = ActualPos.Vel;
 				}
 				else
 				{
-					num = Math.Sqrt(num);
-					double num2 = (double)ActualPos.Vel;
-					num2 /= (double)this.ResFeed;
-					int num3 = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrVper);
-					if (num3 <= 0)
+					lunghezza = Math.Sqrt(lunghezza);
+					double velTratto = (double)ActualPos.Vel;
+					velTratto /= (double)this.ResFeed;
+					int vper = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrVper);
+					if (vper <= 0)
 					{
 						result = ActualPos.Vel;
 					}
 					else
 					{
-						double num4 = (double)num3;
-						num4 /= (double)this.MyMaster.GetLoadConfig.MaxVper;
-						double num5 = 0.0;
+						double fattoreVper = (double)vper;
+						fattoreVper /= (double)this.MyMaster.GetLoadConfig.MaxVper;
+						double percMax = 0.0;
 						for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 						{
 							if (i != this.AxisTang && axisGantry[i] == i)
 							{
-								array6[i] = Math.Abs(array2[i] / num * num2);
-								array6[i] *= 60.0 / this.TauMicro;
-								array6[i] *= num4;
-								double num6 = this.VelMaxAxis[i] * this.VmaxG0 / 100.0;
-								if (array6[i] > num6)
+								velAsse[i] = Math.Abs(delta[i] / lunghezza * velTratto);
+								velAsse[i] *= 60.0 / this.TauMicro;
+								velAsse[i] *= fattoreVper;
+								double velMaxAsse = this.VelMaxAxis[i] * this.VmaxG0 / 100.0;
+								if (velAsse[i] > velMaxAsse)
 								{
-									double num7 = array6[i] / num6;
-									num7 *= 100.0;
-									if (num7 > num5)
+									double perc = velAsse[i] / velMaxAsse;
+									perc *= 100.0;
+									if (perc > percMax)
 									{
-										num5 = num7;
+										percMax = perc;
 									}
 								}
 							}
 						}
-						if (num5 > 0.0)
+						if (percMax > 0.0)
 						{
 							double vel = (double)ActualPos.Vel;
-							vel = vel * 100.0 / num5;
+							vel = vel * 100.0 / percMax;
 							result = (int)vel;
 						}
 						else
@@ -4849,17 +4849,17 @@ namespace GalmeNex
 			this.ResumeG49();
 			Count.Vel = this.CalcolaVelG1(Count);
 			this.ConvAssi(Count);
-			int num = Count.Vel;
+			int vel = Count.Vel;
 			bool result;
 			if (this.ActualCpu == 1)
 			{
 				this.VarCpu[this.ActualCpu].AttMov = true;
-				byte b = this.MyInterpola.GetFunc.Px_MoveTo(num, 1, this.AxisReal, Count.Nlinea);
-				if (b == 0)
+				byte esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 1, this.AxisReal, Count.Nlinea);
+				if (esito == 0)
 				{
 					result = false;
 				}
-				else if (b == 1)
+				else if (esito == 1)
 				{
 					result = true;
 				}
@@ -4871,12 +4871,12 @@ namespace GalmeNex
 			else if (this.TipoInterpLine == 1)
 			{
 				this.VarCpu[0].AttMov = false;
-				byte b = this.MyInterpola.GetFunc.Px_MoveTo(num, 0, this.AxisReal, Count.Nlinea);
-				if (b == 0)
+				byte esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 0, this.AxisReal, Count.Nlinea);
+				if (esito == 0)
 				{
 					result = false;
 				}
-				else if (b == 1)
+				else if (esito == 1)
 				{
 					result = true;
 				}
@@ -4888,12 +4888,12 @@ namespace GalmeNex
 			else if (this.TipoInterpLine == 2)
 			{
 				this.VarCpu[0].AttMov = false;
-				byte b = this.MyInterpola.GetFunc.Px_MoveTo(num, 2, this.AxisReal, Count.Nlinea);
-				if (b == 0)
+				byte esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 2, this.AxisReal, Count.Nlinea);
+				if (esito == 0)
 				{
 					result = false;
 				}
-				else if (b == 1)
+				else if (esito == 1)
 				{
 					result = true;
 				}
@@ -4904,20 +4904,20 @@ namespace GalmeNex
 			}
 			else if (this.TipoInterpLine == 3)
 			{
-				byte b;
+				byte esito;
 				if (!this.CrFuoriPiano(Count))
 				{
-					b = this.MyInterpola.GetFunc.Px_LineTo(num, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_LineTo(vel, this.AxisReal, Count.Nlinea);
 				}
 				else
 				{
-					b = this.MyInterpola.GetFunc.Px_MoveTo(num, 2, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 2, this.AxisReal, Count.Nlinea);
 				}
-				if (b == 255)
+				if (esito == 255)
 				{
-					b = this.MyInterpola.GetFunc.Px_MoveTo(num, 1, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 1, this.AxisReal, Count.Nlinea);
 				}
-				if (b == 1)
+				if (esito == 1)
 				{
 					result = true;
 				}
@@ -4928,36 +4928,36 @@ namespace GalmeNex
 			}
 			else
 			{
-				byte b;
+				byte esito;
 				if (this.CrFuoriPiano(Count))
 				{
-					b = this.MyInterpola.GetFunc.Px_MoveTo(num, 1, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 1, this.AxisReal, Count.Nlinea);
 				}
 				else if (!this.CrInPiano(Count))
 				{
-					b = this.MyInterpola.GetFunc.Px_MoveTo(num, 1, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 1, this.AxisReal, Count.Nlinea);
 				}
 				else if (Count.ForceG65)
 				{
-					b = this.MyInterpola.GetFunc.Px_MoveTo(num, 3, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 3, this.AxisReal, Count.Nlinea);
 				}
 				else if (this.MyVarTang.Fvartang.VelTang == -1.0)
 				{
-					b = this.MyInterpola.GetFunc.Px_MoveTo(num, 3, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 3, this.AxisReal, Count.Nlinea);
 				}
 				else
 				{
-					b = this.MyInterpola.GetFunc.Px_LineTo(num, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_LineTo(vel, this.AxisReal, Count.Nlinea);
 				}
-				if (b == 255)
+				if (esito == 255)
 				{
-					b = this.MyInterpola.GetFunc.Px_MoveTo(num, 1, this.AxisReal, Count.Nlinea);
+					esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 1, this.AxisReal, Count.Nlinea);
 				}
-				if (b == 0)
+				if (esito == 0)
 				{
 					result = false;
 				}
-				else if (b == 1)
+				else if (esito == 1)
 				{
 					if (!this.VarCpu[this.ActualCpu].InterpolaVeloce)
 					{
@@ -4989,16 +4989,16 @@ namespace GalmeNex
 		public bool GetRadius(double Ci, double Cj, double StartX, double StartY, double EndX, double EndY, out double Radius)
 		{
 			Radius = 0.0;
-			double num = this.cl_lenv(Ci - EndX, Cj - EndY);
-			double num2 = this.cl_lenv(Ci - StartX, Cj - StartY);
+			double raggioFine = this.cl_lenv(Ci - EndX, Cj - EndY);
+			double raggioInizio = this.cl_lenv(Ci - StartX, Cj - StartY);
 			bool result;
-			if (Math.Abs(num2 - num) > this.SglR)
+			if (Math.Abs(raggioInizio - raggioFine) > this.SglR)
 			{
 				result = false;
 			}
 			else
 			{
-				Radius = num;
+				Radius = raggioFine;
 				result = true;
 			}
 			return result;
@@ -5008,9 +5008,9 @@ namespace GalmeNex
 		{
 			CentroX = 0.0;
 			CentroY = 0.0;
-			double num = StartX - EndX;
-			double num2 = StartY - EndY;
-			if (num == 0.0 && num2 == 0.0)
+			double dx = StartX - EndX;
+			double dy = StartY - EndY;
+			if (dx == 0.0 && dy == 0.0)
 			{
 				return false;
 			}
@@ -5018,95 +5018,95 @@ namespace GalmeNex
 			{
 				Radius = -Radius;
 			}
-			double num3 = Math.Sqrt(num * num + num2 * num2);
-			num3 /= 2.0;
-			double num5;
-			double num7;
-			double num6;
-			double num9;
-			double num8;
-			double num10 = num3 - Math.Abs(Radius);
-			if (num10 > this.SglR)
+			double semiCorda = Math.Sqrt(dx * dx + dy * dy);
+			semiCorda /= 2.0;
+			double alfa;
+			double ang;
+			double angCorda;
+			double yCentro;
+			double xCentro;
+			double scarto = semiCorda - Math.Abs(Radius);
+			if (scarto > this.SglR)
 			{
 				return false;
 			}
-			double num4 = num3 / Radius;
-			if (num4 > 1.0)
+			double sinAlfa = semiCorda / Radius;
+			if (sinAlfa > 1.0)
 			{
-				num4 = 1.0;
+				sinAlfa = 1.0;
 			}
-			if (num4 < -1.0)
+			if (sinAlfa < -1.0)
 			{
-				num4 = -1.0;
+				sinAlfa = -1.0;
 			}
-			num5 = Math.Asin(num4);
-			num6 = Math.Atan2(num, num2);
+			alfa = Math.Asin(sinAlfa);
+			angCorda = Math.Atan2(dx, dy);
 			if (TypeG == 2)
 			{
-				num7 = num5 - num6;
-				num8 = StartX - Radius * Math.Cos(num7);
-				num9 = StartY - Radius * Math.Sin(num7);
+				ang = alfa - angCorda;
+				xCentro = StartX - Radius * Math.Cos(ang);
+				yCentro = StartY - Radius * Math.Sin(ang);
 			}
 			else
 			{
-				num7 = num5 + num6;
-				num8 = StartX + Radius * Math.Cos(num7);
-				num9 = StartY - Radius * Math.Sin(num7);
+				ang = alfa + angCorda;
+				xCentro = StartX + Radius * Math.Cos(ang);
+				yCentro = StartY - Radius * Math.Sin(ang);
 			}
 			if (this.VarCpu[this.ActualCpu].ScambioXY)
 			{
-				num = num8;
-				num8 = num9;
-				num9 = num;
+				dx = xCentro;
+				xCentro = yCentro;
+				yCentro = dx;
 			}
-			CentroX = num8;
-			CentroY = num9;
+			CentroX = xCentro;
+			CentroY = yCentro;
 			return true;
 		}
 
 		private double cl_lenv(double ddx, double ddy)
 		{
-			double num = Math.Atan2(ddy, ddx);
+			double ang = Math.Atan2(ddy, ddx);
 			double result;
 			if (Math.Abs(ddx) <= Math.Abs(ddy))
 			{
-				result = Math.Abs(ddy / Math.Sin(num));
+				result = Math.Abs(ddy / Math.Sin(ang));
 			}
 			else
 			{
-				result = Math.Abs(ddx / Math.Cos(num));
+				result = Math.Abs(ddx / Math.Cos(ang));
 			}
 			return result;
 		}
 
 		private double Modulo(double V, double M)
 		{
-			double num = V % M;
-			if (num < 0.0)
+			double resto = V % M;
+			if (resto < 0.0)
 			{
-				num += M;
+				resto += M;
 			}
-			return num;
+			return resto;
 		}
 
 		internal double CalcAng(double StartX, double StartY, double EndX, double EndY)
 		{
-			double num = Math.Atan2(EndY - StartY, EndX - StartX);
-			num = num * 180.0 / 3.1415926535897931;
-			num = this.Modulo(num, 360.0);
-			double num2 = num - this.Modulo(this.LastAng, 360.0);
-			double num3 = num;
-			if (num2 > 180.0)
+			double ang = Math.Atan2(EndY - StartY, EndX - StartX);
+			ang = ang * 180.0 / 3.1415926535897931;
+			ang = this.Modulo(ang, 360.0);
+			double delta = ang - this.Modulo(this.LastAng, 360.0);
+			double nuovoAng = ang;
+			if (delta > 180.0)
 			{
-				num2 -= 360.0;
+				delta -= 360.0;
 			}
-			if (num2 < -180.0)
+			if (delta < -180.0)
 			{
-				num2 += 360.0;
+				delta += 360.0;
 			}
-			num3 = this.LastAng + num2;
-			this.LastAng = num3;
-			return num3;
+			nuovoAng = this.LastAng + delta;
+			this.LastAng = nuovoAng;
+			return nuovoAng;
 		}
 
 		internal double CalcModule(double Ang)
@@ -5119,34 +5119,34 @@ namespace GalmeNex
 			else
 			{
 				Ang = this.Modulo(Ang, 360.0);
-				double num = Ang - this.Modulo(this.LastAng, 360.0);
+				double delta = Ang - this.Modulo(this.LastAng, 360.0);
 				double lastAng = Ang;
 				if (this.ModuloAsse.Mode == 1 || this.ModuloAsse.Mode == 4)
 				{
-					if (num > 180.0)
+					if (delta > 180.0)
 					{
-						num -= 360.0;
+						delta -= 360.0;
 					}
-					if (num < -180.0)
+					if (delta < -180.0)
 					{
-						num += 360.0;
+						delta += 360.0;
 					}
 				}
 				if (this.ModuloAsse.Mode == 2)
 				{
-					if (num < 0.0)
+					if (delta < 0.0)
 					{
-						num += 360.0;
+						delta += 360.0;
 					}
 				}
 				if (this.ModuloAsse.Mode == 3)
 				{
-					if (num > 0.0)
+					if (delta > 0.0)
 					{
-						num -= 360.0;
+						delta -= 360.0;
 					}
 				}
-				lastAng = this.LastAng + num;
+				lastAng = this.LastAng + delta;
 				this.LastAng = lastAng;
 				result = lastAng;
 			}
@@ -5189,8 +5189,8 @@ namespace GalmeNex
 			}
 			double endX = Tmp[Index].AxisCounter[i];
 			double endY = Tmp[Index].AxisCounter[j];
-			double num = this.CalcAng(startX, startY, endX, endY);
-			Tmp[Index].AxisCounter[this.AxisTang] = num;
+			double ang = this.CalcAng(startX, startY, endX, endY);
+			Tmp[Index].AxisCounter[this.AxisTang] = ang;
 		}
 
 		public int GetAsseZ
@@ -5208,26 +5208,26 @@ namespace GalmeNex
 				}
 				else
 				{
-					int num = 2;
+					int asseZ = 2;
 					if (this.VarCpu[0].PianoLav[0] == 0 && this.VarCpu[0].PianoLav[1] == 1)
 					{
-						num = 2;
+						asseZ = 2;
 					}
 					if (this.VarCpu[0].PianoLav[0] == 1 && this.VarCpu[0].PianoLav[1] == 2)
 					{
-						num = 0;
+						asseZ = 0;
 					}
 					if (this.VarCpu[0].PianoLav[0] == 0 && this.VarCpu[0].PianoLav[1] == 2)
 					{
-						num = 1;
+						asseZ = 1;
 					}
-					if (this.AxisTang == num)
+					if (this.AxisTang == asseZ)
 					{
 						result = -1;
 					}
 					else
 					{
-						result = num;
+						result = asseZ;
 					}
 				}
 				return result;
@@ -5252,10 +5252,10 @@ namespace GalmeNex
 			this.MyNurbs.Nurbs();
 			if (this.MyNoise.Fnoise.FineNoise)
 			{
-				bool fineNoise = this.MyNoise.Fnoise.UseNoise;
+				bool useNoise = this.MyNoise.Fnoise.UseNoise;
 				this.MyNoise.Fnoise.UseNoise = true;
 				this.MyNoise.Noise();
-				this.MyNoise.Fnoise.UseNoise = fineNoise;
+				this.MyNoise.Fnoise.UseNoise = useNoise;
 			}
 			this.MyVarTang.VarTang();
 			this.MyAfc.AfcAnalize();
@@ -5265,10 +5265,10 @@ namespace GalmeNex
 
 		internal double GetLenTratto(double StartX, double StartY, double StartZ, double Oldx, double Oldy, double Oldz)
 		{
-			double num = StartX - Oldx;
-			double num2 = StartY - Oldy;
-			double num3 = StartZ - Oldz;
-			return Math.Sqrt(num * num + num2 * num2 + num3 * num3);
+			double dx = StartX - Oldx;
+			double dy = StartY - Oldy;
+			double dz = StartZ - Oldz;
+			return Math.Sqrt(dx * dx + dy * dy + dz * dz);
 		}
 
 		public void ResetAllFlag()
@@ -5335,8 +5335,8 @@ namespace GalmeNex
 
 		private void GestTimer()
 		{
-			int num = this.MyMaster.TotalMillisec - this.TempoOld;
-			if (num == 0)
+			int trascorso = this.MyMaster.TotalMillisec - this.TempoOld;
+			if (trascorso == 0)
 			{
 				return;
 			}
@@ -5344,7 +5344,7 @@ namespace GalmeNex
 			{
 				if (this.TimerIsoNs[i] != 0)
 				{
-					this.TimerIsoNs[i] -= num;
+					this.TimerIsoNs[i] -= trascorso;
 				}
 				if (this.TimerIsoNs[i] < 0)
 				{
@@ -5353,10 +5353,10 @@ namespace GalmeNex
 			}
 			if (this.TimerWait.Enable)
 			{
-				num = this.MyMaster.TotalMillisec - this.TimerWait.TempoOld;
+				trascorso = this.MyMaster.TotalMillisec - this.TimerWait.TempoOld;
 				if (this.TimerWait.Tempo > 0)
 				{
-					this.TimerWait.Tempo -= num;
+					this.TimerWait.Tempo -= trascorso;
 				}
 				if (this.TimerWait.Tempo < 0)
 				{
@@ -5369,12 +5369,12 @@ namespace GalmeNex
 
 		private void GestTimerData()
 		{
-			int num = this.MyMaster.TotalMillisec - this.TempoOldData;
+			int trascorso = this.MyMaster.TotalMillisec - this.TempoOldData;
 			if (this.MacroInRun)
 			{
-				num = this.MyMaster.GetLoadConfig.TimerScanner;
+				trascorso = this.MyMaster.GetLoadConfig.TimerScanner;
 			}
-			if (num < this.MyMaster.GetLoadConfig.TimerScanner)
+			if (trascorso < this.MyMaster.GetLoadConfig.TimerScanner)
 			{
 				return;
 			}
@@ -5431,12 +5431,12 @@ namespace GalmeNex
 			}
 			else
 			{
-				int num = this.VarCpu[0].AddrMpause;
+				int addrMpause = this.VarCpu[0].AddrMpause;
 				if (this.PauseMode == 1 || this.PauseMode > 2)
 				{
-					num = -1;
+					addrMpause = -1;
 				}
-				if (this.VarCpu[0].PauseFromUser == 1 && num == -1)
+				if (this.VarCpu[0].PauseFromUser == 1 && addrMpause == -1)
 				{
 					if (this.PauseFromG80 != -1)
 					{
@@ -5452,14 +5452,14 @@ namespace GalmeNex
 					this.SaveValProcess();
 					result = true;
 				}
-				else if (this.VarCpu[0].PauseFromUser == 1 && num != -1)
+				else if (this.VarCpu[0].PauseFromUser == 1 && addrMpause != -1)
 				{
 					this.ActualCpu = 1;
 					this.SetInitialCountCpu1();
 					this.ResetAllFlag();
 					this.SaveValProcess();
 					this.StopPause = true;
-					this.MyGestIstr.IstrGosub(num);
+					this.MyGestIstr.IstrGosub(addrMpause);
 					this.VarCpu[0].PauseFromUser = 0;
 					result = false;
 				}
@@ -5501,12 +5501,12 @@ namespace GalmeNex
 
 		internal void GetCommand()
 		{
-			int num = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrCmd);
-			if (num == 0)
+			int comando = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrCmd);
+			if (comando == 0)
 			{
 				return;
 			}
-			this.WriteCommand(num);
+			this.WriteCommand(comando);
 		}
 
 		private void CkProcessOne()
@@ -5566,14 +5566,14 @@ namespace GalmeNex
 			{
 				return;
 			}
-			int[] array = new int[8];
+			int[] allarmi = new int[8];
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.GruppiAllarm; i++)
 			{
-				array[i] = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrAllarmi + i);
+				allarmi[i] = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrAllarmi + i);
 			}
-			bool flag;
-			string[] cnError = this.MyMaster.GetLoadConfig.GetCnError(array, out flag);
-			if (flag)
+			bool isWarning;
+			string[] cnError = this.MyMaster.GetLoadConfig.GetCnError(allarmi, out isWarning);
+			if (isWarning)
 			{
 				if (this.AttesaAcq)
 				{
@@ -5717,13 +5717,13 @@ namespace GalmeNex
 
 		internal int[] CopyGantry(int[] Quote)
 		{
-			int[] array = new int[Quote.Length];
+			int[] quoteGantry = new int[Quote.Length];
 			int[] axisGantry = this.MyMaster.GetLoadConfig.AxisGantry;
 			for (int i = 0; i < Quote.Length; i++)
 			{
-				array[i] = Quote[axisGantry[i]];
+				quoteGantry[i] = Quote[axisGantry[i]];
 			}
-			return array;
+			return quoteGantry;
 		}
 
 		private void GetQuoteTeorForCalcTime()
@@ -5800,10 +5800,10 @@ namespace GalmeNex
 			{
 				return;
 			}
-			int[] array = this.MyMaster.GetLink.GetVeryLink.ReadInt32Memory(this.MyFixed.GetIngVrt, this.MyMaster.GetLoadConfig.GruppiInput);
+			int[] ingressi = this.MyMaster.GetLink.GetVeryLink.ReadInt32Memory(this.MyFixed.GetIngVrt, this.MyMaster.GetLoadConfig.GruppiInput);
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.GruppiInput; i++)
 			{
-				this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrIngVrt + i, array[i]);
+				this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrIngVrt + i, ingressi[i]);
 			}
 		}
 
@@ -5822,30 +5822,30 @@ namespace GalmeNex
 
 		private void GetVper()
 		{
-			int num;
+			int valore;
 			if (!this.EnableExtJog)
 			{
-				num = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetVper);
-				this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrVper, num);
+				valore = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetVper);
+				this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrVper, valore);
 			}
 			else
 			{
 				if (!this.ToggleVp)
 				{
-					num = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetVper);
-					this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrVper, num);
+					valore = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetVper);
+					this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrVper, valore);
 				}
 				else
 				{
-					int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.AddrAxisSelect);
-					num = (veryLink & 65535);
-					if (num >= 256)
+					int regAxisSelect = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.AddrAxisSelect);
+					valore = (regAxisSelect & 65535);
+					if (valore >= 256)
 					{
-						num -= 256;
+						valore -= 256;
 					}
-					this.MyMaster.AxisSelect = num;
-					num = veryLink >> 16;
-					this.MyMaster.MoltVol = num;
+					this.MyMaster.AxisSelect = valore;
+					valore = regAxisSelect >> 16;
+					this.MyMaster.MoltVol = valore;
 				}
 				this.ToggleVp = !this.ToggleVp;
 			}
@@ -5858,28 +5858,28 @@ namespace GalmeNex
 				return;
 			}
 			int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.FixedRealFeed);
-			double num = (double)veryLink;
-			num *= 60.0 / this.TauMicro;
-			double num2 = (double)this.ResQuote / 1000.0;
-			num /= num2;
-			this.MyMaster.TempRFeed = Convert.ToInt32(num);
+			double feed = (double)veryLink;
+			feed *= 60.0 / this.TauMicro;
+			double fattoreRes = (double)this.ResQuote / 1000.0;
+			feed /= fattoreRes;
+			this.MyMaster.TempRFeed = Convert.ToInt32(feed);
 		}
 
 		internal void GetStatus()
 		{
-			int num;
+			int statusCn;
 			if (this.MyFixed.StringHmessage == 0)
 			{
-				num = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetAddrStatus1);
+				statusCn = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetAddrStatus1);
 			}
 			else
 			{
-				int[] array = new int[3];
-				array = this.MyMaster.GetLink.GetVeryLink.ReadInt32Memory(this.MyFixed.GetAddrStatus1, 3);
-				num = array[0];
-				this.MyMaster.ExtStatusWord = array[2];
+				int[] statusWords = new int[3];
+				statusWords = this.MyMaster.GetLink.GetVeryLink.ReadInt32Memory(this.MyFixed.GetAddrStatus1, 3);
+				statusCn = statusWords[0];
+				this.MyMaster.ExtStatusWord = statusWords[2];
 			}
-			if ((num & this.BIT_STATUS_RUN_SH) == this.BIT_STATUS_RUN_SH)
+			if ((statusCn & this.BIT_STATUS_RUN_SH) == this.BIT_STATUS_RUN_SH)
 			{
 				this.RunCn = true;
 			}
@@ -5887,7 +5887,7 @@ namespace GalmeNex
 			{
 				this.RunCn = false;
 			}
-			if ((num & this.BIT_STATUS_PAUSE_SH) == this.BIT_STATUS_PAUSE_SH)
+			if ((statusCn & this.BIT_STATUS_PAUSE_SH) == this.BIT_STATUS_PAUSE_SH)
 			{
 				this.PauseCn = true;
 			}
@@ -5895,7 +5895,7 @@ namespace GalmeNex
 			{
 				this.PauseCn = false;
 			}
-			if ((num & this.BIT_STATUS_ERROR_SH) == this.BIT_STATUS_ERROR_SH)
+			if ((statusCn & this.BIT_STATUS_ERROR_SH) == this.BIT_STATUS_ERROR_SH)
 			{
 				this.SetBitStatus(2, true);
 			}
@@ -5903,7 +5903,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(2, false);
 			}
-			if ((num & this.BIT_STATUS_MOVE_SH) == this.BIT_STATUS_MOVE_SH)
+			if ((statusCn & this.BIT_STATUS_MOVE_SH) == this.BIT_STATUS_MOVE_SH)
 			{
 				this.SetBitStatus(3, true);
 			}
@@ -5911,7 +5911,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(3, false);
 			}
-			if ((num & this.BIT_STATUS_EXTRUN_SH) == this.BIT_STATUS_EXTRUN_SH)
+			if ((statusCn & this.BIT_STATUS_EXTRUN_SH) == this.BIT_STATUS_EXTRUN_SH)
 			{
 				this.SetBitStatus(5, true);
 			}
@@ -5919,7 +5919,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(5, false);
 			}
-			if ((num & this.BIT_STATUS_EXTSTOP_SH) == this.BIT_STATUS_EXTSTOP_SH)
+			if ((statusCn & this.BIT_STATUS_EXTSTOP_SH) == this.BIT_STATUS_EXTSTOP_SH)
 			{
 				this.SetBitStatus(11, true);
 			}
@@ -5927,7 +5927,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(11, false);
 			}
-			if ((num & this.BIT_STATUS_EXTPAUSE_SH) == this.BIT_STATUS_EXTPAUSE_SH)
+			if ((statusCn & this.BIT_STATUS_EXTPAUSE_SH) == this.BIT_STATUS_EXTPAUSE_SH)
 			{
 				this.SetBitStatus(13, true);
 			}
@@ -5935,7 +5935,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(13, false);
 			}
-			if ((num & this.BIT_STATUS_ACQ_OK_SH) == this.BIT_STATUS_ACQ_OK_SH)
+			if ((statusCn & this.BIT_STATUS_ACQ_OK_SH) == this.BIT_STATUS_ACQ_OK_SH)
 			{
 				this.SetBitStatus(14, true);
 			}
@@ -5943,7 +5943,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(14, false);
 			}
-			if ((num & this.BIT_STATUS_POTVPER_SH) == this.BIT_STATUS_POTVPER_SH)
+			if ((statusCn & this.BIT_STATUS_POTVPER_SH) == this.BIT_STATUS_POTVPER_SH)
 			{
 				this.SetBitStatus(6, true);
 			}
@@ -5951,7 +5951,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(6, false);
 			}
-			if ((num & this.BIT_STATUS_M_INCORSO_SH) == this.BIT_STATUS_M_INCORSO_SH)
+			if ((statusCn & this.BIT_STATUS_M_INCORSO_SH) == this.BIT_STATUS_M_INCORSO_SH)
 			{
 				this.SetBitStatus(9, true);
 			}
@@ -5959,7 +5959,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(9, false);
 			}
-			if ((num & this.BIT_STATUS_CMD_INCORSO_SH) == this.BIT_STATUS_CMD_INCORSO_SH)
+			if ((statusCn & this.BIT_STATUS_CMD_INCORSO_SH) == this.BIT_STATUS_CMD_INCORSO_SH)
 			{
 				this.SetBitStatus(10, true);
 			}
@@ -5967,7 +5967,7 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(10, false);
 			}
-			if ((num & this.BIT_STATUS_ABSREL_SH) == this.BIT_STATUS_ABSREL_SH)
+			if ((statusCn & this.BIT_STATUS_ABSREL_SH) == this.BIT_STATUS_ABSREL_SH)
 			{
 				this.SetBitStatus(8, true);
 			}
@@ -5975,13 +5975,13 @@ namespace GalmeNex
 			{
 				this.SetBitStatus(8, false);
 			}
-			int num2 = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrStatus);
-			num2 &= 16383;
-			uint num3 = (uint)num;
-			num3 &= 4294950912u;
-			num = (int)num3;
-			num2 |= num;
-			this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrStatus, num2);
+			int status = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrStatus);
+			status &= 16383;
+			uint bitsCn = (uint)statusCn;
+			bitsCn &= 4294950912u;
+			statusCn = (int)bitsCn;
+			status |= statusCn;
+			this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrStatus, status);
 		}
 
 		private void GetAllarmCn()
