@@ -56,9 +56,9 @@ namespace GalmeNex
 
 		public bool ForceArcRel = false;
 
-		public double[] AxesRatio = new double[9];
+		public double[] AxesRatio = new double[MAX_AXIS];
 
-		public double[] AxesRatioCenter = new double[9];
+		public double[] AxesRatioCenter = new double[MAX_AXIS];
 
 		public Vcpu.DPutTratti MyPutTratti;
 
@@ -224,7 +224,7 @@ namespace GalmeNex
 
 		public const int ERROR_FILE_ZERI_CORRUPT = 1110;
 
-		public Vcpu.DGestCommand[] GestCommand = new Vcpu.DGestCommand[74];
+		public Vcpu.DGestCommand[] GestCommand = new Vcpu.DGestCommand[MAX_COMMAND];
 
 		private IList<int> ListBreakPoint = new List<int>();
 
@@ -468,7 +468,7 @@ namespace GalmeNex
 
 		internal const int EVENTS_PUMP_BUFFER = 20;
 
-		internal int[] EventsPump = new int[20];
+		internal int[] EventsPump = new int[EVENTS_PUMP_BUFFER];
 
 		internal int _PuntReadEventsPump;
 
@@ -528,9 +528,9 @@ namespace GalmeNex
 
 		internal int[] FirstLimitP;
 
-		public int[] VarInt32 = new int[2000];
+		public int[] VarInt32 = new int[MAX_VAR_INT32];
 
-		public int[] TimerIsoNs = new int[10];
+		public int[] TimerIsoNs = new int[MAX_TIMER];
 
 		private bool _Trigger60000 = false;
 
@@ -720,7 +720,7 @@ namespace GalmeNex
 
 		private int TabHdSelect = -1;
 
-		public int[] PuntZeroPezzo = new int[9];
+		public int[] PuntZeroPezzo = new int[MAX_AXIS];
 
 		internal List<Posiz> MyPosiz = new List<Posiz>();
 
@@ -746,7 +746,7 @@ namespace GalmeNex
 
 		private bool SaveStatoVper;
 
-		internal int[] ScambioAssi = new int[9];
+		internal int[] ScambioAssi = new int[MAX_AXIS];
 
 		internal int StatoCompileBl = 0;
 
@@ -851,10 +851,10 @@ namespace GalmeNex
 			this.AttivaG45 = false;
 			this.AttivaCorrL = false;
 			this.SospendiCorrL = false;
-			this.VarCpu[0].AxisZeri = new Vcpu.OffsZeri[256];
-			this.VarCpu[1].AxisZeri = new Vcpu.OffsZeri[256];
-			this.VarCpu[0].AxisOffset = new Vcpu.OffsZeri[256];
-			this.VarCpu[1].AxisOffset = new Vcpu.OffsZeri[256];
+			this.VarCpu[0].AxisZeri = new Vcpu.OffsZeri[MAX_ZERI];
+			this.VarCpu[1].AxisZeri = new Vcpu.OffsZeri[MAX_ZERI];
+			this.VarCpu[0].AxisOffset = new Vcpu.OffsZeri[MAX_ZERI];
+			this.VarCpu[1].AxisOffset = new Vcpu.OffsZeri[MAX_ZERI];
 			this.VarCpu[0].PuntOffset = 0;
 			this.VarCpu[1].PuntOffset = 0;
 			this.VarCpu[0].AttivaRotPlane = false;
@@ -863,8 +863,8 @@ namespace GalmeNex
 			this.VarCpu[1].SospRotPlane = false;
 			this.VarCpu[0].CodeMem = null;
 			this.VarCpu[1].CodeMem = new byte[100000];
-			this.VarCpu[0].VarIsoNs = new double[32768];
-			this.VarCpu[1].VarIsoNs = new double[32768];
+			this.VarCpu[0].VarIsoNs = new double[MAX_VAR_ISO_NS];
+			this.VarCpu[1].VarIsoNs = new double[MAX_VAR_ISO_NS];
 			this.BIT_STATUS_RUN_SH = bit;
 			this.BIT_STATUS_ERROR_SH = bit << 1;
 			this.BIT_STATUS_MOVE_SH = bit << 2;
@@ -884,7 +884,7 @@ namespace GalmeNex
 			this._QuoteTeor = new int[this.MyMaster.GetLoadConfig.Nassi];
 			this.VelMaxAxis = new double[this.MyMaster.GetLoadConfig.Nassi];
 			this.IVelMaxAxis = new int[this.MyMaster.GetLoadConfig.Nassi];
-			for (int j = 0; j < 256; j++)
+			for (int j = 0; j < MAX_ZERI; j++)
 			{
 				this.VarCpu[0].AxisZeri[j].Count = new double[this.MyMaster.GetLoadConfig.Nassi];
 				this.VarCpu[1].AxisZeri[j].Count = new double[this.MyMaster.GetLoadConfig.Nassi];
@@ -935,7 +935,7 @@ namespace GalmeNex
 				this.SecondLimitP[l] = int.MinValue;
 			}
 			this.VarCpu[this.ActualCpu].CountAxis.m_CodeG = 0;
-			for (int m = 0; m < 2000; m++)
+			for (int m = 0; m < MAX_VAR_INT32; m++)
 			{
 				this.VarInt32[m] = 0;
 			}
@@ -1416,7 +1416,7 @@ namespace GalmeNex
 			}
 			set
 			{
-				if (value < 0 || value >= 256)
+				if (value < 0 || value >= MAX_ZERI)
 				{
 					throw new Exception("Value : " + value.ToString() + " Incorrect..");
 				}
@@ -1526,12 +1526,12 @@ namespace GalmeNex
 				{
 					if (AxisReal[i] < this.LimitN[i])
 					{
-						this.RunTimeError = 1064 + i;
+						this.RunTimeError = ERROR_PREVIUS_LIMIT_N_X + i;
 						return false;
 					}
 					if (AxisReal[i] > this.LimitP[i])
 					{
-						this.RunTimeError = 1073 + i;
+						this.RunTimeError = ERROR_PREVIUS_LIMIT_P_X + i;
 						return false;
 					}
 				}
@@ -1550,7 +1550,7 @@ namespace GalmeNex
 			for (int j = 0; j < this.MyFileZeri.Count; j++)
 			{
 				textWriter.WriteLine("INDEX");
-				for (int k = 0; k < 9; k++)
+				for (int k = 0; k < MAX_AXIS; k++)
 				{
 					textWriter.WriteLine(this.MyFileZeri[j].Axis[k]);
 				}
@@ -2004,18 +2004,18 @@ namespace GalmeNex
 
 		private void SetFixedAddr()
 		{
-			this.VarInt32[0] = 256;
-			this.VarInt32[1] = 258;
-			this.VarInt32[2] = 266;
-			this.VarInt32[3] = 274;
-			this.VarInt32[4] = 283;
-			this.VarInt32[5] = 293;
-			this.VarInt32[6] = 303;
-			this.VarInt32[7] = 312;
-			this.VarInt32[8] = 343;
-			this.VarInt32[14] = 1150;
-			this.VarInt32[16] = 351;
-			this.VarInt32[19] = 352;
+			this.VarInt32[0] = PT_STATUS;
+			this.VarInt32[1] = PT_INGVRT;
+			this.VarInt32[2] = PT_OUTVRT;
+			this.VarInt32[3] = PT_QUOTET;
+			this.VarInt32[4] = PT_QUOTER;
+			this.VarInt32[5] = PT_ZERI;
+			this.VarInt32[6] = PT_OFFSET;
+			this.VarInt32[7] = PT_GENERIC;
+			this.VarInt32[8] = PT_ALLARMI;
+			this.VarInt32[14] = PT_PARMAC;
+			this.VarInt32[16] = PT_VPER;
+			this.VarInt32[19] = PT_TESTE;
 		}
 
 		private void AllocDelegateCommand()
@@ -2236,7 +2236,7 @@ namespace GalmeNex
 			double result;
 			if (this.TabUtSelect == -1)
 			{
-				this.RunTimeError = 1016;
+				this.RunTimeError = ERROR_NTAB_UT;
 				result = 0.0;
 			}
 			else
@@ -2244,7 +2244,7 @@ namespace GalmeNex
 				double[] parTab = this.MyMaster.GetLoadConfig.GetParTab(this.TabUtSelect);
 				if (Index >= parTab.Length || Index < 0)
 				{
-					this.RunTimeError = 1015;
+					this.RunTimeError = ERROR_PAR_UT;
 					result = 0.0;
 				}
 				else
@@ -2260,7 +2260,7 @@ namespace GalmeNex
 			double result;
 			if (this.TabHdSelect == -1)
 			{
-				this.RunTimeError = 1024;
+				this.RunTimeError = ERROR_NTAB_HD;
 				result = 0.0;
 			}
 			else
@@ -2268,7 +2268,7 @@ namespace GalmeNex
 				double[] parTHead = this.MyMaster.GetLoadConfig.GetParTHead(this.TabHdSelect);
 				if (Index >= parTHead.Length || Index < 0)
 				{
-					this.RunTimeError = 1015;
+					this.RunTimeError = ERROR_PAR_UT;
 					result = 0.0;
 				}
 				else
@@ -2282,10 +2282,10 @@ namespace GalmeNex
 		private void CreateFileZeri()
 		{
 			List<string> righe = new List<string>();
-			for (int i = 0; i < 256; i++)
+			for (int i = 0; i < MAX_ZERI; i++)
 			{
 				righe.Add("INDEX");
-				for (int j = 0; j < 9; j++)
+				for (int j = 0; j < MAX_AXIS; j++)
 				{
 					righe.Add("0");
 				}
@@ -2427,7 +2427,7 @@ namespace GalmeNex
 		{
 			get
 			{
-				return this.ReadBitStatus(1);
+				return this.ReadBitStatus(BIT_STATUS_RUN);
 			}
 		}
 
@@ -2435,7 +2435,7 @@ namespace GalmeNex
 		{
 			get
 			{
-				return this.ReadBitStatus(4);
+				return this.ReadBitStatus(BIT_STATUS_PAUSE);
 			}
 		}
 
@@ -2443,7 +2443,7 @@ namespace GalmeNex
 		{
 			get
 			{
-				return this.ReadBitStatus(2);
+				return this.ReadBitStatus(BIT_STATUS_ERROR);
 			}
 		}
 
@@ -2459,7 +2459,7 @@ namespace GalmeNex
 		{
 			get
 			{
-				return this.ReadBitStatus(9);
+				return this.ReadBitStatus(BIT_STATUS_M_INCORSO);
 			}
 		}
 
@@ -2467,11 +2467,11 @@ namespace GalmeNex
 		{
 			get
 			{
-				if (this.MyCpuCore.TypeRun == 0 && this._ForceReadStatus)
+				if (this.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_NORMAL && this._ForceReadStatus)
 				{
 					this.GetStatus();
 				}
-				bool cmdInRun = this.ReadBitStatus(10);
+				bool cmdInRun = this.ReadBitStatus(BIT_STATUS_CMD_INCORSO);
 				this._ForceReadStatus = cmdInRun;
 				return cmdInRun;
 			}
@@ -2558,7 +2558,7 @@ namespace GalmeNex
 			{
 				if (value < 0 || value >= this.MyMaster.GetLoadConfig.GetNtab)
 				{
-					this.RunTimeError = 1016;
+					this.RunTimeError = ERROR_NTAB_UT;
 				}
 				else
 				{
@@ -2571,7 +2571,7 @@ namespace GalmeNex
 		{
 			set
 			{
-				if (this.MyCpuCore.TypeRun == 0)
+				if (this.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_NORMAL)
 				{
 					this._UpdateCount = true;
 				}
@@ -2590,7 +2590,7 @@ namespace GalmeNex
 				int[] offsetTesta = null;
 				if (value < -1 || value >= this.MyMaster.GetLoadConfig.GetNhead)
 				{
-					this.RunTimeError = 1024;
+					this.RunTimeError = ERROR_NTAB_HD;
 				}
 				else
 				{
@@ -3038,7 +3038,7 @@ namespace GalmeNex
 				else
 				{
 					this.NlineaEsec = error[0].Nlinea - 1;
-					this.RunTimeError = 1063;
+					this.RunTimeError = ERROR_PARSE;
 					this.StatoCompileBl = 0;
 				}
 			}
@@ -3075,7 +3075,7 @@ namespace GalmeNex
 					else
 					{
 						this.NlineaEsec = error[0].Nlinea - 1;
-						this.RunTimeError = 1063;
+						this.RunTimeError = ERROR_PARSE;
 						this.StatoCompileBl = 0;
 						return true;
 					}
@@ -3195,7 +3195,7 @@ namespace GalmeNex
 						this.MyCpuCore.DemoMode = false;
 						this.MyCpuCore.Retrace = false;
 						this.MyCpuCore.ModeCalcTime = false;
-						this.SetBitStatus(1, true);
+						this.SetBitStatus(BIT_STATUS_RUN, true);
 						if (this._RunFlagM60000)
 						{
 							this._RunFlagM60000 = false;
@@ -3375,7 +3375,7 @@ namespace GalmeNex
 		{
 			this.EventsPump[this._PuntWriteEventsPump] = _Code;
 			this._PuntWriteEventsPump++;
-			if (this._PuntWriteEventsPump == 20)
+			if (this._PuntWriteEventsPump == EVENTS_PUMP_BUFFER)
 			{
 				this._PuntWriteEventsPump = 0;
 			}
@@ -3397,7 +3397,7 @@ namespace GalmeNex
 			}
 			int result = this.EventsPump[this._PuntReadEventsPump];
 			this._PuntReadEventsPump++;
-			if (this._PuntReadEventsPump == 20)
+			if (this._PuntReadEventsPump == EVENTS_PUMP_BUFFER)
 			{
 				this._PuntReadEventsPump = 0;
 			}
@@ -3681,8 +3681,8 @@ namespace GalmeNex
 			{
 				this.ActualCpu = 0;
 				this.ClearLhk();
-				this.SetBitStatus(1, false);
-				this.SetBitStatus(4, false);
+				this.SetBitStatus(BIT_STATUS_RUN, false);
+				this.SetBitStatus(BIT_STATUS_PAUSE, false);
 				this.MyCommand.CnInStop(true);
 				this.VarCpu[this.ActualCpu].EndProgram = 0;
 				this.VarCpu[this.ActualCpu].ProfLhk = this.VarCpu[this.ActualCpu].SaveProfLhk;
@@ -3736,8 +3736,8 @@ namespace GalmeNex
 					}
 					else
 					{
-						this.SetBitStatus(1, false);
-						this.SetBitStatus(4, false);
+						this.SetBitStatus(BIT_STATUS_RUN, false);
+						this.SetBitStatus(BIT_STATUS_PAUSE, false);
 						if (this.MyCpuCore.Retrace)
 						{
 							this.MyRetrace.SetFirstLine();
@@ -3757,8 +3757,8 @@ namespace GalmeNex
 							this.MyMaster.GetLink.InitVarRun();
 							this.RunSartM = false;
 							this.RunEndM = false;
-							this.SetBitStatus(1, true);
-							this.SetBitStatus(4, false);
+							this.SetBitStatus(BIT_STATUS_RUN, true);
+							this.SetBitStatus(BIT_STATUS_PAUSE, false);
 							this.MyCpuCore.DemoMode = false;
 							this.SimulaIso = false;
 							this.VarCpu[this.ActualCpu].EndProgram = 0;
@@ -3787,8 +3787,8 @@ namespace GalmeNex
 								this.SaveAxisReal.CopyTo(this.AxisReal, 0);
 								this.MyCpuCore.SetDelegateToComp();
 								this.VarCpu[0].ProgramCounter = 0;
-								this.SetBitStatus(1, true);
-								this.SetBitStatus(4, false);
+								this.SetBitStatus(BIT_STATUS_RUN, true);
+								this.SetBitStatus(BIT_STATUS_PAUSE, false);
 								this.MyMaster.MySimula.MyPiano.DrawCompensa();
 								result = false;
 							}
@@ -4211,7 +4211,7 @@ namespace GalmeNex
 			x /= (double)this.ResQuote;
 			double y = (double)Yi;
 			y /= (double)this.ResQuote;
-			double angolo = this.VarCpu[this.ActualCpu].RotPlane.Gradi * 3.1415926535897931 / 180.0;
+			double angolo = this.VarCpu[this.ActualCpu].RotPlane.Gradi * Math.PI / 180.0;
 			double centroX = this.VarCpu[this.ActualCpu].RotPlane.CentroX;
 			double centroY = this.VarCpu[this.ActualCpu].RotPlane.CentroY;
 			double zeroX;
@@ -4229,7 +4229,7 @@ namespace GalmeNex
 
 		public void RuotaPunti(double Xi, double Yi, out double Xp, out double Yp)
 		{
-			double angolo = this.VarCpu[this.ActualCpu].RotPlane.Gradi * 3.1415926535897931 / 180.0;
+			double angolo = this.VarCpu[this.ActualCpu].RotPlane.Gradi * Math.PI / 180.0;
 			double centroX = this.VarCpu[this.ActualCpu].RotPlane.CentroX;
 			double centroY = this.VarCpu[this.ActualCpu].RotPlane.CentroY;
 			double zeroX;
@@ -4252,13 +4252,13 @@ namespace GalmeNex
 			this.TotalZeri(out zeroX, out zeroY);
 			fineX += zeroX;
 			fineY += zeroY;
-			if (!this.ForceArcRel || (Count.m_Count_R != 1.7976931348623157E+308 && Count.m_Count_I != 1.7976931348623157E+308))
+			if (!this.ForceArcRel || (Count.m_Count_R != NULL_INS && Count.m_Count_I != NULL_INS))
 			{
 				Centrox += Convert.ToInt32(zeroX * (double)this.ResQuote);
 				Centroy += Convert.ToInt32(zeroY * (double)this.ResQuote);
 			}
 			this.ConvAssi(Count);
-			if (Count.m_Count_R == 1.7976931348623157E+308)
+			if (Count.m_Count_R == NULL_INS)
 			{
 				try
 				{
@@ -4282,14 +4282,14 @@ namespace GalmeNex
 					double raggio;
 					if (!this.GetRadius(centroMmX, centroMmY, this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[0]], this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[1]], fineX, fineY, out raggio))
 					{
-						this.RunTimeError = 1017;
+						this.RunTimeError = ERROR_ARCO;
 						return false;
 					}
 				}
 			}
 			else
 			{
-				if (Count.m_Count_I == 1.7976931348623157E+308)
+				if (Count.m_Count_I == NULL_INS)
 				{
 					double ax = this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[0]];
 					double ay = this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[1]];
@@ -4301,7 +4301,7 @@ namespace GalmeNex
 					double centroMmY;
 					if (!this.GetCenter(ax, ay, fineX, fineY, Count.m_Count_R, CodeG, Count.LongWay, out centroMmX, out centroMmY))
 					{
-						this.RunTimeError = 1017;
+						this.RunTimeError = ERROR_ARCO;
 						return false;
 					}
 					Centrox = Convert.ToInt32(centroMmX * (double)this.ResQuote);
@@ -4328,7 +4328,7 @@ namespace GalmeNex
 			int centroy;
 			if (!this.ConvCentro(Count, out centrox, out centroy, CodeG))
 			{
-				this.RunTimeError = 1017;
+				this.RunTimeError = ERROR_ARCO;
 				return false;
 			}
 			int velRadius = this.GetVelRadius(Count);
@@ -4352,7 +4352,7 @@ namespace GalmeNex
 			}
 			else
 			{
-				this.RunTimeError = 1017;
+				this.RunTimeError = ERROR_ARCO;
 				result = false;
 			}
 			return result;
@@ -4369,7 +4369,7 @@ namespace GalmeNex
 			{
 				int vel = Count.Vel;
 				int raggio;
-				if (Count.m_Count_R == 1.7976931348623157E+308)
+				if (Count.m_Count_R == NULL_INS)
 				{
 					double ax = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[0]];
 					double ay = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[1]];
@@ -4646,7 +4646,7 @@ namespace GalmeNex
 			double[] delta = new double[this.MyMaster.GetLoadConfig.Nassi];
 			double[] velAsse = new double[this.MyMaster.GetLoadConfig.Nassi];
 			double lunghezza = 0.0;
-			double velMin = 1.7976931348623157E+308;
+			double velMin = double.MaxValue;
 			int[] saveAxisReal = new int[this.AxisReal.Length];
 			double[] quoteFine = new double[this.AxisReal.Length];
 			this.AxisReal.CopyTo(saveAxisReal, 0);
@@ -4688,7 +4688,7 @@ namespace GalmeNex
 
 		private double _VelMin()
 		{
-			double velMin = 1.7976931348623157E+308;
+			double velMin = double.MaxValue;
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
 				if (velMin > this.VelMaxAxis[i])
@@ -4885,7 +4885,7 @@ namespace GalmeNex
 					result = false;
 				}
 			}
-			else if (this.TipoInterpLine == 2)
+			else if (this.TipoInterpLine == ParamRoSpi.Up_Only_Xy)
 			{
 				this.VarCpu[0].AttMov = false;
 				byte esito = this.MyInterpola.GetFunc.Px_MoveTo(vel, 2, this.AxisReal, Count.Nlinea);
@@ -4902,7 +4902,7 @@ namespace GalmeNex
 					result = false;
 				}
 			}
-			else if (this.TipoInterpLine == 3)
+			else if (this.TipoInterpLine == ParamRoSpi.Up_Down_Xy)
 			{
 				byte esito;
 				if (!this.CrFuoriPiano(Count))
@@ -5092,9 +5092,9 @@ namespace GalmeNex
 		internal double CalcAng(double StartX, double StartY, double EndX, double EndY)
 		{
 			double ang = Math.Atan2(EndY - StartY, EndX - StartX);
-			ang = ang * 180.0 / 3.1415926535897931;
-			ang = this.Modulo(ang, 360.0);
-			double delta = ang - this.Modulo(this.LastAng, 360.0);
+			ang = ang * 180.0 / Math.PI;
+			ang = this.Modulo(ang, VAL_MODULO);
+			double delta = ang - this.Modulo(this.LastAng, VAL_MODULO);
 			double nuovoAng = ang;
 			if (delta > 180.0)
 			{
@@ -5118,8 +5118,8 @@ namespace GalmeNex
 			}
 			else
 			{
-				Ang = this.Modulo(Ang, 360.0);
-				double delta = Ang - this.Modulo(this.LastAng, 360.0);
+				Ang = this.Modulo(Ang, VAL_MODULO);
+				double delta = Ang - this.Modulo(this.LastAng, VAL_MODULO);
 				double lastAng = Ang;
 				if (this.ModuloAsse.Mode == 1 || this.ModuloAsse.Mode == 4)
 				{
@@ -5297,8 +5297,8 @@ namespace GalmeNex
 			this.VarCpu[0].StopProg = 0;
 			this.ActualCpu = 0;
 			this.ActualProcess = 0;
-			this.SetBitStatus(1, false);
-			this.SetBitStatus(4, false);
+			this.SetBitStatus(BIT_STATUS_RUN, false);
+			this.SetBitStatus(BIT_STATUS_PAUSE, false);
 			this.MyCommand.CnInStop(true);
 			this.AttesaAcq = false;
 		}
@@ -5340,7 +5340,7 @@ namespace GalmeNex
 			{
 				return;
 			}
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < MAX_TIMER; i++)
 			{
 				if (this.TimerIsoNs[i] != 0)
 				{
@@ -5408,8 +5408,8 @@ namespace GalmeNex
 					if (this.NlineaEsec == this.ListBreakPoint[i])
 					{
 						this.BreakAt = this.NlineaEsec;
-						this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrCodePause, 2);
-						this.SetBitStatus(4, true);
+						this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrCodePause, Master.PAUSE_FROM_BREAK);
+						this.SetBitStatus(BIT_STATUS_PAUSE, true);
 						if (this.SimulaIso)
 						{
 							this.VisuaSimula();
@@ -5444,10 +5444,10 @@ namespace GalmeNex
 					}
 					else
 					{
-						this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrCodePause, 3);
+						this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrCodePause, Master.PAUSE_FROM_USER);
 					}
 					this.PauseFromG80 = -1;
-					this.SetBitStatus(4, true);
+					this.SetBitStatus(BIT_STATUS_PAUSE, true);
 					this.VarCpu[0].PauseFromUser = 2;
 					this.SaveValProcess();
 					result = true;
@@ -5484,10 +5484,10 @@ namespace GalmeNex
 			}
 			else
 			{
-				this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrCodePause, 3);
+				this.MyMaster.GetLink.WriteInt32(this.MyMaster.GetFixedVar.AddrCodePause, Master.PAUSE_FROM_USER);
 			}
 			this.PauseFromG80 = -1;
-			this.SetBitStatus(4, true);
+			this.SetBitStatus(BIT_STATUS_PAUSE, true);
 			this.VarCpu[0].PauseFromUser = 2;
 			this.ActualCpu = 0;
 		}
@@ -5533,7 +5533,7 @@ namespace GalmeNex
 			if (this.MyCpuCore.DemoMode || this.MyCpuCore.Retrace || this.MyCpuCore.ModeCalcTime || this.MyCpuCore.ModeRealSimulation)
 			{
 				this.MyCpuCore.EndProgram(true);
-				this.SetBitStatus(1, false);
+				this.SetBitStatus(BIT_STATUS_RUN, false);
 				return;
 			}
 			if (this.SaveLastLineReal == -1)
@@ -5897,83 +5897,83 @@ namespace GalmeNex
 			}
 			if ((statusCn & this.BIT_STATUS_ERROR_SH) == this.BIT_STATUS_ERROR_SH)
 			{
-				this.SetBitStatus(2, true);
+				this.SetBitStatus(BIT_STATUS_ERROR, true);
 			}
 			else
 			{
-				this.SetBitStatus(2, false);
+				this.SetBitStatus(BIT_STATUS_ERROR, false);
 			}
 			if ((statusCn & this.BIT_STATUS_MOVE_SH) == this.BIT_STATUS_MOVE_SH)
 			{
-				this.SetBitStatus(3, true);
+				this.SetBitStatus(BIT_STATUS_MOVE, true);
 			}
 			else
 			{
-				this.SetBitStatus(3, false);
+				this.SetBitStatus(BIT_STATUS_MOVE, false);
 			}
 			if ((statusCn & this.BIT_STATUS_EXTRUN_SH) == this.BIT_STATUS_EXTRUN_SH)
 			{
-				this.SetBitStatus(5, true);
+				this.SetBitStatus(BIT_STATUS_EXTRUN, true);
 			}
 			else
 			{
-				this.SetBitStatus(5, false);
+				this.SetBitStatus(BIT_STATUS_EXTRUN, false);
 			}
 			if ((statusCn & this.BIT_STATUS_EXTSTOP_SH) == this.BIT_STATUS_EXTSTOP_SH)
 			{
-				this.SetBitStatus(11, true);
+				this.SetBitStatus(BIT_STATUS_EXTSTOP, true);
 			}
 			else
 			{
-				this.SetBitStatus(11, false);
+				this.SetBitStatus(BIT_STATUS_EXTSTOP, false);
 			}
 			if ((statusCn & this.BIT_STATUS_EXTPAUSE_SH) == this.BIT_STATUS_EXTPAUSE_SH)
 			{
-				this.SetBitStatus(13, true);
+				this.SetBitStatus(BIT_STATUS_EXTPAUSE, true);
 			}
 			else
 			{
-				this.SetBitStatus(13, false);
+				this.SetBitStatus(BIT_STATUS_EXTPAUSE, false);
 			}
 			if ((statusCn & this.BIT_STATUS_ACQ_OK_SH) == this.BIT_STATUS_ACQ_OK_SH)
 			{
-				this.SetBitStatus(14, true);
+				this.SetBitStatus(BIT_STATUS_ACQ_OK, true);
 			}
 			else
 			{
-				this.SetBitStatus(14, false);
+				this.SetBitStatus(BIT_STATUS_ACQ_OK, false);
 			}
 			if ((statusCn & this.BIT_STATUS_POTVPER_SH) == this.BIT_STATUS_POTVPER_SH)
 			{
-				this.SetBitStatus(6, true);
+				this.SetBitStatus(BIT_STATUS_POTVPER, true);
 			}
 			else
 			{
-				this.SetBitStatus(6, false);
+				this.SetBitStatus(BIT_STATUS_POTVPER, false);
 			}
 			if ((statusCn & this.BIT_STATUS_M_INCORSO_SH) == this.BIT_STATUS_M_INCORSO_SH)
 			{
-				this.SetBitStatus(9, true);
+				this.SetBitStatus(BIT_STATUS_M_INCORSO, true);
 			}
 			else
 			{
-				this.SetBitStatus(9, false);
+				this.SetBitStatus(BIT_STATUS_M_INCORSO, false);
 			}
 			if ((statusCn & this.BIT_STATUS_CMD_INCORSO_SH) == this.BIT_STATUS_CMD_INCORSO_SH)
 			{
-				this.SetBitStatus(10, true);
+				this.SetBitStatus(BIT_STATUS_CMD_INCORSO, true);
 			}
 			else
 			{
-				this.SetBitStatus(10, false);
+				this.SetBitStatus(BIT_STATUS_CMD_INCORSO, false);
 			}
 			if ((statusCn & this.BIT_STATUS_ABSREL_SH) == this.BIT_STATUS_ABSREL_SH)
 			{
-				this.SetBitStatus(8, true);
+				this.SetBitStatus(BIT_STATUS_ABSREL, true);
 			}
 			else
 			{
-				this.SetBitStatus(8, false);
+				this.SetBitStatus(BIT_STATUS_ABSREL, false);
 			}
 			int status = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrStatus);
 			status &= 16383;
