@@ -1630,7 +1630,7 @@ namespace GalmeNex
 			{
 				int accConv = (int)Acc;
 				accConv = this.MyCommand.ConvAcc(accConv);
-				result = (double)accConv;
+				result = accConv;
 			}
 			return result;
 		}
@@ -1652,7 +1652,7 @@ namespace GalmeNex
 			this.MaxSpeed = this.MyMaster.GetLoadConfig.GetValueParByName("SPEEDMAX");
 			this.MinSpeed = this.MyMaster.GetLoadConfig.GetValueParByName("SPEEDMIN");
 			this.ResQuote = this.MyMaster.GetLoadConfig.GetValueParByName("RESQUOTE");
-			this.VmaxG0 = (double)this.MyMaster.GetLoadConfig.GetValueParByName("VMAXG0");
+			this.VmaxG0 = this.MyMaster.GetLoadConfig.GetValueParByName("VMAXG0");
 			this.AccRadiusMax = this.MyMaster.GetLoadConfig.GetValueParByName("ACC_RAGGIO_MAX");
 			this._CheckFeed();
 		}
@@ -1756,7 +1756,7 @@ namespace GalmeNex
 			string[] nomiAssi = this.MyMaster.GetLoadConfig.NomiAssi;
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				this.VelMaxAxis[i] = (double)this.MyMaster.GetLoadConfig.GetValueParByName(str + nomiAssi[i]);
+				this.VelMaxAxis[i] = this.MyMaster.GetLoadConfig.GetValueParByName(str + nomiAssi[i]);
 				double velTau = this.VelMaxAxis[i];
 				velTau *= this.TauMicro / 60.0;
 				this.IVelMaxAxis[i] = (int)velTau;
@@ -2807,7 +2807,7 @@ namespace GalmeNex
 				{
 					this.m_ActFeed = this.m_MaxFeed;
 				}
-				double vel = (double)this.m_ActFeed;
+				double vel = this.m_ActFeed;
 				vel = vel * this.TauMicro / 60.0;
 				this.VarCpu[this.ActualCpu].CountAxis.Vel = (int)vel;
 			}
@@ -2893,7 +2893,7 @@ namespace GalmeNex
 		{
 			get
 			{
-				ushort valore = (ushort)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 1];
+				ushort valore = this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 1];
 				valore = (ushort)((uint)valore << 8);
 				valore += (ushort)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter];
 				this.VarCpu[this.ActualProcess].ProgramCounter += 2;
@@ -2905,7 +2905,7 @@ namespace GalmeNex
 		{
 			get
 			{
-				int valore = (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 3];
+				int valore = this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 3];
 				valore <<= 8;
 				valore += (int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter + 2];
 				valore <<= 8;
@@ -2930,14 +2930,14 @@ namespace GalmeNex
 		private void InitThread()
 		{
 			int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.TauMicro);
-			this.TauMicro = (double)veryLink;
+			this.TauMicro = veryLink;
 			this.TauMicro /= 1000.0;
 			if (this.TauMicro == 0.0)
 			{
 				this.TauMicro = 1.0;
 			}
 			this.InitAccSystem();
-			double feedDef = (double)this.MyMaster.GetLoadConfig.GetValueParByName("FEEDDEF");
+			double feedDef = this.MyMaster.GetLoadConfig.GetValueParByName("FEEDDEF");
 			feedDef /= (double)this.ResFeed;
 			this.ActFeed = this.MyMaster.GetLoadConfig.GetValueParByName("FEEDDEF");
 			this.VarCpu[1].CountAxis.Vel = this.ActFeed;
@@ -2950,7 +2950,7 @@ namespace GalmeNex
 
 		public void SaveValProcess()
 		{
-			this.OldFeed = (double)this.ActFeed;
+			this.OldFeed = this.ActFeed;
 			this.OldFeed /= (double)this.ResFeed;
 		}
 
@@ -3362,7 +3362,7 @@ namespace GalmeNex
 								if (this.VarCpu[this.ActualCpu].EndProgram == 0)
 								{
 									this.CheckInterruptM();
-									this.MyCpuCore.EseguiIstr[(int)this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter++]]();
+									this.MyCpuCore.EseguiIstr[this.VarCpu[this.ActualProcess].CodeMem[this.VarCpu[this.ActualProcess].ProgramCounter++]]();
 								}
 							}
 						}
@@ -4055,7 +4055,7 @@ namespace GalmeNex
 				trattoReale.AxisCounter = new double[this.MyMaster.GetLoadConfig.Nassi];
 				for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 				{
-					trattoReale.AxisCounter[i] = (double)this.AxisReal[i];
+					trattoReale.AxisCounter[i] = this.AxisReal[i];
 					trattoReale.AxisCounter[i] /= (double)this.ResQuote;
 				}
 				trattoReale.m_Count_I = centroI;
@@ -4207,9 +4207,9 @@ namespace GalmeNex
 
 		public void RuotaPunti(int Xi, int Yi, out int Xp, out int Yp)
 		{
-			double x = (double)Xi;
+			double x = Xi;
 			x /= (double)this.ResQuote;
-			double y = (double)Yi;
+			double y = Yi;
 			y /= (double)this.ResQuote;
 			double angolo = this.VarCpu[this.ActualCpu].RotPlane.Gradi * Math.PI / 180.0;
 			double centroX = this.VarCpu[this.ActualCpu].RotPlane.CentroX;
@@ -4271,13 +4271,13 @@ namespace GalmeNex
 				}
 				if (this.MyMaster.EthFastMode)
 				{
-					double realeX = (double)this.AxisReal[this.VarCpu[this.ActualCpu].PianoLav[0]];
-					double realeY = (double)this.AxisReal[this.VarCpu[this.ActualCpu].PianoLav[1]];
+					double realeX = this.AxisReal[this.VarCpu[this.ActualCpu].PianoLav[0]];
+					double realeY = this.AxisReal[this.VarCpu[this.ActualCpu].PianoLav[1]];
 					realeX /= (double)this.ResQuote;
 					realeY /= (double)this.ResQuote;
-					double centroMmX = (double)Centrox;
+					double centroMmX = Centrox;
 					centroMmX /= (double)this.ResQuote;
-					double centroMmY = (double)Centroy;
+					double centroMmY = Centroy;
 					centroMmY /= (double)this.ResQuote;
 					double raggio;
 					if (!this.GetRadius(centroMmX, centroMmY, this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[0]], this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[this.ActualCpu].PianoLav[1]], fineX, fineY, out raggio))
@@ -4387,9 +4387,9 @@ namespace GalmeNex
 						result = Count.Vel;
 						return result;
 					}
-					double x = (double)centrox;
+					double x = centrox;
 					x /= (double)this.ResQuote;
-					double y = (double)centroy;
+					double y = centroy;
 					y /= (double)this.ResQuote;
 					if (this.VarCpu[0].AttivaRotPlane && !this.VarCpu[0].SospRotPlane)
 					{
@@ -4416,10 +4416,10 @@ namespace GalmeNex
 				{
 					if (this.AccRadiusMax > 100)
 					{
-						double accMax = (double)(this.AccRadiusMax - 100);
+						double accMax = this.AccRadiusMax - 100;
 						accMax /= 10.0;
-						double velD = (double)Count.Vel;
-						double raggioD = (double)raggio;
+						double velD = Count.Vel;
+						double raggioD = raggio;
 						double accCentr = velD * velD / raggioD;
 						if (accCentr > accMax)
 						{
@@ -4653,7 +4653,7 @@ namespace GalmeNex
 			this.ConvAssi(ActualPos);
 			for (int i = 0; i < this.AxisReal.Length; i++)
 			{
-				quoteFine[i] = (double)this.AxisReal[i];
+				quoteFine[i] = this.AxisReal[i];
 				quoteFine[i] /= (double)this.ResQuote;
 			}
 			saveAxisReal.CopyTo(this.AxisReal, 0);
@@ -4716,7 +4716,7 @@ namespace GalmeNex
 				int asse2 = this.VarCpu[0].PianoLav[1];
 				for (int i = 0; i < Count.AxisCounter.Length; i++)
 				{
-					quote[i] = (double)this.AxisReal[i];
+					quote[i] = this.AxisReal[i];
 					quote[i] /= (double)this.ResQuote;
 					if (i != asse1 && i != asse2 && quote[i] != this.VarCpu[0].LastCounter.AxisCounter[i])
 					{
@@ -4734,7 +4734,7 @@ namespace GalmeNex
 			this.ConvAssi(Count);
 			int asse1 = this.VarCpu[0].PianoLav[0];
 			int asse2 = this.VarCpu[0].PianoLav[1];
-			quote[asse1] = (double)this.AxisReal[asse1];
+			quote[asse1] = this.AxisReal[asse1];
 			quote[asse1] /= (double)this.ResQuote;
 			bool result;
 			if (quote[asse1] != this.VarCpu[0].LastCounter.AxisCounter[asse1])
@@ -4743,7 +4743,7 @@ namespace GalmeNex
 			}
 			else
 			{
-				quote[asse2] = (double)this.AxisReal[asse2];
+				quote[asse2] = this.AxisReal[asse2];
 				quote[asse2] /= (double)this.ResQuote;
 				if (quote[asse2] != this.VarCpu[0].LastCounter.AxisCounter[asse2])
 				{
@@ -4777,7 +4777,7 @@ namespace GalmeNex
 				this.ConvAssi(ActualPos);
 				for (int i = 0; i < this.AxisReal.Length; i++)
 				{
-					quoteFine[i] = (double)this.AxisReal[i];
+					quoteFine[i] = this.AxisReal[i];
 					quoteFine[i] /= (double)this.ResQuote;
 				}
 				saveAxisReal.CopyTo(this.AxisReal, 0);
@@ -4797,7 +4797,7 @@ namespace GalmeNex
 				else
 				{
 					lunghezza = Math.Sqrt(lunghezza);
-					double velTratto = (double)ActualPos.Vel;
+					double velTratto = ActualPos.Vel;
 					velTratto /= (double)this.ResFeed;
 					int vper = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrVper);
 					if (vper <= 0)
@@ -4806,7 +4806,7 @@ namespace GalmeNex
 					}
 					else
 					{
-						double fattoreVper = (double)vper;
+						double fattoreVper = vper;
 						fattoreVper /= (double)this.MyMaster.GetLoadConfig.MaxVper;
 						double percMax = 0.0;
 						for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
@@ -4830,7 +4830,7 @@ namespace GalmeNex
 						}
 						if (percMax > 0.0)
 						{
-							double vel = (double)ActualPos.Vel;
+							double vel = ActualPos.Vel;
 							vel = vel * 100.0 / percMax;
 							result = (int)vel;
 						}
@@ -5858,7 +5858,7 @@ namespace GalmeNex
 				return;
 			}
 			int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.FixedRealFeed);
-			double feed = (double)veryLink;
+			double feed = veryLink;
 			feed *= 60.0 / this.TauMicro;
 			double fattoreRes = (double)this.ResQuote / 1000.0;
 			feed /= fattoreRes;
