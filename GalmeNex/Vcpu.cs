@@ -1013,9 +1013,7 @@ namespace GalmeNex
 			{
 				stream = File.OpenRead(path);
 				binaryReader = new BinaryReader(stream);
-				double num = binaryReader.ReadDouble();
-				int selectTab = (int)num;
-				this.SelectTab = selectTab;
+				this.SelectTab = (int)binaryReader.ReadDouble();
 				binaryReader.Close();
 				stream.Close();
 			}
@@ -1628,9 +1626,7 @@ namespace GalmeNex
 			}
 			else
 			{
-				int accConv = (int)Acc;
-				accConv = this.MyCommand.ConvAcc(accConv);
-				result = accConv;
+				result = this.MyCommand.ConvAcc((int)Acc);
 			}
 			return result;
 		}
@@ -1663,9 +1659,7 @@ namespace GalmeNex
 			{
 				return;
 			}
-			double value = (double)this.MinFeed * this.TauMicro / 60.0;
-			int num = (int)value;
-			if (num <= 0)
+			if ((int)((double)this.MinFeed * this.TauMicro / 60.0) <= 0)
 			{
 				this.MinFeed = (int)(60.0 / this.TauMicro);
 			}
@@ -1734,8 +1728,7 @@ namespace GalmeNex
 		{
 			try
 			{
-				int valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName("WR_SPD9");
-				if (valueParByName == 0)
+				if (this.MyMaster.GetLoadConfig.GetValueParByName("WR_SPD9") == 0)
 				{
 					this.WriteSpeedUser9 = false;
 				}
@@ -1752,11 +1745,10 @@ namespace GalmeNex
 
 		private void GetVelSingleAxis()
 		{
-			string str = "VMAX_";
 			string[] nomiAssi = this.MyMaster.GetLoadConfig.NomiAssi;
 			for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 			{
-				this.VelMaxAxis[i] = this.MyMaster.GetLoadConfig.GetValueParByName(str + nomiAssi[i]);
+				this.VelMaxAxis[i] = this.MyMaster.GetLoadConfig.GetValueParByName("VMAX_" + nomiAssi[i]);
 				double velTau = this.VelMaxAxis[i];
 				velTau *= this.TauMicro / 60.0;
 				this.IVelMaxAxis[i] = (int)velTau;
@@ -1819,13 +1811,11 @@ namespace GalmeNex
 			int nassi = this.MyMaster.GetLoadConfig.Nassi;
 			this.m_LimitiN = new int[nassi];
 			this.m_LimitiP = new int[nassi];
-			string str = "LIMITE_N_";
-			string str2 = "LIMITE_P_";
 			string[] nomiAssi = this.MyMaster.GetLoadConfig.NomiAssi;
 			for (int i = 0; i < nassi; i++)
 			{
-				this.m_LimitiN[i] = this.MyMaster.GetLoadConfig.GetValueParByName(str + nomiAssi[i]);
-				this.m_LimitiP[i] = this.MyMaster.GetLoadConfig.GetValueParByName(str2 + nomiAssi[i]);
+				this.m_LimitiN[i] = this.MyMaster.GetLoadConfig.GetValueParByName("LIMITE_N_" + nomiAssi[i]);
+				this.m_LimitiP[i] = this.MyMaster.GetLoadConfig.GetValueParByName("LIMITE_P_" + nomiAssi[i]);
 			}
 		}
 
@@ -1874,8 +1864,7 @@ namespace GalmeNex
 		{
 			try
 			{
-				int valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName("ARC_REL");
-				if (valueParByName == 0)
+				if (this.MyMaster.GetLoadConfig.GetValueParByName("ARC_REL") == 0)
 				{
 					this.ForceArcRel = false;
 				}
@@ -1894,8 +1883,7 @@ namespace GalmeNex
 		{
 			try
 			{
-				int valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName("USE_G60");
-				if (valueParByName > 0)
+				if (this.MyMaster.GetLoadConfig.GetValueParByName("USE_G60") > 0)
 				{
 					this.VarCpu[0].InterpolaVeloce = true;
 				}
@@ -1907,12 +1895,9 @@ namespace GalmeNex
 
 		private void GetLimPosiz()
 		{
-			string str = "LIMITE_P_P";
-			string str2 = "LIMITE_N_P";
-			string str3 = "VMAX_P";
 			for (int i = 0; i < this.MyPosiz.Count; i++)
 			{
-				string nomePar = str + i.ToString();
+				string nomePar = "LIMITE_P_P" + i.ToString();
 				try
 				{
 					int valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
@@ -1922,7 +1907,7 @@ namespace GalmeNex
 				{
 					this.MyPosiz[i].LimiteP = 9999999;
 				}
-				nomePar = str2 + i.ToString();
+				nomePar = "LIMITE_N_P" + i.ToString();
 				try
 				{
 					int valueParByName2 = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
@@ -1932,7 +1917,7 @@ namespace GalmeNex
 				{
 					this.MyPosiz[i].LimiteN = 0;
 				}
-				nomePar = str3 + i.ToString();
+				nomePar = "VMAX_P" + i.ToString();
 				try
 				{
 					int valueParByName3 = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
@@ -1947,22 +1932,14 @@ namespace GalmeNex
 
 		private void GetSecondLimit()
 		{
-			string str = "2ND_LIMITE_P_";
-			string str2 = "2ND_LIMITE_N_";
-			string str3 = "LIMITE_P_";
-			string str4 = "LIMITE_N_";
 			try
 			{
 				for (int i = 0; i < this.MyMaster.GetLoadConfig.Nassi; i++)
 				{
-					int valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName(str + this.MyMaster.GetLoadConfig.NomiAssi[i]);
-					this.SecondLimitP[i] = valueParByName;
-					valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName(str2 + this.MyMaster.GetLoadConfig.NomiAssi[i]);
-					this.SecondLimitN[i] = valueParByName;
-					valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName(str3 + this.MyMaster.GetLoadConfig.NomiAssi[i]);
-					this.FirstLimitP[i] = valueParByName;
-					valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName(str4 + this.MyMaster.GetLoadConfig.NomiAssi[i]);
-					this.FirstLimitN[i] = valueParByName;
+					this.SecondLimitP[i] = this.MyMaster.GetLoadConfig.GetValueParByName("2ND_LIMITE_P_" + this.MyMaster.GetLoadConfig.NomiAssi[i]);
+					this.SecondLimitN[i] = this.MyMaster.GetLoadConfig.GetValueParByName("2ND_LIMITE_N_" + this.MyMaster.GetLoadConfig.NomiAssi[i]);
+					this.FirstLimitP[i] = this.MyMaster.GetLoadConfig.GetValueParByName("LIMITE_P_" + this.MyMaster.GetLoadConfig.NomiAssi[i]);
+					this.FirstLimitN[i] = this.MyMaster.GetLoadConfig.GetValueParByName("LIMITE_N_" + this.MyMaster.GetLoadConfig.NomiAssi[i]);
 				}
 			}
 			catch
@@ -2411,16 +2388,14 @@ namespace GalmeNex
 		{
 			int mask = 1;
 			mask <<= Nbit - 1;
-			int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetAddrStatus1);
-			return (veryLink & mask) == mask;
+			return (this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.GetAddrStatus1) & mask) == mask;
 		}
 
 		internal bool ReadBitStatus(int Nbit)
 		{
 			int mask = 1;
 			mask <<= Nbit - 1;
-			int num2 = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrStatus);
-			return (num2 & mask) == mask;
+			return (this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrStatus) & mask) == mask;
 		}
 
 		public bool ProgInRun
@@ -2929,8 +2904,7 @@ namespace GalmeNex
 
 		private void InitThread()
 		{
-			int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.TauMicro);
-			this.TauMicro = veryLink;
+			this.TauMicro = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.TauMicro);
 			this.TauMicro /= 1000.0;
 			if (this.TauMicro == 0.0)
 			{
@@ -3009,8 +2983,7 @@ namespace GalmeNex
 			this.RunEndM = false;
 			this.MerrorInUse = false;
 			Thread.Sleep(1);
-			int num = this.MyMaster.TotalMillisec - this.TempoOldData;
-			if (num < this.MyMaster.GetLoadConfig.TimerScanner)
+			if (this.MyMaster.TotalMillisec - this.TempoOldData < this.MyMaster.GetLoadConfig.TimerScanner)
 			{
 				return;
 			}
@@ -3145,7 +3118,7 @@ namespace GalmeNex
 				allarmi[i] = this.MyMaster.GetLink.ReadInt32(this.MyMaster.GetFixedVar.AddrAllarmi + i);
 			}
 			bool result;
-			string[] cnError = this.MyMaster.GetLoadConfig.GetCnError(allarmi, out result);
+			this.MyMaster.GetLoadConfig.GetCnError(allarmi, out result);
 			return result;
 		}
 
@@ -3538,9 +3511,8 @@ namespace GalmeNex
 				if (trascorso >= this.MyInterruptMcode.MyInterruptDI.DelayTimer)
 				{
 					this.MyInterruptMcode.MyInterruptDI.CurrentTimer = this.MyMaster.TotalMillisec;
-					double ingresso = this.MyGestIO.ReadDigitalInput(this.MyInterruptMcode.MyInterruptDI.DI);
 					bool currentState = false;
-					if (ingresso == 1.0)
+					if (this.MyGestIO.ReadDigitalInput(this.MyInterruptMcode.MyInterruptDI.DI) == 1.0)
 					{
 						currentState = true;
 					}
@@ -3579,9 +3551,8 @@ namespace GalmeNex
 				if (trascorso >= this.MyInterruptMcode.MyInterruptDO.DelayTimer)
 				{
 					this.MyInterruptMcode.MyInterruptDO.CurrentTimer = this.MyMaster.TotalMillisec;
-					double uscita = this.MyGestIO.ReadDigitalOut(this.MyInterruptMcode.MyInterruptDO.DO);
 					bool currentState = false;
-					if (uscita == 1.0)
+					if (this.MyGestIO.ReadDigitalOut(this.MyInterruptMcode.MyInterruptDO.DO) == 1.0)
 					{
 						currentState = true;
 					}
@@ -3747,7 +3718,7 @@ namespace GalmeNex
 							if (this.MyMaster.MyInterface.NewComp.CompileBlockActive)
 							{
 								int nerr;
-								MelleTia.IsoNs.ErrorCompiler[] errori = this.MyMaster.MyInterface.CompileFromBlock(this.MyMaster.MyInterface.LastFileCompiled, out nerr);
+								this.MyMaster.MyInterface.CompileFromBlock(this.MyMaster.MyInterface.LastFileCompiled, out nerr);
 								this.MyMaster.MyInterface.LoadCode();
 							}
 							this.PreviusLimit -= 10;
@@ -4521,8 +4492,7 @@ namespace GalmeNex
 
 		private void SetAcc(double Val)
 		{
-			int val = (int)Val;
-			this.MyMaster.GetLink.GetVeryLink.WriteInt32(this.MyFixed.SystemAcc, val);
+			this.MyMaster.GetLink.GetVeryLink.WriteInt32(this.MyFixed.SystemAcc, (int)Val);
 		}
 
 		private void ResumeOverride()
@@ -5857,11 +5827,9 @@ namespace GalmeNex
 			{
 				return;
 			}
-			int veryLink = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.FixedRealFeed);
-			double feed = veryLink;
+			double feed = this.MyMaster.GetLink.GetVeryLink.ReadInt32(this.MyFixed.FixedRealFeed);
 			feed *= 60.0 / this.TauMicro;
-			double fattoreRes = (double)this.ResQuote / 1000.0;
-			feed /= fattoreRes;
+			feed /= (double)this.ResQuote / 1000.0;
 			this.MyMaster.TempRFeed = Convert.ToInt32(feed);
 		}
 
