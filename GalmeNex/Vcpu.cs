@@ -1900,8 +1900,8 @@ namespace GalmeNex
 				string nomePar = "LIMITE_P_P" + i.ToString();
 				try
 				{
-					int valueParByName = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
-					this.MyPosiz[i].LimiteP = valueParByName;
+					int limiteP = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
+					this.MyPosiz[i].LimiteP = limiteP;
 				}
 				catch
 				{
@@ -1910,8 +1910,8 @@ namespace GalmeNex
 				nomePar = "LIMITE_N_P" + i.ToString();
 				try
 				{
-					int valueParByName2 = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
-					this.MyPosiz[i].LimiteN = valueParByName2;
+					int limiteN = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
+					this.MyPosiz[i].LimiteN = limiteN;
 				}
 				catch
 				{
@@ -1920,8 +1920,8 @@ namespace GalmeNex
 				nomePar = "VMAX_P" + i.ToString();
 				try
 				{
-					int valueParByName3 = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
-					this.MyPosiz[i].Vmax = valueParByName3;
+					int vmax = this.MyMaster.GetLoadConfig.GetValueParByName(nomePar);
+					this.MyPosiz[i].Vmax = vmax;
 				}
 				catch
 				{
