@@ -676,7 +676,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMstop)
                 {
-                    IsoNs.AddrMstop = (int)Lb.Addr;
+                    IsoNs.AddrMstop = Lb.Addr;
                     return;
                 }
             }
@@ -685,7 +685,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMstartProgram)
                 {
-                    IsoNs.AddrMstartProgram = (int)Lb.Addr;
+                    IsoNs.AddrMstartProgram = Lb.Addr;
                     return;
                 }
             }
@@ -694,7 +694,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMendProgram)
                 {
-                    IsoNs.AddrMendProgram = (int)Lb.Addr;
+                    IsoNs.AddrMendProgram = Lb.Addr;
                     return;
                 }
             }
@@ -703,7 +703,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMgoBlock)
                 {
-                    IsoNs.AddrMgoBlock = (int)Lb.Addr;
+                    IsoNs.AddrMgoBlock = Lb.Addr;
                     return;
                 }
             }
@@ -712,7 +712,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMgoRetrace)
                 {
-                    IsoNs.AddrMgoRetrace = (int)Lb.Addr;
+                    IsoNs.AddrMgoRetrace = Lb.Addr;
                     return;
                 }
             }
@@ -721,7 +721,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMerror)
                 {
-                    IsoNs.AddrMerror = (int)Lb.Addr;
+                    IsoNs.AddrMerror = Lb.Addr;
                     return;
                 }
             }
@@ -730,7 +730,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMpause)
                 {
-                    IsoNs.AddrMpause = (int)Lb.Addr;
+                    IsoNs.AddrMpause = Lb.Addr;
                     return;
                 }
             }
@@ -739,7 +739,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMgoPause)
                 {
-                    IsoNs.AddrMgoPause = (int)Lb.Addr;
+                    IsoNs.AddrMgoPause = Lb.Addr;
                     return;
                 }
             }
@@ -748,7 +748,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMtime)
                 {
-                    IsoNs.AddrMTime = (int)Lb.Addr;
+                    IsoNs.AddrMTime = Lb.Addr;
                     return;
                 }
             }
@@ -757,7 +757,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMDI)
                 {
-                    IsoNs.AddrMInterruptDI = (int)Lb.Addr;
+                    IsoNs.AddrMInterruptDI = Lb.Addr;
                     return;
                 }
             }
@@ -766,7 +766,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeMDO)
                 {
-                    IsoNs.AddrMInterruptDO = (int)Lb.Addr;
+                    IsoNs.AddrMInterruptDO = Lb.Addr;
                     return;
                 }
             }
@@ -775,7 +775,7 @@ namespace Compiler.Code
             {
                 if (NewLbl == NomeM50003)
                 {
-                    IsoNs.AddrM50003 = (int)Lb.Addr;
+                    IsoNs.AddrM50003 = Lb.Addr;
                     return;
                 }
             }
@@ -783,7 +783,7 @@ namespace Compiler.Code
             if (IsoNs.AddrM50004 != -1)
             {
                 if (NewLbl == NomeM50004)
-                    IsoNs.AddrM50004 = (int)Lb.Addr;
+                    IsoNs.AddrM50004 = Lb.Addr;
             }
         }
 
