@@ -64,7 +64,7 @@ namespace GalmeNex
 			ParamPxMoveTo[i++]=(byte)(Data[0]>>BASE);
 			ParamPxMoveTo[i++]=(byte)(Data[0]>>24);
 
-			ParamPxMoveTo[i++]=(byte)Ferma;
+			ParamPxMoveTo[i++]=Ferma;
 			ParamPxMoveTo[i++]=0;
 			ParamPxMoveTo[i++]=0;
 			ParamPxMoveTo[i++]=0;

@@ -211,7 +211,7 @@ namespace GalmeNex
             MyLink.SetDelegateToVirtual();
 
             //Condizionamento polling
-            TimerScanner.Interval = (double)MyConfig.TimerScanner;
+            TimerScanner.Interval = MyConfig.TimerScanner;
 
             //Connessione del dispositivo....
             Connect();

@@ -313,7 +313,7 @@ namespace GalmeNex
             YFinale_Attuale = ListToComp[ActIdx].AxisCounter[_Master.Axis2_PianoLav];
             AlfaFinale_Precedente = InitPrecAngle(ListToComp[ActIdx].m_CodeG);
 
-            Axisc ax = (Axisc)_Master.FirstPoint;
+            Axisc ax = _Master.FirstPoint;
             Last_Xc = ax.AxisCounter[_Master.Axis1_PianoLav];
             Last_Yc = ax.AxisCounter[_Master.Axis2_PianoLav];
 

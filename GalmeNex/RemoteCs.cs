@@ -289,8 +289,8 @@ namespace GalmeNex
 
         void RemoteOffset(int Cn)
         {
-            byte Axis = (byte)MyCpu.FetchByte;
-            byte Type = (byte)MyCpu.FetchByte;
+            byte Axis = MyCpu.FetchByte;
+            byte Type = MyCpu.FetchByte;
             int ValVar = MyCpu.FetchInt32;
             bool Resp;
             double fvalore = MyCpu.MyGestIstr.GetVarIsoNs(ValVar);
@@ -321,8 +321,8 @@ namespace GalmeNex
 
         void RemoteGroup(int Cn)
         {
-            byte NrAxis = (byte)MyCpu.FetchByte;
-            byte Type = (byte)MyCpu.FetchByte;
+            byte NrAxis = MyCpu.FetchByte;
+            byte Type = MyCpu.FetchByte;
             int SaveDest = MyCpu.FetchInt32;
             double[] ValRead;
             bool Resp;
@@ -339,8 +339,8 @@ namespace GalmeNex
 
         void RemoteAxis(int Cn)
         {
-            byte Axis = (byte)MyCpu.FetchByte;
-            byte Type = (byte)MyCpu.FetchByte;
+            byte Axis = MyCpu.FetchByte;
+            byte Type = MyCpu.FetchByte;
             int SaveDest = MyCpu.FetchInt32;
             double ValRead;
             bool Resp;
@@ -356,7 +356,7 @@ namespace GalmeNex
 
         void RemoteInfo(int Cn)
         {
-            byte Type = (byte)MyCpu.FetchByte;
+            byte Type = MyCpu.FetchByte;
             int SaveDest = MyCpu.FetchInt32;
             int tInfoRead;
             bool Resp;
@@ -404,7 +404,7 @@ namespace GalmeNex
 
         void RemoteCmd(int Cn)
         {
-            byte Cmd = (byte)MyCpu.FetchByte;
+            byte Cmd = MyCpu.FetchByte;
             int ValPar = MyCpu.FetchInt32;
             double fvalore = MyCpu.MyGestIstr.GetVarIsoNs(ValPar);
             int ivalore = Convert.ToInt32(fvalore);
@@ -466,7 +466,7 @@ namespace GalmeNex
 
         void RemoteLoad(int Cn)
         {
-            byte Run = (byte)MyCpu.FetchByte;
+            byte Run = MyCpu.FetchByte;
             string PathFile = GetPath();
             bool Resp;
             int Res = MyMaster.MyClient[Cn].RemoteLoad(PathFile, Run, out Resp);

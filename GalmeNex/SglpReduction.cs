@@ -146,7 +146,7 @@ namespace GalmeNex
             Buf.AfcAnalize = MyVar.LhK[0].AfcAnalize;
             Buf.AfcFerma = MyVar.LhK[0].AfcFerma;
             Buf.AxisCounter = new double[MyVar.LhK[0].AxisCounter.Length];
-            ((double[])Ps).CopyTo(Buf.AxisCounter, 0);
+            Ps.CopyTo(Buf.AxisCounter, 0);
             Buf.ForceG65 = MyVar.LhK[0].ForceG65;
             Buf.IsScarto = MyVar.LhK[0].IsScarto;
             Buf.LongWay = MyVar.LhK[0].LongWay;

@@ -974,7 +974,7 @@ namespace GalmeNex
 			int V2 = (int)MyStack.Pop();
 			int V1 = (int)MyStack.Pop();
 			V2 = V2 ^ V1;
-			data = (double)V2;
+			data = V2;
 			MyStack.Push(data);
 		}
         //-----------
@@ -1076,14 +1076,14 @@ namespace GalmeNex
         {
             double Val;
             byte tpar = MyCpu.FetchByte;
-            Val = MyCpu.VarCpu[0].AxisZeri[MyCpu.PuntZeroPezzo[(int)tpar]].Count[(int)tpar];
+            Val = MyCpu.VarCpu[0].AxisZeri[MyCpu.PuntZeroPezzo[tpar]].Count[tpar];
             MyStack.Push(Val);
         }
         private void PushOffsetPezzo()
         {
             double Val;
             byte tpar = MyCpu.FetchByte;
-            Val = MyCpu.VarCpu[0].AxisOffset[MyCpu.VarCpu[0].PuntOffset].Count[(int)tpar];
+            Val = MyCpu.VarCpu[0].AxisOffset[MyCpu.VarCpu[0].PuntOffset].Count[tpar];
             MyStack.Push(Val);
         }
 		private void MaggioreStack()
@@ -1148,7 +1148,7 @@ namespace GalmeNex
 			int V2 = (int)MyStack.Pop();
 			int V1 = (int)MyStack.Pop();
 			V2 = V2 | V1;
-			data = (double)V2;
+			data = V2;
 			MyStack.Push(data);
 		}
 		private void AndBitStack()
@@ -1157,7 +1157,7 @@ namespace GalmeNex
 			int V2 = (int)MyStack.Pop();
 			int V1 = (int)MyStack.Pop();
 			V2 = V2 & V1;
-			data = (double)V2;
+			data = V2;
 			MyStack.Push(data);
 		}
 		private void NegStack()
@@ -1166,7 +1166,7 @@ namespace GalmeNex
 			int V1 = (int)MyStack.Pop();
 			if (V1 != 0) V1 = 0;
 			else V1 = 1;
-			data = (double)V1;
+			data = V1;
 			MyStack.Push(data);
 		}
         private void NegSegnoStack()
@@ -1179,7 +1179,7 @@ namespace GalmeNex
 			double data;
 			int V1 = (int)MyStack.Pop();
 			V1 = ~V1;
-			data = (double)V1;
+			data = V1;
 			MyStack.Push(data);
 		}
 		private void Potenza()
@@ -1196,7 +1196,7 @@ namespace GalmeNex
 			int V2 = (int)MyStack.Pop();
 			int V1 = (int)MyStack.Pop();
 			V1 = V1 >> V2;
-			data = (double)V1;
+			data = V1;
 			MyStack.Push(data);
 		}
 		private void ShiftSxStack()
@@ -1205,7 +1205,7 @@ namespace GalmeNex
 			int V2 = (int)MyStack.Pop();
 			int V1 = (int)MyStack.Pop();
 			V1 = V1 << V2;
-			data = (double)V1;
+			data = V1;
 			MyStack.Push(data);
 		}
 		private void ParPosiz()
@@ -1228,12 +1228,12 @@ namespace GalmeNex
 						break;
 					case 1: // Ritorna la quota teroica dell'asse
 						tr=MyCpu.MyFuncPosiz.ReadPosT(N_posiz);
-						Dtipo=(double)tr;
+						Dtipo=tr;
 						Dtipo=Dtipo/MyCpu.ResQuote;
 						break;
 					case 2: // Ritorna la quota reale di un asse
 						tr=MyCpu.MyFuncPosiz.ReadPosR(N_posiz);
-						Dtipo=(double)tr;
+						Dtipo=tr;
 						Dtipo=Dtipo/MyCpu.ResQuote;
 						break;
 					case 3: // E' abilitato
@@ -1459,12 +1459,12 @@ namespace GalmeNex
 		private void IntStack()
 		{
 			int data = System.Convert.ToInt32( MyStack.Pop());
-			MyStack.Push((double)data);
+			MyStack.Push(data);
 		}
 		private void FixStack()
 		{
 			int p=(int)MyStack.Pop() ;
-			MyStack.Push((double)p);
+			MyStack.Push(p);
 		}
 		private void AbsStack()
 		{
@@ -1783,9 +1783,9 @@ namespace GalmeNex
 			CountDisp = MyCpu.MyGestIstr.GetCounterAxis(QAsse);	
 			
 			if( MyCpu.AbilitaZeri && !MyCpu.SospendiZeriInterno) 
-				CountDisp -= MyCpu.VarCpu[MyCpu.ActualProcess].AxisZeri[MyCpu.PuntZeroPezzo[(int)QAsse]].Count[(int)QAsse];
+				CountDisp -= MyCpu.VarCpu[MyCpu.ActualProcess].AxisZeri[MyCpu.PuntZeroPezzo[QAsse]].Count[QAsse];
 			if (MyCpu.AbilitaOffset && ! MyCpu.SospendiOffsetInterno)
-				CountDisp -= MyCpu.VarCpu[MyCpu.ActualProcess].AxisOffset[MyCpu.VarCpu[MyCpu.ActualProcess].PuntOffset].Count[(int)QAsse];
+				CountDisp -= MyCpu.VarCpu[MyCpu.ActualProcess].AxisOffset[MyCpu.VarCpu[MyCpu.ActualProcess].PuntOffset].Count[QAsse];
 			if(MyCpu.AttivaCorrG43 && QAsse == MyCpu.VarCpu[0].CorrettoreLungh.QualeAsse) 
 				CountDisp -= MyCpu.VarCpu[0].CorrettoreLungh.Lunghezza;
 			if(MyCpu.SelectHd!=-1 && !MyCpu.SospendiOffsetTestaInterno)CountDisp -= MyCpu.GetParHd(QAsse);
@@ -1813,11 +1813,11 @@ namespace GalmeNex
                 {
 					int tr=MyCpu.MyPosiz[QualeAsse].LimiteP;
 					tr-=MyCpu.MyPosiz[QualeAsse].Offset;
-					Val=(double)tr;Val=Val/MyCpu.ResQuote;
+					Val=tr;Val=Val/MyCpu.ResQuote;
 				}else{
 					int tr=MyCpu.MyPosiz[QualeAsse].LimiteN;
 					tr-=MyCpu.MyPosiz[QualeAsse].Offset;
-					Val=(double)tr;Val=Val/MyCpu.ResQuote;
+					Val=tr;Val=Val/MyCpu.ResQuote;
 				}
 				return true;
 			}
@@ -1980,7 +1980,7 @@ namespace GalmeNex
 			try
 			{
 				int Val = MyMaster.GetLoadConfig.GetValueParByName(StrOut);
-				MyCpu.VarCpu[MyCpu.ActualProcess].VarIsoNs[Nvar] = (double)Val;
+				MyCpu.VarCpu[MyCpu.ActualProcess].VarIsoNs[Nvar] = Val;
 			}
 			catch
 			{

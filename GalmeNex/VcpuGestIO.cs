@@ -127,7 +127,7 @@ namespace GalmeNex
                int FormulaMac = MyCpu.MyFixed.GetQuoteTeor + ( Nasse * 4 );
 					Valor = MyMaster.GetLink.GetVeryLink.ReadInt32(FormulaMac);
 				}
-				UnitLungo=(double)Valor;
+				UnitLungo=Valor;
 				UnitLungo /= MyCpu.ResQuote;
 			}else
 				UnitLungo=MyCpu.MyGestIstr.GetCounterAxis(Nasse);
@@ -150,7 +150,7 @@ namespace GalmeNex
          if ( !MyMaster.GetLink.IsDemoVersion ) {
             int Formula = MyCpu.MyFixed.GetQuoteReal + ( Nasse * 4 );
             Valor = MyMaster.GetLink.GetVeryLink.ReadInt32 (Formula);
-            UnitLungo = ( double ) Valor;
+            UnitLungo = Valor;
             UnitLungo /= MyCpu.ResQuote;
          } else
 				UnitLungo=MyCpu.MyGestIstr.GetCounterAxis(Nasse);
@@ -172,7 +172,7 @@ namespace GalmeNex
          int Valor;
          int Formula = MyCpu.MyFixed.GetAddrParM ( Npar );
          Valor = MyMaster.GetLink.GetVeryLink.ReadInt32 ( Formula );
-         double Result = ( double ) Valor;
+         double Result = Valor;
          return Result;
       }
 
@@ -224,7 +224,7 @@ namespace GalmeNex
          int Valor;
          int Formula = MyCpu.MyFixed.GetParMac + Npar;
          Valor = MyMaster.GetLink.GetVeryLink.ReadInt32 ( Formula );
-         double Value = ( double ) Valor;
+         double Value = Valor;
          return Value;
       }
 
@@ -258,7 +258,7 @@ namespace GalmeNex
             return 0d;
          }
          int Val = MyMaster.GetLink.GetVeryLink.ReadInt32 ( MyCpu.MyCommand.GetAbsoluteGeneric ( Nvar ) );
-         double Value = ( double ) Val;
+         double Value = Val;
          return Value;
       }
       /// <summary>
@@ -274,7 +274,7 @@ namespace GalmeNex
          int Valor;
          int Formula = MyCpu.MyFixed.GetAddrFixed + ( Nvar * 4 );
          Valor = MyMaster.GetLink.GetVeryLink.ReadInt32 ( Formula );
-         double Value = ( double ) Valor;
+         double Value = Valor;
          return Value;
       }
    }

@@ -362,7 +362,7 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 					}
 				}
 			}
-			for(i=0;i<k;i++) ParzBuffOut[j++]=(byte)BuffOut[Contaout++];
+			for(i=0;i<k;i++) ParzBuffOut[j++]=BuffOut[Contaout++];
 			// lunghezza da ricevere
 			if(!UltimoBlocco) n=1;
 			else {
@@ -648,13 +648,13 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 		BuffIn=InviaBloccoRs232(6,LenData*4);
 		int j=0;
 		for(int i=0;i<LenData;i++) {
-		  BuffTx[i]=(int)BuffIn[j+3];
+		  BuffTx[i]=BuffIn[j+3];
 		  BuffTx[i]=BuffTx[i]<<8;
 		  BuffTx[i]=BuffTx[i]+BuffIn[j+2];
 		  BuffTx[i]=BuffTx[i]<<8;
 		  BuffTx[i]=BuffTx[i]+BuffIn[j+1];
 		  BuffTx[i]=BuffTx[i]<<8;
-		  BuffTx[i]=(int)(BuffTx[i]+BuffIn[j]);
+		  BuffTx[i]=BuffTx[i]+BuffIn[j];
 		  j+=4;
 		  }
 		return BuffTx;
@@ -684,13 +684,13 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 		BuffIn=EthRead(Lung);
 		int j=0;
 		for(int i=0;i<LenData;i++) {
-		  BuffTx[i]=(int)BuffIn[j+3];
+		  BuffTx[i]=BuffIn[j+3];
 		  BuffTx[i]=BuffTx[i]<<8;
 		  BuffTx[i]=BuffTx[i]+BuffIn[j+2];
 		  BuffTx[i]=BuffTx[i]<<8;
 		  BuffTx[i]=BuffTx[i]+BuffIn[j+1];
 		  BuffTx[i]=BuffTx[i]<<8;
-		  BuffTx[i]=(int)(BuffTx[i]+BuffIn[j]);
+		  BuffTx[i]=BuffTx[i]+BuffIn[j];
 		  j+=4;
 		  }
 		return BuffTx;
@@ -985,7 +985,7 @@ private void EthPut(int Ndati, byte[] BufferOut) {
 
 	  BuffOut[k++]=(byte)_IDCALLIFS;
 	  BuffOut[k++]=0;
-	  BuffOut[k++]=(byte)Nret;
+	  BuffOut[k++]=Nret;
 	  BuffOut[k++]=(byte)(Nparam*_MultByte);
 	  BuffOut[k++]=(byte)(Addr);
 	  BuffOut[k++]=(byte)(Addr>>8);
