@@ -476,7 +476,7 @@ namespace MelleTia
         {
             get 
             {
-                V1 = (double)this.value; V2 = (double)this.max;
+                V1 = this.value; V2 = this.max;
                 V1 = (V1 / V2) * 100;
                 return (double)Math.Round((decimal)V1, 2);
             }
@@ -695,7 +695,7 @@ namespace MelleTia
         {
             get
             {
-                V1 = (double)this.value; V2 = (double)this.max;
+                V1 = this.value; V2 = this.max;
                 V1 = (V1 / V2) * 100;
                 return (double)Math.Round((decimal)V1, 2);
             }
@@ -805,7 +805,7 @@ namespace MelleTia
         public int PercentTx
         {
             get { 
-                   a = (double)partial;  b = (double)total;
+                   a = partial;  b = total;
                    a = a / b * 100;
                    return (int)a;
             }
