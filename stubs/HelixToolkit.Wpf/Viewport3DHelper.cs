@@ -25,7 +25,7 @@ namespace HelixToolkit.Wpf
             {
                 var meshHit = hit as RayMeshGeometry3DHitTestResult;
                 if (meshHit != null && meshHit.VisualHit is Visual3D)
-                    hits.Add(new HitResult { Visual = (Visual3D)meshHit.VisualHit, Position = meshHit.PointHit, Distance = meshHit.DistanceToRayOrigin });
+                    hits.Add(new HitResult { Visual = meshHit.VisualHit, Position = meshHit.PointHit, Distance = meshHit.DistanceToRayOrigin });
                 return HitTestResultBehavior.Continue;
             }, new PointHitTestParameters(position));
             return hits.OrderBy(h => h.Distance).ToList();
