@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using MelleTia;
+using GalmeNex.Gest;
 namespace GalmeNex
 {
     /// <summary>
@@ -96,7 +97,7 @@ public class ComandVcpu
         {
             int Bit = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Bit);           
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 1);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.PRESETABSENC);
             Syncronyze(true, "PresetAbsEnc()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//-------------------------------------------------    
@@ -142,7 +143,7 @@ public class ComandVcpu
             {
                 if (MyCpu.ModeStep == 0 && !Pausa)
                     MyCpu.SetInitialCount();
-                MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 2);
+                MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.RUN_PROG);
                 Syncronyze(true, "RunProg()");
                 MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
             }
@@ -163,7 +164,7 @@ public class ComandVcpu
                     return;
                 }
             }
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 2);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.RUN_PROG);
             Syncronyze(true, "RiprendiProcess()");
         }
 
@@ -175,7 +176,7 @@ public class ComandVcpu
             CnInStop(false);//if in run (pausa cn)
             int NomeAsse = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);            
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, NomeAsse);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 3);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.JOGASSE);
             Syncronyze(true, "JogAsse()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
            
@@ -187,7 +188,7 @@ public class ComandVcpu
         internal void SetEthModeFast()
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, 1);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 61);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_ETHFAST_MODE);
             Syncronyze(true, "SetEthModeFast()");
         }//--------------------
 
@@ -197,7 +198,7 @@ public class ComandVcpu
         internal void SetG0ModeInCnc(int Val)
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Val);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 62);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_G0_MODE);
             Syncronyze(true, "SetG0ModeInCnc()");
         }//--------------------
 
@@ -205,7 +206,7 @@ public class ComandVcpu
         {
             if (!MyMaster.UseAckAlarm)
                 return;
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 63);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.ACK_ALARM);
             Syncronyze(true, "AckAlarm()");
         }//----------------------------------
 
@@ -228,7 +229,7 @@ public class ComandVcpu
             int Step = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar2);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, NomeAsse);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Step);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 6);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SELECT_AXIS);
             Syncronyze(true, "SelectAxisForJog()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);//token comando
         }//----------------------------------
@@ -243,14 +244,14 @@ public class ComandVcpu
                 if (!MyCpu.RunCn || MyCpu.PauseCn)
                     return;
             }
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 4);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.STOP_PROG);
             Syncronyze(true, "CnInStop()");          
         }//----------------------------------
         public void CnInRun()
         {
             if (MyCpu.RunCn )
                 return;
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 2);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.RUN_PROG);
             Syncronyze(true, "CnInRun()");
         }//----------------------------------
         /// <summary>
@@ -276,7 +277,7 @@ public class ComandVcpu
         /// </summary>
         internal void StopJogI()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 30);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.STOP_JOG);
             Syncronyze(true, "StopJogI()");
         }//--------------------------
         /// <summary>
@@ -284,19 +285,19 @@ public class ComandVcpu
         /// </summary>
         public void StopJog()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 30);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.STOP_JOG);
             Syncronyze(true, "StopJog()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//----------------------------
 
         internal void StopCnMacroI()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 45);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.STOP_CN_MACRO);
             Syncronyze(true, "StopCnMacroI()");          
         }//----------------------------
         public void StopCnMacro()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 45);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.STOP_CN_MACRO);
             Syncronyze(true, "StopCnMacro()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//----------------------------
@@ -307,7 +308,7 @@ public class ComandVcpu
             int itmp = Convert.ToInt32(Val);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Asse);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, itmp);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 46);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.PRESET_COUNT);
             Syncronyze(true, "PresetCount()");           
         }//--------------------
 
@@ -348,7 +349,7 @@ public class ComandVcpu
 
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, ItmpZero);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar3, ItmpEnable);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 64);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_MASTER_SLAVES);
             Syncronyze(true, "CommandG108.x()");          
         }//---------------------
 
@@ -387,7 +388,7 @@ public class ComandVcpu
             }
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, ItmpZero);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar3, ItmpEnable);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 64);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_MASTER_SLAVES);
             Syncronyze(true, "CommandG108.7.8()");           
         }//---------------------
 
@@ -405,35 +406,35 @@ public class ComandVcpu
             for (int Counter = 0; Counter < NumPar; Counter++)
                 MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1 + (Counter * 4), buffer[Counter]);             
 
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 47);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.COMMAND_G103);
             Syncronyze(true, "CommandG103()");            
         }//---------------------
 
         internal void SetMildMode(int Axes)
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Axes);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 60);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_MILD_MODE);
             Syncronyze(true, "SetMildMode()");
         }
 
         internal void CommandG104()
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1,1);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 48);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.COMMAND_G104G105);
             Syncronyze(true, "CommandG104()"); 
         }//---------------------
 
         internal void CommandG105()
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, 0);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 48);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.COMMAND_G104G105);
             Syncronyze(true, "CommandG105()"); 
         }//---------------------
 
 
         internal void PauseProgI()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 5);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.PAUSE_PROG);
             Syncronyze(true, "PauseProgI()"); 
             MyMaster.GetLink.PausaProg();
         }//------------------------------------------------------
@@ -448,7 +449,7 @@ public class ComandVcpu
                 return;
             }
            
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 5);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.PAUSE_PROG);
             Syncronyze(true, "PauseProg()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
             MyMaster.GetLink.PausaProg();
@@ -459,7 +460,7 @@ public class ComandVcpu
         {
             int Percent = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Percent);           
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 7);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.POT_VPER);
             Syncronyze(true, "EnablePotVper()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//-------------------------------------------------
@@ -470,7 +471,7 @@ public class ComandVcpu
             int Axis = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar2);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, EnableFlag);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Axis);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 31);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.ENABLE_AXIS);
             Syncronyze(true, "EnableAxis()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//-------------------------------------------------  
@@ -566,7 +567,7 @@ public class ComandVcpu
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, MyMaster.GetLoadConfig.SpindleAnalogCh);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, MyMaster.GetLoadConfig.SpindleEnableOw);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar3, Val);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 65);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.WRITE_SPINDLE_VAL);
             Syncronyze(true, "WriteSpindle()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//-------------------------//-------------------------------------
@@ -712,14 +713,14 @@ public class ComandVcpu
         public void UpdateParaI()
         {
             MyCpu.InitInternalPara();
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 35);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.UPDATE_PARA);
             Syncronyze(true, "UpdateParaI()");
         }//------------------
 
         public void UpdatePara()
         {
             MyCpu.InitInternalPara();
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 35);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.UPDATE_PARA);
             Syncronyze(true, "UpdatePara()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//------------------
@@ -728,7 +729,7 @@ public class ComandVcpu
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, _Axis);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, _State);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 69);          
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_ITOF);          
             Syncronyze(true, "SetItoF()"); 
         }//---------------------
 
@@ -737,7 +738,7 @@ public class ComandVcpu
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, _Axis);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, _State);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 31);            
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.ENABLE_AXIS);            
             Syncronyze(true, "EnableAxis()");
         }
 
@@ -755,13 +756,13 @@ public class ComandVcpu
                 Tmp <<= 1;
             }
              MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, param);
-             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 52);
+             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.RESET_BIT_HOMING);
              Syncronyze(true, "StHome()");           
              //------------------------------------------
             MyCpu.GetStatus();
             //fix V 2.9.17 status update            
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, QualeAsse);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 32);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.START_HOME);
             Syncronyze(true, "StHome()");            
    
         }// -----------------------------
@@ -772,7 +773,7 @@ public class ComandVcpu
         {
             int QualeAsse = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
              MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, QualeAsse);
-             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 32);
+             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.START_HOME);
              Syncronyze(true, "StartHome()");
              MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
 
@@ -790,7 +791,7 @@ public class ComandVcpu
                 MyCpu.CommandPotVper = true; //inibisco il check di PotVPerMin
                 m_PotVper = value;
                 MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, value);
-                MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 7);
+                MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.POT_VPER);
                 Syncronyze(true, "PotVper");
             }
         }//-----------
@@ -815,7 +816,7 @@ public class ComandVcpu
             int Val = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar2);
              MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Asse);
              MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Val);
-             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 9);
+             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.MUOVI_ASSE);
              Syncronyze(true, "MoveAxis()");
              MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);      
         }//-----------------
@@ -826,7 +827,7 @@ public class ComandVcpu
         {
             int AxisBit = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, AxisBit);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 10);            
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.ABS_REL);            
             Syncronyze(true, "MovManualAbsRelI()");
         }//--------------------
         /// <summary>
@@ -836,7 +837,7 @@ public class ComandVcpu
         {
             int AxisBit = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, AxisBit);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 10);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.ABS_REL);
             Syncronyze(true, "MovManualAbsRel()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//-----------
@@ -861,7 +862,7 @@ public class ComandVcpu
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Nout);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Stato);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 11);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SETRES_OUT);
             Syncronyze(false, "SetResDigitalOutI(+" + Nout.ToString() + "," + Stato.ToString() + ")");
         }//--------------------
         
@@ -874,7 +875,7 @@ public class ComandVcpu
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Nout);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Stato);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 11);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SETRES_OUT);
             Syncronyze(false, "SetResDigitalOut(+" + Nout.ToString() + "," + Stato.ToString() + ")");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//----------------
@@ -899,7 +900,7 @@ public class ComandVcpu
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Nout);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Valore);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 12);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.WRITE_ANALOG);
             Syncronyze(false, "WriteAnalogOutI()");
         }//--------------------------------
 
@@ -912,7 +913,7 @@ public class ComandVcpu
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Nout);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Valore);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 12);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.WRITE_ANALOG);
             Syncronyze(false, "WriteAnalogOut()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//-------------------
@@ -922,7 +923,7 @@ public class ComandVcpu
         /// </summary>
         public void SaveParaMacchina()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 13);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SAVE_PARA);
             Syncronyze(true, "SaveParaMacchina()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
         }//----------------
@@ -945,7 +946,7 @@ public class ComandVcpu
         public int ReadAnalog(int Ninput)
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Ninput);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 14);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.READ_ANALOG);
             Syncronyze(false, "ReadAnalog()");
             return MyMaster.GetLink.GetVeryLink.ReadInt32(MyCpu.GetMyFixed.AddrCmdPar1);
         }//--------------------
@@ -968,7 +969,7 @@ public class ComandVcpu
         public int ReadEnc(int Ninput)
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Ninput);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 15);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.READ_ENCODER);
             Syncronyze(false, "ReadEnc()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
             return MyMaster.GetLink.GetVeryLink.ReadInt32(MyCpu.GetMyFixed.AddrCmdPar1);
@@ -989,7 +990,7 @@ public class ComandVcpu
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar3, SubIndex);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar4, Len);
             //comando per l'SDO
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 17);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SDO_UL);
             Syncronyze(true, "SdoUpLoad()");
             int Err = MyMaster.GetLink.GetVeryLink.ReadInt32(MyCpu.GetMyFixed.AddrCmdPar2);
             // 0 ok  
@@ -1017,7 +1018,7 @@ public class ComandVcpu
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar4, Len);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar5, Valore);
             //comando per l'SDO
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 16);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SDO_DL);
             Syncronyze(true, "SdoDownLoad()");
             int Err = MyMaster.GetLink.GetVeryLink.ReadInt32(MyCpu.GetMyFixed.AddrCmdPar1);
             // 0 ok            
@@ -1034,7 +1035,7 @@ public class ComandVcpu
             int Pos = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar2);
              MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, IdxAxix);
              MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Pos);
-             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 56);
+             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_SHIFT_AXIS);
              Syncronyze(true, "SET_SHIFT_AXIS");
              MyCpu.VarInt32[MyMaster.GetFixedVar.AddrCmd] = 0;
         }//---------------------
@@ -1051,7 +1052,7 @@ public class ComandVcpu
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Tipo);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar2, Regs);
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar3, Val);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 59);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_IOMASK);
             Syncronyze(false, "SET_IOMASK");
             MyCpu.VarInt32[MyMaster.GetFixedVar.AddrCmd] = 0;
         }//---------------
@@ -1071,7 +1072,7 @@ public class ComandVcpu
         }//-------------------------
         public  void SetInternalMachMap()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 57);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_MACH_MAP);
             Syncronyze(true, "SET_MACH_MAP");
             MyCpu.VarInt32[MyMaster.GetFixedVar.AddrCmd] = 0;
         }//-------------------------
@@ -1081,7 +1082,7 @@ public class ComandVcpu
         internal void SetPauseI(int Val)
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Val);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 55);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_PAUSE);
             Syncronyze(true, "SET_PAUSEI");
         }//---------------
         /// <summary>
@@ -1090,7 +1091,7 @@ public class ComandVcpu
         public void SetPause(int Val)
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Val);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 55);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.SET_PAUSE);
             Syncronyze(true, "SET_PAUSE");
             MyCpu.VarInt32[MyMaster.GetFixedVar.AddrCmd] = 0;
         }//---------------
@@ -1100,7 +1101,7 @@ public class ComandVcpu
             for (int i = 0; i < MyMaster.GetLoadConfig.GruppiAllarm; i++)
                 MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrAllarmi + i, 0);
 
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 18);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.RESET_ALLARM);
             Syncronyze(true, "ResetAllarm()");
             MyCpu.VarInt32[MyMaster.GetFixedVar.AddrCmd] = 0;
         }//-----------------
@@ -1167,7 +1168,7 @@ public class ComandVcpu
         internal double ReadStatusSpeedAxis(int _AxisIndex)
         {
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, _AxisIndex);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 70);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.READ_AXIS_SPEED_STATUS);
             Syncronyze(false, "ReadStatusSpeedAxis()");
             double Speed = MyMaster.GetLink.GetVeryLink.ReadInt32(MyCpu.GetMyFixed.AddrCmdPar1);
             return Speed;
@@ -1190,7 +1191,7 @@ public class ComandVcpu
         {
              Int32 Canale =  MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
              MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, Canale);
-             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 25);
+             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.READ_ANALOG_OUT);
              Syncronyze(false, "ReadAnalogOut()");
              int Val = MyMaster.GetLink.GetVeryLink.ReadInt32(MyCpu.GetMyFixed.AddrCmdPar1);
              MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1, Val);
@@ -1254,7 +1255,7 @@ public class ComandVcpu
 
              int QuotaHoming = MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
              MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, QuotaHoming);
-             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 52);
+             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.RESET_BIT_HOMING);
              Syncronyze(true, "ResetHoming()");
              MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);
              MyCpu.GetStatus();
@@ -1312,14 +1313,14 @@ public class ComandVcpu
 
         internal void ResetAcqI()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 43);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.RESET_BIT_ACQ);
             MyMaster.GetLink.MyCpu.SetBitStatus(14, false);
             Syncronyze(true, "ResetAcqI()");
         }
 
         internal void ResetAcq()
         {
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 43);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, GestCommand.RESET_BIT_ACQ);
             MyMaster.GetLink.MyCpu.SetBitStatus(14, false);
             Syncronyze(true, "ResetAcq()");
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd, 0);

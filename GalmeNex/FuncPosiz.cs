@@ -224,7 +224,7 @@ namespace GalmeNex
 			vet[2]=Par1;
 			vet[3]=Par2;
 			MyMaster.GetLink.GetVeryLink.WriteInt32Memory(MyMaster.GetLink.MyCpu.GetMyFixed.AddrCmdPar1,4,vet);
-			MyMaster.GetLink.GetVeryLink.WriteInt32(MyMaster.GetLink.MyCpu.GetMyFixed.AddrCmd,58);
+			MyMaster.GetLink.GetVeryLink.WriteInt32(MyMaster.GetLink.MyCpu.GetMyFixed.AddrCmd,Gest.GestCommand.GEST_POS);
 			try
 			{
 				MyMaster.GetLink.MyCpu.MyCommand.Syncronyze(false,"POSIZ");

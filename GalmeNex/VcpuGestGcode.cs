@@ -1963,7 +1963,7 @@ namespace GalmeNex {
             if (MyCpu.SimulaIso) return;
 
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, 0);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 68);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, Gest.GestCommand.VIRTUAL_RUN_STOP);
             MyMaster.GetLink.MyCpu.MyCommand.Syncronyze(true, "Virtual Stop()");
             if (_Ext == 1) {
                 MyCpu.MyCommand.StEnable(Axis, 1);
@@ -1974,7 +1974,7 @@ namespace GalmeNex {
                 MyCpu.EnableInProgress = Axis + 100;
             }
             MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmdPar1, 1);
-            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, 68);
+            MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.GetMyFixed.AddrCmd, Gest.GestCommand.VIRTUAL_RUN_STOP);
             MyMaster.GetLink.MyCpu.MyCommand.Syncronyze(true, "Virtual Run()");
 
             MyCpu.VarCpu[MyCpu.ActualProcess].ProgramCounter -= 2;
