@@ -193,14 +193,14 @@ namespace GalmeNex {
             double InitAxis;
 
             _G4Time = 0;
-            MyCpu.MyCpuCore.TypeRun = 0;
+            MyCpu.MyCpuCore.TypeRun = VcpuCore.TYPE_RUN_NORMAL;
             for (int x = 0; x < _Naxes; x++) {
                 _InitAxes[x] = MyCpu._QuoteTeor[x];
                 InitAxis = _InitAxes[x];
                 InitAxis /= MyCpu.ResQuote;
                 MyCpu.SetInitCnt(InitAxis, x, 0);
             }
-            MyCpu.MyCpuCore.TypeRun = 4;   // moto rapido
+            MyCpu.MyCpuCore.TypeRun = VcpuCore.TYPE_RUN_CALC_TIME;   // moto rapido
 
             MyCpu.MyUsAfc.InitAfc();   // _TimeOutBufferMove usato da Px_Move (0 se G66 mai eseguito)
             TotalTime = 0;

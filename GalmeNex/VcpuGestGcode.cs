@@ -173,7 +173,7 @@ namespace GalmeNex {
         public void SetSpeed(double Val) {
             MyCpu.ActSpeed = (int)Val;
             MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrSpeed, MyCpu.ActSpeed);
-            if(MyCpu.MyCpuCore.TypeRun!=0)return;
+            if(MyCpu.MyCpuCore.TypeRun!=VcpuCore.TYPE_RUN_NORMAL)return;
             if (MyCpu.WriteSpeedUser9){
                 //User9 = Velocità
                 MyMaster.GetLink.GetVeryLink.WriteInt32(MyCpu.MyCommand.GetAbsoluteGeneric(9), MyCpu.ActSpeed);
@@ -185,10 +185,10 @@ namespace GalmeNex {
         }
 
         internal void ResetNewComp() {
-            if (MyCpu.MyCpuCore.TypeRun == 0) MyCpu.SetMoveToCpu();
-            if (MyCpu.MyCpuCore.TypeRun == 4) MyCpu.SetMoveToTimeCalc();
-            if (MyCpu.MyCpuCore.TypeRun == 2) MyCpu.SetMoveToGoBlock();
-            if (MyCpu.MyCpuCore.TypeRun == 1) MyCpu.SetMoveToSimula();
+            if (MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_NORMAL) MyCpu.SetMoveToCpu();
+            if (MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_CALC_TIME) MyCpu.SetMoveToTimeCalc();
+            if (MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_GOBLOCK) MyCpu.SetMoveToGoBlock();
+            if (MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_SIMULA) MyCpu.SetMoveToSimula();
         }
 
         public void IsoG40() {
@@ -854,7 +854,7 @@ namespace GalmeNex {
         }
 
         void _GestMasterSlaves(int _Index) {
-            if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == 5) {
+            if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_PREVIOUS_LIMIT) {
                 _GestMasterSlavesPreviousLimit(_Index);
                 return;
             }
@@ -1410,7 +1410,7 @@ namespace GalmeNex {
 
         public void IsoG66() {
             if (MyCpu.ParzVar[0] == -100 || MyCpu.ParzVar[0] == -101) {
-                if (MyCpu.MyCpuCore.TypeRun == 2 || MyCpu.MyCpuCore.TypeRun == 3 ||  MyMaster.GetLink.MyCpu.MyCpuCore.ModeRealSimulation)
+                if (MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_GOBLOCK || MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_GORETRACE ||  MyMaster.GetLink.MyCpu.MyCpuCore.ModeRealSimulation)
                 {
                     MyCpu.MyCpuCore.SaveFIlterMode = 1;
                     MyCpu.ProfLhk = 1;
@@ -1574,7 +1574,7 @@ namespace GalmeNex {
             double Val;
             for (int i = 0; i < MyMaster.GetLoadConfig.Nassi; i++) {
                 if (MyCpu.ParzVar[i] != double.MinValue) {
-                    if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == 1) Val = GetCounterAxisForPreview(i);
+                    if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_SIMULA) Val = GetCounterAxisForPreview(i);
                     else
                         if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun > 1)
                             Val = MyCpu.MyGestIstr.GetCounterAxis(i);
@@ -1696,7 +1696,7 @@ namespace GalmeNex {
             double Val;
             for (int i = 0; i < MyMaster.GetLoadConfig.Nassi; i++) {
                 if (MyCpu.ParzVar[i] != double.MinValue) {
-                    if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == 1) Val = GetCounterAxisForPreview(i);
+                    if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == VcpuCore.TYPE_RUN_SIMULA) Val = GetCounterAxisForPreview(i);
                     else
                         if (MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun > 1) Val = MyCpu.MyGestIstr.GetCounterAxis(i);
                         else Val = MyCpu.MyGestIO.ReadQuotaTeor(i);

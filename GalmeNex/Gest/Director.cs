@@ -213,7 +213,7 @@ namespace GalmeNex.Gest
                                     MyCpu.MyCpuCore.SetCompToReal();
 
                                 MyCpu.SetMoveToPreviusSimula();
-                                MyCpu.MyCpuCore.TypeRun = 5;
+                                MyCpu.MyCpuCore.TypeRun = VcpuCore.TYPE_RUN_PREVIOUS_LIMIT;
                                 MyCpu.PreviusLimit += 10;
                                 MyCpu.SaveUt = MyCpu.SelectTab;
                             }
