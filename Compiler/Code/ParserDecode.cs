@@ -341,9 +341,9 @@ namespace Compiler.Code
             }
             if (!InsertEop)
                 if (IsoNs.StartAddr == 0)
-                    IsoNs.CodeOut.Add(2); //Fine programma
+                    IsoNs.CodeOut.Add(END_PROGRAM); //Fine programma
             if (IsoNs.StartAddr > 0 && !InsertEop)
-                IsoNs.CodeOut.Add(196);
+                IsoNs.CodeOut.Add(END_IMPORT);
 
             if (IsoNs.FuncM < 0 && IsoNs.FuncHM < 0)
                 Tokens.Clear();

@@ -627,7 +627,7 @@ private void FuncHm()
   if (IsoNs.FuncHM >= 0) return;
 
   MyGot.AddrLinea = Nlinea;
-  IsoNs.CodeOut.Add(57);
+  IsoNs.CodeOut.Add(GOSUB);
 
   MyGot.AddrPcode = IsoNs.CodeOut.Count;
   ListGoto.Add(MyGot);
@@ -849,7 +849,7 @@ bool FIfInCfg = false;
 
 
    	  MyGot.AddrLinea = Nlinea;
-	  IsoNs.CodeOut.Add(57);
+	  IsoNs.CodeOut.Add(GOSUB);
 
   	  MyGot.AddrPcode = IsoNs.CodeOut.Count;
       ListGoto.Add(MyGot);
