@@ -20,8 +20,8 @@ namespace GalmeNex.Gest
 		/// <param name="Axis">axis from 0 to 7</param>
 		public void PreserAbsoluteEnc(int Axis)
 		{
-			object obj1=_locker;
-			System.Threading.Monitor.Enter(obj1);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Axis);
@@ -30,7 +30,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -116,8 +116,8 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public byte[] ReadByteCncMemory(int Addr, int Len)
 		{
-			object obj1=_locker;
-			System.Threading.Monitor.Enter(obj1);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Addr);
@@ -129,7 +129,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -138,8 +138,8 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public int[] ReadInt32CncMemory(int Addr, int Len)
 		{
-			object obj1=_locker;
-			System.Threading.Monitor.Enter(obj1);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Addr);
@@ -151,7 +151,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -160,8 +160,8 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public short[] ReadInt16CncMemory(int Addr, int Len)
 		{
-			object obj1=_locker;
-			System.Threading.Monitor.Enter(obj1);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Addr);
@@ -173,7 +173,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -184,8 +184,8 @@ namespace GalmeNex.Gest
 			if (Data==null) 	{
 				throw new Exception("no data array..");
 			}
-			object obj1=_locker;
-			System.Threading.Monitor.Enter(obj1);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				ReadCncMemB=new byte[Data.Length];
@@ -197,7 +197,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -208,9 +208,9 @@ namespace GalmeNex.Gest
 			if (Data==null) 	{
 				throw new Exception("no data array..");
 			}
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				ReadCncMemL=new int[Data.Length];
@@ -222,7 +222,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -233,9 +233,9 @@ namespace GalmeNex.Gest
 			if (Data==null) 	{
 				throw new Exception("no data array..");
 			}
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				ReadCncMemI16=new short[Data.Length];
@@ -247,7 +247,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -257,8 +257,8 @@ namespace GalmeNex.Gest
 		/// <param name="QualeAsse">Numero dell'asse compreso tra 0 e 7</param>
 		public void MuoviAsse(int Quota, int QualeAsse)
 		{
-			object obj1=_locker;
-			System.Threading.Monitor.Enter(obj1);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Quota);
@@ -268,7 +268,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -288,9 +288,9 @@ namespace GalmeNex.Gest
 			}
 			set
 			{
-				object obj1=_locker;
+				object locker=_locker;
 				
-				System.Threading.Monitor.Enter(obj1);
+				System.Threading.Monitor.Enter(locker);
 				try
 				{
 					MyMaster.Enabled=false;
@@ -300,7 +300,7 @@ namespace GalmeNex.Gest
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(obj1);
+					System.Threading.Monitor.Exit(locker);
 				}
 			}
 		}
@@ -316,9 +316,9 @@ namespace GalmeNex.Gest
 			}
 			set
 			{
-				object obj1=_locker;
+				object locker=_locker;
 				
-				System.Threading.Monitor.Enter(obj1);
+				System.Threading.Monitor.Enter(locker);
 				try
 				{
 					int Npar;
@@ -333,7 +333,7 @@ namespace GalmeNex.Gest
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(obj1);
+					System.Threading.Monitor.Exit(locker);
 				}
 			}
 		}
@@ -345,9 +345,9 @@ namespace GalmeNex.Gest
 		/// <param name="ValShift">value to shift</param>
 		public void SetShiftAxis(int Axis,double ValShift)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Axis);
@@ -359,7 +359,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -371,9 +371,9 @@ namespace GalmeNex.Gest
 		/// <param name="Action">SAME=0, ABORT=1, IMMED=2</param>
 		public void SetIoMask(int NrBit,bool Stato,int Action)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,NrBit);
@@ -387,7 +387,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -396,9 +396,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void SetMachMap()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,SET_MACH_MAP);
@@ -406,7 +406,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -417,8 +417,8 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void RunProg()
 		{
-			object obj1=_locker;
-			System.Threading.Monitor.Enter(obj1);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,RUN_PROG);	
@@ -426,7 +426,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -434,9 +434,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void StopProg()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.MyCpu.MyUsAfc.MyPxInterp.ForceStop=true;
@@ -446,7 +446,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -454,9 +454,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void PauseProg()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,PAUSE_PROG);	
@@ -464,7 +464,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		
@@ -477,9 +477,9 @@ namespace GalmeNex.Gest
 		/// <param name="CodeM">Macchina da gestire</param>
 		public bool GoMtoCN(int CodeM)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,CodeM);
@@ -492,7 +492,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -500,9 +500,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		internal int GestSyncPos(int Idx,int CmdPos,int Par1,int Par2)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Idx);
@@ -515,7 +515,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -531,9 +531,9 @@ namespace GalmeNex.Gest
 		{
 			if ( (Npar>=MyMaster.GetLoadConfig.GetNvarM) || (Npar<0) )
 				return false;
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Npar);
@@ -544,7 +544,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -561,9 +561,9 @@ namespace GalmeNex.Gest
 		{
 			if ((Group>=8) ||(Group<0))
 				throw new Exception("MAX Group Input");
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Group);
@@ -573,7 +573,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -585,9 +585,9 @@ namespace GalmeNex.Gest
 		{
 			if ((Group>=8) ||(Group<0))
 				throw new Exception("MAX Group Input");
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Group);
@@ -597,7 +597,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 	
@@ -610,9 +610,9 @@ namespace GalmeNex.Gest
 			if ( (Npar>=MyMaster.GetLoadConfig.GetNvarM) || (Npar<0) )
 				throw new Exception("Parameter not Configured");
 
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Npar);
@@ -622,7 +622,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -637,9 +637,9 @@ namespace GalmeNex.Gest
 		{
 			if ((Nasse>=MyMaster.GetLoadConfig.Nassi) ||(Nasse<0))
 				throw new  Exception("No Axis");
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Nasse);
@@ -649,7 +649,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -657,9 +657,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public int	ReadLineaReal()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,READ_LINEA_REAL);
@@ -668,7 +668,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -679,9 +679,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void SynkSetCount()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,SET_INITIAL_COUNT);	
@@ -689,7 +689,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -699,9 +699,9 @@ namespace GalmeNex.Gest
 		/// <param name="QualiAssi">Assi da Resettare</param>
 		public void ResetBitHoming(bool [] QualiAssi)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				int Npar=0;
@@ -719,7 +719,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -728,9 +728,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void ResetBitAcq()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,RESET_BIT_ACQ);	
@@ -738,7 +738,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -746,9 +746,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void	StartAcqSens(double [] QuoteAssi)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.QuoteAssiAcq=new double[QuoteAssi.Length];
@@ -758,7 +758,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -769,9 +769,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void StopCnMacro()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,STOP_CN_MACRO);	
@@ -779,7 +779,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -813,9 +813,9 @@ namespace GalmeNex.Gest
 		{
 			set
 			{
-				object obj1=_locker;
+				object locker=_locker;
 				
-				System.Threading.Monitor.Enter(obj1);
+				System.Threading.Monitor.Enter(locker);
 				try
 				{
 					int Npar;
@@ -830,7 +830,7 @@ namespace GalmeNex.Gest
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(obj1);
+					System.Threading.Monitor.Exit(locker);
 				}
 			}
 			get
@@ -848,9 +848,9 @@ namespace GalmeNex.Gest
 		/// <param name="Senso"></param>
 		public void Jog(int Senso)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Senso);
@@ -860,7 +860,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 #pragma warning restore 1591
@@ -869,9 +869,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void StopJog()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,STOP_JOG);
@@ -879,7 +879,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -900,9 +900,9 @@ namespace GalmeNex.Gest
 		/// <param name="Naxis">0..12</param>
 		public void SelectAxisForJog(int Naxis)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Naxis);
@@ -911,7 +911,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -922,9 +922,9 @@ namespace GalmeNex.Gest
 		///<param name="MoltVol">Value declared in interface from 0..7</param>
 		public void SelectAxisForJog(int Naxis,int MoltVol)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Naxis);
@@ -934,7 +934,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -947,9 +947,9 @@ namespace GalmeNex.Gest
 		/// <param name="Stato">true/false</param>
 		public void EnableAxis(int Naxis,bool Stato)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Naxis );
@@ -963,7 +963,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -976,9 +976,9 @@ namespace GalmeNex.Gest
 		/// <param name="Value">Valore da memorizzare</param>
 		public void WriteSinglePara(int Address,int Value)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1, Address);
@@ -988,7 +988,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -997,9 +997,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void WriteAllPara()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,WRITE_ALL_PARA);
@@ -1008,7 +1008,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		   
@@ -1017,9 +1017,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void UpdatePara()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				// Set anche i limite software perche si riparte con il file Flash e parametri aggiornati
@@ -1029,7 +1029,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -1041,9 +1041,9 @@ namespace GalmeNex.Gest
 		/// <param name="Naxis">0..7</param>
 		public void StartHome(int Naxis)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Naxis );
@@ -1052,7 +1052,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -1064,9 +1064,9 @@ namespace GalmeNex.Gest
 		{
 			set
 			{
-				object obj1=_locker;
+				object locker=_locker;
 				
-				System.Threading.Monitor.Enter(obj1);
+				System.Threading.Monitor.Enter(locker);
 				try
 				{
 					MyMaster.Enabled=false;
@@ -1104,7 +1104,7 @@ namespace GalmeNex.Gest
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(obj1);
+					System.Threading.Monitor.Exit(locker);
 				}
 			}
 		}
@@ -1116,9 +1116,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void WriteParamUser(int Addr,int Value)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Addr);
@@ -1128,7 +1128,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1136,9 +1136,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public int ReadParamUser(int Addr)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Addr);
@@ -1148,7 +1148,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -1162,9 +1162,9 @@ namespace GalmeNex.Gest
 		/// <returns>1 se l'ingresso è attivoo 0 se no</returns>
 		public int ReadDigitalInput(int Ninput)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Ninput);
@@ -1174,7 +1174,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1184,9 +1184,9 @@ namespace GalmeNex.Gest
 		/// <returns>stato uscita</returns>
 		public int ReadDigitalOut(int Nout)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Nout);
@@ -1196,7 +1196,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1206,9 +1206,9 @@ namespace GalmeNex.Gest
 		/// <param name="Val">Valore</param>
 		public void WriteFixed(int Addr,int Val)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Addr);
@@ -1218,7 +1218,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1228,9 +1228,9 @@ namespace GalmeNex.Gest
 		/// <returns>Valore </returns>
 		public int ReadAnalogOut(int Nout)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Nout);
@@ -1240,7 +1240,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1250,9 +1250,9 @@ namespace GalmeNex.Gest
 		/// <returns>Valore del timer prescaler 1 uSec</returns>
 		public int ReadTimer(int Ntimer)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Ntimer);
@@ -1262,7 +1262,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1272,8 +1272,8 @@ namespace GalmeNex.Gest
 		/// <param name="Val">Valore da scrivere</param>
 		public void WriteTimer(int Ntimer,int Val)
 		{
-			object obj1=_locker;
-			System.Threading.Monitor.Enter(obj1);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Ntimer);
@@ -1282,7 +1282,7 @@ namespace GalmeNex.Gest
 				Syncronyze("WriteTimer("+Ntimer.ToString()+","+Val.ToString()+")");
 			}
 			finally
-			{	System.Threading.Monitor.Exit(obj1);}
+			{	System.Threading.Monitor.Exit(locker);}
 		}
 		/// <summary>
 		/// Read parametro macchina ES: Accelerazione per Asse 1, Vel max per Asse 1 di 13
@@ -1290,9 +1290,9 @@ namespace GalmeNex.Gest
 		/// <param name="Npar">Parametro da leggere</param>
 		public int ReadParMac(int Npar)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Npar);
@@ -1302,7 +1302,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -1312,9 +1312,9 @@ namespace GalmeNex.Gest
 		/// <param name="Npar">Parametro da leggere</param>
 		public int ReadParUt(int Npar)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Npar);
@@ -1324,7 +1324,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
@@ -1341,9 +1341,9 @@ namespace GalmeNex.Gest
 		{
 			if (MyMaster.GetLink.MyCpu.MyCpuCore.DemoMode)	
 				return;
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Nout);
@@ -1353,7 +1353,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1364,9 +1364,9 @@ namespace GalmeNex.Gest
 		/// <param name="Valore">-32K..32K range fisico output</param>
 		public void WriteAnalogOut(int Nout,int Valore)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Nout);
@@ -1376,7 +1376,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1384,9 +1384,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void SaveFlashParaMacchina()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,SAVE_PARA);
@@ -1394,7 +1394,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -1408,9 +1408,9 @@ namespace GalmeNex.Gest
 		/// <returns>ByteMSB</returns>
 		public int ReadAnalog(int Ninput)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Ninput);
@@ -1420,7 +1420,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1429,9 +1429,9 @@ namespace GalmeNex.Gest
 		/// <param name="Ninput">Da leggere</param>
 		public int ReadEnc(int Ninput)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Ninput);
@@ -1441,7 +1441,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1449,9 +1449,9 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void ResetAllarm()
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.Enabled=false;
@@ -1460,7 +1460,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 
@@ -1475,9 +1475,9 @@ namespace GalmeNex.Gest
 		/// <returns>Valore richiesto</returns>
 		public double ReadQuotaTeor(int Asse)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Asse);
@@ -1489,7 +1489,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1500,9 +1500,9 @@ namespace GalmeNex.Gest
 		/// <returns>Valore richiesto</returns>
 		public double ReadQuotaReal(int Asse)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Asse);
@@ -1514,7 +1514,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		/// <summary>
@@ -1524,9 +1524,9 @@ namespace GalmeNex.Gest
 		/// <returns>Il valore letto</returns>
 		public int ReadFixed(int Addr)
 		{
-			object obj1=_locker;
+			object locker=_locker;
 			
-			System.Threading.Monitor.Enter(obj1);
+			System.Threading.Monitor.Enter(locker);
 			try
 			{
 				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,Addr);
@@ -1536,7 +1536,7 @@ namespace GalmeNex.Gest
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj1);
+				System.Threading.Monitor.Exit(locker);
 			}
 		}
 		#endregion
