@@ -128,7 +128,7 @@ namespace GalmeNex {
                 return;
             }
 
-            int num = MyCpu.MyMemory.FetchInt32;
+            int DestNum = MyCpu.MyMemory.FetchInt32;
             int SrcNum = MyCpu.MyMemory.FetchInt32;
             double val = MyCpu.VarCpu[MyCpu.ActualProcess].VarIsoNs[SrcNum];
 
@@ -140,7 +140,7 @@ namespace GalmeNex {
                 ActualProcess = 0;
             }
 
-            MyCpu.VarCpu[ActualProcess].VarIsoNs[num] = val;
+            MyCpu.VarCpu[ActualProcess].VarIsoNs[DestNum] = val;
         }
 
 
@@ -149,7 +149,7 @@ namespace GalmeNex {
                 return;
             }
 
-            int num = MyCpu.MyMemory.FetchInt32;
+            int SrcNum = MyCpu.MyMemory.FetchInt32;
             int DestNum = MyCpu.MyMemory.FetchInt32;
 
             int ActualProcess;
@@ -160,7 +160,7 @@ namespace GalmeNex {
                 ActualProcess = 0;
             }
 
-            double val = MyCpu.VarCpu[ActualProcess].VarIsoNs[num];
+            double val = MyCpu.VarCpu[ActualProcess].VarIsoNs[SrcNum];
             MyCpu.VarCpu[MyCpu.ActualProcess].VarIsoNs[DestNum] = val;
         }
 
