@@ -17,17 +17,17 @@ namespace IsoNsLib
         }
         internal bool AddLabel(string LabelName)
         {
-            Label ptr1;
+            Label MyLbl;
 
             if (MyGest.MyNsForm.IfLabelExists(LabelName) != null)
                 // Labe already exists
                 return false;
-            ptr1 = new Label();
+            MyLbl = new Label();
             try
             {
-                ptr1.Name = LabelName;
-                ptr1.AutoSize = true;
-                MyGest.MyNsForm.AddControl(ptr1);
+                MyLbl.Name = LabelName;
+                MyLbl.AutoSize = true;
+                MyGest.MyNsForm.AddControl(MyLbl);
             }
             catch
             {
