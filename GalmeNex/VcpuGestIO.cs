@@ -172,8 +172,7 @@ namespace GalmeNex
          int Valor;
          int Formula = MyCpu.MyFixed.GetAddrParM ( Npar );
          Valor = MyMaster.GetLink.GetVeryLink.ReadInt32 ( Formula );
-         double Result = Valor;
-         return Result;
+         return Valor;
       }
 
       /// <summary>
@@ -224,8 +223,7 @@ namespace GalmeNex
          int Valor;
          int Formula = MyCpu.MyFixed.GetParMac + Npar;
          Valor = MyMaster.GetLink.GetVeryLink.ReadInt32 ( Formula );
-         double Value = Valor;
-         return Value;
+         return Valor;
       }
 
       /// <summary>
@@ -258,8 +256,7 @@ namespace GalmeNex
             return 0d;
          }
          int Val = MyMaster.GetLink.GetVeryLink.ReadInt32 ( MyCpu.MyCommand.GetAbsoluteGeneric ( Nvar ) );
-         double Value = Val;
-         return Value;
+         return Val;
       }
       /// <summary>
       /// Read a Fixed var
@@ -274,8 +271,7 @@ namespace GalmeNex
          int Valor;
          int Formula = MyCpu.MyFixed.GetAddrFixed + ( Nvar * 4 );
          Valor = MyMaster.GetLink.GetVeryLink.ReadInt32 ( Formula );
-         double Value = Valor;
-         return Value;
+         return Valor;
       }
    }
 }
