@@ -1,5 +1,5 @@
 // Plain stand-in of a remote CNC: a console program that answers GalmeNex.ClientCs's TCP frames on 127.0.0.1
-// (state in Cnc.cs). Written from the frames ClientCs (003_GalmeNex/src/Client_Cs.cs) writes and the bytes it reads:
+// (state in Cnc.cs). Written from the frames ClientCs (GalmeNex/Client_Cs.cs) writes and the bytes it reads:
 // command byte, then fixed fields or a NUL-ended string; replies of 1 status byte (0 = OK), then an int32 or
 // double(s), little-endian as BitConverter. RemoteCnc [port] [axes]: defaults 6001, 3 axes.
 using System;
