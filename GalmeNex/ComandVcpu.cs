@@ -323,7 +323,7 @@ public class ComandVcpu
 
             if (!MyMaster.UseG108_0)
             {
-                MyCpu.RunTimeError = 1103;
+                MyCpu.RunTimeError = Vcpu.ERROR_FUNC_NOT_AVAILABLE;
                 return;
             }
            
@@ -362,7 +362,7 @@ public class ComandVcpu
 
             if (!MyMaster.UseG108_0)
             {
-                MyCpu.RunTimeError = 1103;
+                MyCpu.RunTimeError = Vcpu.ERROR_FUNC_NOT_AVAILABLE;
                 return;
             }
 
@@ -996,7 +996,7 @@ public class ComandVcpu
             // 0 ok  
             if (Err != 0)
             {
-                MyCpu.RunTimeError = 1012;
+                MyCpu.RunTimeError = Vcpu.ERROR_SDO_UL;
                 return 0;
             }
             else
@@ -1023,7 +1023,7 @@ public class ComandVcpu
             int Err = MyMaster.GetLink.GetVeryLink.ReadInt32(MyCpu.GetMyFixed.AddrCmdPar1);
             // 0 ok            
             if (Err != 0)
-                MyCpu.RunTimeError = 1011;           
+                MyCpu.RunTimeError = Vcpu.ERROR_SDO_DL;           
         }//---------------------
 
         /// <summary>
@@ -1418,7 +1418,7 @@ public class ComandVcpu
                 }
                 if (Reply == -1)
                 {
-                    MyCpu.RunTimeError = 1014;//Attenzione nè la funzione M nè la sottofunzione definite
+                    MyCpu.RunTimeError = Vcpu.ERROR_M_NOT_FOUND;//Attenzione nè la funzione M nè la sottofunzione definite
                     MyCpu.MyMNotFound = CodeM;
                     return;
                 }

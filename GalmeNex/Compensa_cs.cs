@@ -124,7 +124,7 @@ namespace GalmeNex
         {
           if (MyMaster.GetLoadConfig.GetRunErrComp || MyCpu.MyCpuCore.Retrace) return true;
         }
-        if (!l) MyCpu.RunTimeError = 1023;
+        if (!l) MyCpu.RunTimeError = Vcpu.ERROR_COMP_LINEA;
         return l;
       }
       else if (MyCpu.VarCpu[0].BufferMov[1].m_CodeG > 1)
@@ -136,7 +136,7 @@ namespace GalmeNex
         {
           if (MyMaster.GetLoadConfig.GetRunErrComp || MyCpu.MyCpuCore.Retrace) return true;
         }
-        if (!l) MyCpu.RunTimeError = 1022;
+        if (!l) MyCpu.RunTimeError = Vcpu.ERROR_COMP_ARCO;
         return l;
       }
       return false;

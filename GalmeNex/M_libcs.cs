@@ -167,7 +167,7 @@ namespace GalmeNex
             string Property = GetString();
             
             if (!MyMaster.MyIsoNsLib.LabelProp(Reference, Property, VProp))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void ButtonProp()
@@ -190,7 +190,7 @@ namespace GalmeNex
                     VProp = TmpI;
             }
             if (!MyMaster.MyIsoNsLib.ButtonProp(Reference, Property, VProp, b))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void InputSetValue()
@@ -203,7 +203,7 @@ namespace GalmeNex
                 Value = MyCpu.FetchInt32;
             string Reference = GetString();
             if (!MyMaster.MyIsoNsLib.InputSetValue(Reference, Value, b))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void InputProp()
@@ -226,7 +226,7 @@ namespace GalmeNex
                     VProp = TmpI;
             }
             if (!MyMaster.MyIsoNsLib.InputProp(Reference, Property, VProp, b))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void LabelText()
@@ -234,7 +234,7 @@ namespace GalmeNex
             string Reference = GetString();
             string Text = GetString();
             if (!MyMaster.MyIsoNsLib.LabelText(Reference, Text))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void ButtonText()
@@ -242,7 +242,7 @@ namespace GalmeNex
             string Reference = GetString();
             string Text = GetString();
             if (!MyMaster.MyIsoNsLib.ButtonText(Reference, Text))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
         #endregion
         #region "LabelPrint,ButtonPrint"
@@ -267,7 +267,7 @@ namespace GalmeNex
             string Reference = GetString();
             string Format = GetString();
             if (!MyMaster.MyIsoNsLib.LabelPrint(Reference, Format, Value))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void ButtonPrint()
@@ -276,7 +276,7 @@ namespace GalmeNex
             string Reference = GetString();
             string Format = GetString();
             if (!MyMaster.MyIsoNsLib.ButtonPrint(Reference, Format, Value))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
         #endregion
         #region "FormProp,Hmessage"
@@ -295,7 +295,7 @@ namespace GalmeNex
             string Property = GetString();
 
             if (!MyMaster.MyIsoNsLib.FormProp(Property, VProp))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void Hmessage()
@@ -323,21 +323,21 @@ namespace GalmeNex
         {
             string Name = GetString();
             if (!MyMaster.MyIsoNsLib.AddLabel(Name))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void AddButton()
         {
             string Name = GetString();
             if (!MyMaster.MyIsoNsLib.AddButton(Name))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void AddInput()
         {
             string Name = GetString();
             if (!MyMaster.MyIsoNsLib.AddInput(Name))
-                MyCpu.RunTimeError = 1101;
+                MyCpu.RunTimeError = Vcpu.ERROR_PROP;
         }
 
         private void FormText()

@@ -79,7 +79,7 @@ namespace GalmeNex
                     IsGoBlock = true;
                 }
 				else
-					MyCpu.RunTimeError = 1102;
+					MyCpu.RunTimeError = Vcpu.ERROR_M_GOBLOCK;
 
                 //azzero VarCpu[0].EndProgram
                 MyCpu.VarCpu[0].EndProgram = 0;
@@ -106,7 +106,7 @@ namespace GalmeNex
             int ya;
             if (!MyCpu.ConvCentro(Count, out xa, out ya, CodeG))
             {
-                MyCpu.RunTimeError = 1017;
+                MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                 return false;
             }
             MyCpu.VarCpu[MyCpu.ActualCpu].AttMov = false;
@@ -185,7 +185,7 @@ namespace GalmeNex
             int ya;
             if (!MyCpu.ConvCentro(Count, out xa, out ya, CodeG))
             {
-                MyCpu.RunTimeError = 1017;
+                MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                 return false;
             }
             MyCpu.VarCpu[MyCpu.ActualCpu].AttMov = false;

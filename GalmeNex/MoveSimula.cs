@@ -274,7 +274,7 @@ namespace GalmeNex
                         if (_IsPreview)
                         {
                             MyCpu.NlineaEsec = Count.Nlinea;
-                            MyCpu.RunTimeError = 1064 + n;
+                            MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_N_X + n;
                         }
                         else
                         {
@@ -289,7 +289,7 @@ namespace GalmeNex
                         if (_IsPreview)
                         {
                             MyCpu.NlineaEsec = Count.Nlinea;
-                            MyCpu.RunTimeError = 1073 + n;
+                            MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_P_X + n;
                         }
                         else
                         {
@@ -315,14 +315,14 @@ namespace GalmeNex
                 if (MyCpu.AxisReal[n] < MyCpu.LimitN[n])
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1064 + n;
+                    MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_N_X + n;
                     return false;
                 }
 
                 if (MyCpu.AxisReal[n] > MyCpu.LimitP[n])
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1073 + n;
+                    MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_P_X + n;
                     return false;
                 }
             }
@@ -365,13 +365,13 @@ namespace GalmeNex
                         if (SlaveVal < MyCpu.LimitN[SlaveAx])
                         {
                             MyCpu.NlineaEsec = _Nline;
-                            MyCpu.RunTimeError = 1064 + SlaveAx;
+                            MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_N_X + SlaveAx;
                             return false;
                         }
                         if (SlaveVal > MyCpu.LimitP[SlaveAx])
                         {
                             MyCpu.NlineaEsec = _Nline;
-                            MyCpu.RunTimeError = 1073 + SlaveAx;
+                            MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_P_X + SlaveAx;
                             return false;
                         }   
                     }
@@ -386,7 +386,7 @@ namespace GalmeNex
             if (!MyCpu.ConvCentro(Count, out CenterX, out CenterY, CodeG))
             {
                 MyCpu.NlineaEsec = Count.Nlinea;
-                MyCpu.RunTimeError = 1017;
+                MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                 return false;
             }
             MyCpu.VarCpu[MyCpu.ActualCpu].AttMov = false;
@@ -408,7 +408,7 @@ namespace GalmeNex
                                                         MyCpu.VarCpu[0].LastCounter.AxisCounter[MyCpu.VarCpu[0].PianoLav[1]], RealX, RealY, out radius))
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1017;
+                    MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                     return false;
                 }
             }
@@ -485,7 +485,7 @@ namespace GalmeNex
                         if (_IsPreview)
                         {
                             MyCpu.NlineaEsec = Count.Nlinea;
-                            MyCpu.RunTimeError = 1064 + i;
+                            MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_N_X + i;
                         }
                         else
                         {
@@ -500,7 +500,7 @@ namespace GalmeNex
                         if (_IsPreview)
                         {
                             MyCpu.NlineaEsec = Count.Nlinea;
-                            MyCpu.RunTimeError = 1073 + i;
+                            MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_P_X + i;
                         }
                         else
                         {
@@ -522,7 +522,7 @@ namespace GalmeNex
             if (!MyCpu.ConvCentro(Count, out CenterX, out CenterY, CodeG))
             {
                 MyCpu.NlineaEsec = Count.Nlinea;
-                MyCpu.RunTimeError = 1017;
+                MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                 return false;
             }
             MyCpu.VarCpu[MyCpu.ActualCpu].AttMov = false;
@@ -544,7 +544,7 @@ namespace GalmeNex
                                                         MyCpu.VarCpu[0].LastCounter.AxisCounter[MyCpu.VarCpu[0].PianoLav[1]], RealX, RealY, out radius))
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1017;
+                    MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                     return false;
                 }
             }
@@ -556,14 +556,14 @@ namespace GalmeNex
                 if (MyCpu.AxisReal[i] < MyCpu.LimitN[i])
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1064 + i;
+                    MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_N_X + i;
                     return false;
                 }
 
                 if (MyCpu.AxisReal[i] > MyCpu.LimitP[i])
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1073 + i;
+                    MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_P_X + i;
                     return false;
                 }
             }
@@ -632,28 +632,28 @@ namespace GalmeNex
                 if (tmpStepX < MyCpu.LimitN[MyCpu.VarCpu[0].PianoLav[0]])
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1064 + MyCpu.VarCpu[0].PianoLav[0];
+                    MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_N_X + MyCpu.VarCpu[0].PianoLav[0];
                     return false;
                 }
 
                 if (tmpStepX > MyCpu.LimitP[MyCpu.VarCpu[0].PianoLav[0]])
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1073 + MyCpu.VarCpu[0].PianoLav[0];
+                    MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_P_X + MyCpu.VarCpu[0].PianoLav[0];
                     return false;
                 }
 
                 if (tmpStepY < MyCpu.LimitN[MyCpu.VarCpu[0].PianoLav[1]])
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1064 + MyCpu.VarCpu[0].PianoLav[1];
+                    MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_N_X + MyCpu.VarCpu[0].PianoLav[1];
                     return false;
                 }
 
                 if (tmpStepY > MyCpu.LimitP[MyCpu.VarCpu[0].PianoLav[1]])
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1073 + MyCpu.VarCpu[0].PianoLav[1];
+                    MyCpu.RunTimeError = Vcpu.ERROR_PREVIUS_LIMIT_P_X + MyCpu.VarCpu[0].PianoLav[1];
                     return false;
                 }
 
@@ -672,7 +672,7 @@ namespace GalmeNex
 
             if (!MyCpu.ConvCentro(Count, out CenterX, out CenterY, CodeG))
             {
-                MyCpu.RunTimeError = 1017;
+                MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                 return false;
             }
 
@@ -696,7 +696,7 @@ namespace GalmeNex
                                                         MyCpu.VarCpu[MyCpu.ActualCpu].LastCounter.AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]], RealX, RealY, out radius))
                 {
                     MyCpu.NlineaEsec = Count.Nlinea;
-                    MyCpu.RunTimeError = 1017;
+                    MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                     return false;
                 }
             }

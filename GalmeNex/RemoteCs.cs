@@ -59,14 +59,14 @@ namespace GalmeNex
             int nrClient = MyCpu.FetchByte;
             if (nrClient < 0 || nrClient >= MyMaster.MyClient.Count)
             {
-                MyCpu.RunTimeError = 1082; //indice cliente non valido
+                MyCpu.RunTimeError = Vcpu.ERROR_REMOTE_NO_CNC; //indice cliente non valido
                 return;
             }
             if (!MyMaster.MyClient[nrClient].IsConnect)
             {
                 if (!MyMaster.MyClient[nrClient].Connect())
                 {
-                    MyCpu.RunTimeError = 1083; //impossibile connettersi al server
+                    MyCpu.RunTimeError = Vcpu.ERROR_REMOTE_FAILED; //impossibile connettersi al server
                     return;
                 }
             }
@@ -141,7 +141,7 @@ namespace GalmeNex
         {
             if (!Resp)
             {
-                MyCpu.RunTimeError = 1083;
+                MyCpu.RunTimeError = Vcpu.ERROR_REMOTE_FAILED;
                 return;
             }
             if (Val == 0)

@@ -481,7 +481,7 @@ namespace GalmeNex {
       //recupera ceontro
       if (!MyCpu.ConvCentro(Count, out CentroX, out CentroY, CodeG)) {
         //non puo' calcolare QCenter esce per Errore
-        MyCpu.RunTimeError = 1017;          
+        MyCpu.RunTimeError = Vcpu.ERROR_ARCO;          
         return false;
       }
       //

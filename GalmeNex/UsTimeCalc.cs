@@ -424,7 +424,7 @@ namespace GalmeNex {
 
             int Ctemp, Xt;
             if (!MyCpu.ConvCentro(Count, out Xt, out Ctemp, CodeG)) {
-                MyCpu.RunTimeError = 1017;
+                MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                 return false;
             }
             int NewSpeed = MyCpu.GetVelRadius(Count);
@@ -439,7 +439,7 @@ namespace GalmeNex {
                     MyCpu.VarCpu[0].AttMov = true;
                 return true;
             } else {
-                MyCpu.RunTimeError = 1017;
+                MyCpu.RunTimeError = Vcpu.ERROR_ARCO;
                 return false;
             }
         }

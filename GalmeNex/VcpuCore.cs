@@ -652,7 +652,7 @@ namespace GalmeNex
                         MyCpu.MyPosiz[t].Move = false;
                         if (this.TypeRun == TYPE_RUN_NORMAL)
                         {
-                            if (MyCpu.MyFuncPosiz.SetPos(t, MyCpu.MyPosiz[t].Quota, MyCpu.MyPosiz[t].Absolute) > 0) MyCpu.RunTimeError = 1018;
+                            if (MyCpu.MyFuncPosiz.SetPos(t, MyCpu.MyPosiz[t].Quota, MyCpu.MyPosiz[t].Absolute) > 0) MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                         }
                         else MyCpu.MyPosiz[t].FineMov = 0;
                     }
@@ -660,7 +660,7 @@ namespace GalmeNex
             }
             catch
             {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
             }
         }
         private void StopPosiz()
@@ -671,12 +671,12 @@ namespace GalmeNex
                 if (MyCpu.MyFixed.NumberPosiz <= 0) return;
                 if (this.TypeRun == VcpuCore.TYPE_RUN_NORMAL)
                 {
-                    if (MyCpu.MyFuncPosiz.StopMov(t) > 0) MyCpu.RunTimeError = 1018;
+                    if (MyCpu.MyFuncPosiz.StopMov(t) > 0) MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 }
             }
             catch
             {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
             }
         }
         private void SetQuotaPos()
@@ -688,7 +688,7 @@ namespace GalmeNex
             {
                 if (MyCpu.MyFixed.NumberPosiz <= 0 || Qposiz > MyCpu.MyFixed.NumberPosiz)
                 {
-                    MyCpu.RunTimeError = 1018;
+                    MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                     return;
                 }
                 if (TipoMove == 2)
@@ -710,7 +710,7 @@ namespace GalmeNex
             }
             catch
             {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
             }
         }
         private void SetFeedPos()
@@ -726,7 +726,7 @@ namespace GalmeNex
             }
             catch
             {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
             }
         }
 		//-----------
@@ -872,7 +872,7 @@ namespace GalmeNex
             }
             if (MyCpu.MyNewComp.SetLastMove && MyCpu.MyNewComp.MyAxisCount.Count > 0)
             {
-                MyCpu.RunTimeError = 1105;
+                MyCpu.RunTimeError = Vcpu.ERROR_G41G42_END;
                 return;
             }
             if (ForceStop == false)
@@ -964,7 +964,7 @@ namespace GalmeNex
 			double tr = V1 / V2;
 			if (double.IsInfinity(tr))
 			{
-				MyCpu.RunTimeError = 1062;
+				MyCpu.RunTimeError = Vcpu.ERROR_DIV_BY_ZERO;
 			}
 			MyStack.Push(tr);
 		}
@@ -1065,7 +1065,7 @@ namespace GalmeNex
                     Val = MyCpu.MyCommand.ReadStatusSpeedAxis(-1);
                     break;
                 default:
-                    MyCpu.RunTimeError = 1001;
+                    MyCpu.RunTimeError = Vcpu.ERROR_N_VAR;
                     break;
             }
             MyStack.Push(Val);
@@ -1246,14 +1246,14 @@ namespace GalmeNex
 						if(MyCpu.MyFuncPosiz.IsAllarm(N_posiz))Dtipo=1;		
 						break;
 					default:
-						MyCpu.RunTimeError = 1001;
+						MyCpu.RunTimeError = Vcpu.ERROR_N_VAR;
 						break;
 				}
 				this.MyStack.Push(Dtipo);
 			}
 			catch
 			{
-				MyCpu.RunTimeError = 1018;
+				MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
 			}
 		}
 		//----------
@@ -1288,7 +1288,7 @@ namespace GalmeNex
 		private void EndImport()
 		{
 			if(MyImport.Count==0){
-				MyCpu.RunTimeError=1092;
+				MyCpu.RunTimeError=Vcpu.ERROR_END_IMPORT;
 				return ;
 				}
 			int numIstr=MyMaster.MyInterface.NewComp.CodeOut.Count-MyImport[MyImport.Count-1].AddrStart;
@@ -1313,7 +1313,7 @@ namespace GalmeNex
 			}
 			FileImport=FileImport.Replace("$APPPATH",MyMaster.GetLoadConfig.GetPathIsoNs);
 			if(!File.Exists(FileImport)){
-				MyCpu.RunTimeError=1025;
+				MyCpu.RunTimeError=Vcpu.ERROR_FILE_VAR_NOT_FOUND;
 				return ;
 				}
 			int Start=MyMaster.MyInterface.NewComp.CodeOut.Count;
@@ -1322,7 +1322,7 @@ namespace GalmeNex
 			if(MyMaster.MyImportDll==null) CodeIso=File.ReadAllText(FileImport);
 			else{
 				if(!MyMaster.MyImportDll.ImportFile(FileImport,out CodeIso)){
-					MyCpu.RunTimeError=1063;
+					MyCpu.RunTimeError=Vcpu.ERROR_PARSE;
 					return ;
 					}
 				if(CodeIso[0]=='0') return;	// Import simulato
@@ -1332,7 +1332,7 @@ namespace GalmeNex
         
 			if(Err!=null){
 				MyCpu.NlineaEsec=Err[0].Nlinea-1;
-				MyCpu.RunTimeError=1063;
+				MyCpu.RunTimeError=Vcpu.ERROR_PARSE;
 				return ;
 				}
 			if(!MyCpu.SimulaIso) MyMaster.MyInterface.GoEventStartImport(CodeIso,FileImport);
@@ -1395,7 +1395,7 @@ namespace GalmeNex
 			int n_punt = (int)MyStack.Pop();
 			if (n_punt < 0 || n_punt >= 256)
 			{
-				MyCpu.RunTimeError = 1019;
+				MyCpu.RunTimeError = Vcpu.ERROR_NO_VECTOR_ZERI;
 				return;
 			}
 			for (t = 0; t < MyCpu.PuntZeroPezzo.Length; t++)
@@ -1440,7 +1440,7 @@ namespace GalmeNex
 			int n_punt = (int)MyStack.Pop();
 			if (n_punt < 0 || n_punt >= 256)
 			{
-				MyCpu.RunTimeError = 1020;
+				MyCpu.RunTimeError = Vcpu.ERROR_NO_VECTOR_OFFSET;
 				return;
 			}
 			MyCpu.VarCpu[MyCpu.ActualProcess].PuntOffset = n_punt;
@@ -1806,7 +1806,7 @@ namespace GalmeNex
 				QualeAsse-=9;
                 if (QualeAsse >= MyCpu.MyPosiz.Count)
                 {
-					MyCpu.RunTimeError =1018;
+					MyCpu.RunTimeError =Vcpu.ERROR_NO_AXIS;
 					return false;
 					}
 				if(NamePar=="LIMITE_P_")
@@ -1824,7 +1824,7 @@ namespace GalmeNex
 			string[] NomiAssi;
 			if(QualeAsse<0 || QualeAsse>= MyMaster.GetLoadConfig.Nassi) 
 			{
-				MyCpu.RunTimeError =1018;
+				MyCpu.RunTimeError =Vcpu.ERROR_NO_AXIS;
 				return false;
 			}
 			NomiAssi=MyMaster.GetLoadConfig.NomiAssi;
@@ -1911,7 +1911,7 @@ namespace GalmeNex
 			}
 			catch
 			{
-				MyCpu.RunTimeError = 1015;
+				MyCpu.RunTimeError = Vcpu.ERROR_PAR_UT;
 			}
 		}
 		private void SaveT()
@@ -1922,7 +1922,7 @@ namespace GalmeNex
 			}
 			catch
 			{
-				MyCpu.RunTimeError = 1015;
+				MyCpu.RunTimeError = Vcpu.ERROR_PAR_UT;
 			}
 		}
 		private void ResumeT()
@@ -1984,7 +1984,7 @@ namespace GalmeNex
 			}
 			catch
 			{
-				MyCpu.RunTimeError = 1006;
+				MyCpu.RunTimeError = Vcpu.ERROR_PAR_MAC;
 			}
 		}
 		void SvPar(int Addr,int Val)
@@ -2028,7 +2028,7 @@ namespace GalmeNex
 			}
 			catch
 			{
-				MyCpu.RunTimeError = 1006;
+				MyCpu.RunTimeError = Vcpu.ERROR_PAR_MAC;
 			}
 		}
 		private int GetValue(int Index)

@@ -766,7 +766,7 @@ namespace GalmeNex {
         Boolean _GetSlaves(int _Code, int _Index) {
             int Master = _Code - 100;
             if (Master < 0 || Master >= MyMaster.GetLoadConfig.Nassi) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return false;
             }
 
@@ -777,7 +777,7 @@ namespace GalmeNex {
             }
 
             if (MyMaster.MyMasterSlave[_Index].Slaves.Count == 0) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return false;
             }
 
@@ -785,7 +785,7 @@ namespace GalmeNex {
 
             //Controlla se non sono duplicati
             if (_ContrDuplicate(_Index)) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return false;
             }
             MyMaster.MyMasterSlave[_Index].SlavesValue = new int[MyMaster.MyMasterSlave[_Index].Slaves.Count];
@@ -956,7 +956,7 @@ namespace GalmeNex {
                 for (int i = 0; i < MyG108ChangeUs.Count; i++) {
                     if (MyG108ChangeUs[i].Master == FindAxes[1] || MyG108ChangeUs[i].Master == FindAxes[0] ||
                         MyG108ChangeUs[i].Slave==FindAxes[1] ||  MyG108ChangeUs[i].Slave==FindAxes[0]){
-                        MyCpu.RunTimeError = 1018;
+                        MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                         return;
                     }                    
                 }
@@ -984,7 +984,7 @@ namespace GalmeNex {
                     }
                 }
 
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return;
 
             }
@@ -1086,7 +1086,7 @@ namespace GalmeNex {
             MyCpu.PuntZeroPezzo[N_axe] = N_Index;
             double[] VetQuote = MyCpu.GetZeriByFileInternal(MyCpu.PuntZeroPezzo[N_axe]);
             if (VetQuote == null) {
-                MyCpu.RunTimeError = 1110;
+                MyCpu.RunTimeError = Vcpu.ERROR_FILE_ZERI_CORRUPT;
                 return;
             }
             SetZeriF(VetQuote[N_axe], N_axe);
@@ -1206,7 +1206,7 @@ namespace GalmeNex {
 
             VetQuote = MyCpu.GetZeriByFileInternal(MyCpu.IndexZero);
             if (VetQuote == null) {
-                MyCpu.RunTimeError = 1110;
+                MyCpu.RunTimeError = Vcpu.ERROR_FILE_ZERI_CORRUPT;
                 return;
             }
             if (SavePar != -1) MyCpu.PuntZeroPezzo[0] = SavePiz;
@@ -1229,7 +1229,7 @@ namespace GalmeNex {
             double[] VetQuote;
             VetQuote = MyCpu.GetZeriByFileInternal(MyCpu.IndexZero);
             if (VetQuote == null) {
-                MyCpu.RunTimeError = 1110;
+                MyCpu.RunTimeError = Vcpu.ERROR_FILE_ZERI_CORRUPT;
                 return;
             }
             SetZeriF(VetQuote[1], 1);
@@ -1249,7 +1249,7 @@ namespace GalmeNex {
             double[] VetQuote;
             VetQuote = MyCpu.GetZeriByFileInternal(MyCpu.IndexZero);
             if (VetQuote == null) {
-                MyCpu.RunTimeError = 1110;
+                MyCpu.RunTimeError = Vcpu.ERROR_FILE_ZERI_CORRUPT;
                 return;
             }
             SetZeriF(VetQuote[2], 2);
@@ -1269,7 +1269,7 @@ namespace GalmeNex {
             double[] VetQuote;
             VetQuote = MyCpu.GetZeriByFileInternal(MyCpu.IndexZero);
             if (VetQuote == null) {
-                MyCpu.RunTimeError = 1110;
+                MyCpu.RunTimeError = Vcpu.ERROR_FILE_ZERI_CORRUPT;
                 return;
             }
             SetZeriF(VetQuote[0], 0);
@@ -1290,7 +1290,7 @@ namespace GalmeNex {
             double[] VetQuote;
             VetQuote = MyCpu.GetZeriByFileInternal(MyCpu.IndexZero);
             if (VetQuote == null) {
-                MyCpu.RunTimeError = 1110;
+                MyCpu.RunTimeError = Vcpu.ERROR_FILE_ZERI_CORRUPT;
                 return;
             }
             SetZeriF(VetQuote[1], 1);
@@ -1310,7 +1310,7 @@ namespace GalmeNex {
             double[] VetQuote;
             VetQuote = MyCpu.GetZeriByFileInternal(MyCpu.IndexZero);
             if (VetQuote == null) {
-                MyCpu.RunTimeError = 1110;
+                MyCpu.RunTimeError = Vcpu.ERROR_FILE_ZERI_CORRUPT;
                 return;
             }
             SetZeriF(VetQuote[0], 0);
@@ -1530,7 +1530,7 @@ namespace GalmeNex {
 
             MyCpu.ModuloAsse.QualeAsse = MyCpu.FetchByte;
             if (MyCpu.ModuloAsse.QualeAsse < 0 || MyCpu.ModuloAsse.QualeAsse >= MyMaster.GetLoadConfig.Nassi) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return;
             }
             double value = MyCpu.MyGestIO.ReadQuotaTeor(MyCpu.ModuloAsse.QualeAsse);
@@ -1540,7 +1540,7 @@ namespace GalmeNex {
 
         public void IsoG1000() {
             if (MyMaster.MyExtension == null) {
-                MyCpu.RunTimeError = 1063;
+                MyCpu.RunTimeError = Vcpu.ERROR_PARSE;
                 return;
             }
             MyMaster.MyExtension.CodeG1000();
@@ -1559,7 +1559,7 @@ namespace GalmeNex {
             if (MyCpu.ParzVar[1] != double.MinValue) {
                 int Val = (int)MyCpu.ParzVar[1];
                 if (Val < 0 || Val > MyMaster.GetLoadConfig.Nassi) {
-                    MyCpu.RunTimeError = 1018;
+                    MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 }
                 else MyCpu.AxisTang = Val;
             }
@@ -1680,7 +1680,7 @@ namespace GalmeNex {
 
         internal double GetCounterAxisForPreview(int _Count) {
             if (_Count >= MyMaster.GetLoadConfig.Nassi) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return 0;
             }
             double FendlC = MyCpu.VarCpu[0].LastCounter.AxisCounter[_Count];
@@ -1823,7 +1823,7 @@ namespace GalmeNex {
             }
             int Val = MyCpu.FetchByte;
             if (Val < 0 || Val >= MyMaster.GetLoadConfig.Nassi) {
-                MyCpu.RunTimeError = 1021;
+                MyCpu.RunTimeError = Vcpu.ERROR_ASSE_CORR_LUNGH;
                 return;
             }
             MyCpu.VarCpu[MyCpu.ActualCpu].CorrettoreLungh.QualeAsse = Val;
@@ -1883,11 +1883,11 @@ namespace GalmeNex {
             if (IfMove) return;
             MyCpu.VarCpu[MyCpu.ActualCpu].ParG45.QualeAsse = MyCpu.FetchByte;
             if (MyCpu.VarCpu[MyCpu.ActualCpu].ParG45.QualeAsse == MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0] || MyCpu.VarCpu[MyCpu.ActualCpu].ParG45.QualeAsse == MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]) {
-                MyCpu.RunTimeError = 1021;
+                MyCpu.RunTimeError = Vcpu.ERROR_ASSE_CORR_LUNGH;
                 return;
             }
             if (MyCpu.VarCpu[MyCpu.ActualCpu].ParG45.QualeAsse < 0 || MyCpu.VarCpu[MyCpu.ActualCpu].ParG45.QualeAsse >= MyMaster.GetLoadConfig.Nassi) {
-                MyCpu.RunTimeError = 1021;
+                MyCpu.RunTimeError = Vcpu.ERROR_ASSE_CORR_LUNGH;
                 return;
             }
 
@@ -1902,11 +1902,11 @@ namespace GalmeNex {
             if (IfMove) return;
             int Val = MyCpu.FetchByte;
             if (Val == MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0] || Val == MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return;
             }
             if (Val < 0 || Val >= MyMaster.GetLoadConfig.Nassi) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return;
             }
             MyCpu.DefAxisProf = Val;
@@ -1945,7 +1945,7 @@ namespace GalmeNex {
                     }
                 }
                 if (MyMaster.TotalMillisec >= TimeOutEnable) {
-                    MyCpu.RunTimeError = 1005;
+                    MyCpu.RunTimeError = Vcpu.ERROR_TIMEOUT;
                     MyCpu.MyCommand.CnInStop(true);
                 }
                 else {
@@ -1957,7 +1957,7 @@ namespace GalmeNex {
             }
             if (IfMove) return;
             if (Axis < 0 || Axis >= MyMaster.GetLoadConfig.Nassi) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return;
             }
             if (MyCpu.SimulaIso) return;
@@ -2000,7 +2000,7 @@ namespace GalmeNex {
                     MyCpu.SetInitialCount(); //abilitato per test
                 }
                 else if (MyMaster.TotalMillisec >= TimeOutHome) {
-                    MyCpu.RunTimeError = 1005;
+                    MyCpu.RunTimeError = Vcpu.ERROR_TIMEOUT;
                     MyCpu.MyCommand.CnInStop(true);
                 }
                 else {
@@ -2012,7 +2012,7 @@ namespace GalmeNex {
                 if (IfMove) return;
                 Axis = MyCpu.FetchByte;
                 if (Axis < 0 || Axis >= MyMaster.GetLoadConfig.Nassi) {
-                    MyCpu.RunTimeError = 1018;
+                    MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                     return;
                 }
                 if (MyCpu.SimulaIso) return;
@@ -2063,7 +2063,7 @@ namespace GalmeNex {
             if (IfMove) return;
             int Val = (int)MyCpu.MyCpuCore.MyStack.Pop();
             if (Val < 0 || Val > 3) {
-                MyCpu.RunTimeError = 1001;
+                MyCpu.RunTimeError = Vcpu.ERROR_N_VAR;
                 return;
             }
             if (MyCpu.SecondLimitN[0] == int.MinValue) return;
@@ -2343,7 +2343,7 @@ namespace GalmeNex {
             byte M_Addr = Addr;
             M_Addr -= 9;
             if (M_Addr < 0 || M_Addr > MyCpu.MyFixed.NumberPosiz) {
-                MyCpu.RunTimeError = 1018;
+                MyCpu.RunTimeError = Vcpu.ERROR_NO_AXIS;
                 return;
             }
             if (MyCpu.UseCountRel) {

@@ -992,7 +992,7 @@ namespace GalmeNex.Gest
 			}
 			catch
 			{
-				MyMaster.GetLink.MyCpu.RunTimeError=1016;
+				MyMaster.GetLink.MyCpu.RunTimeError=Vcpu.ERROR_NTAB_UT;
 				return null;
 			}
 		}
@@ -1005,7 +1005,7 @@ namespace GalmeNex.Gest
 			}
 			catch
 			{
-				MyMaster.GetLink.MyCpu.RunTimeError=1016;
+				MyMaster.GetLink.MyCpu.RunTimeError=Vcpu.ERROR_NTAB_UT;
 			}
 		}
 
@@ -1017,7 +1017,7 @@ namespace GalmeNex.Gest
             }
             catch
             {
-                MyMaster.GetLink.MyCpu.RunTimeError = 1016;
+                MyMaster.GetLink.MyCpu.RunTimeError = Vcpu.ERROR_NTAB_UT;
                 return null;
             }
 		}
@@ -1030,7 +1030,7 @@ namespace GalmeNex.Gest
 			}
 			catch
 			{
-				MyMaster.GetLink.MyCpu.RunTimeError=1016;
+				MyMaster.GetLink.MyCpu.RunTimeError=Vcpu.ERROR_NTAB_UT;
 			}
 		}
 
