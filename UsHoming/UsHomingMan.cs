@@ -130,7 +130,7 @@ namespace UsHoming
 
         internal void StartEnableSeq()
         {
-            if (!HomeWin.CheckIfCncInRun()) return;
+            if (!HomeWin.CheckIfCncNotInRun()) return;
 
             // Abilitazioni in sequenza.
             _SeqEnabling = new int[HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsConfig.NumberOfAxes];
@@ -145,7 +145,7 @@ namespace UsHoming
         // Attivazioni/Disattivazioni abilitazioni singoli assi.
         internal void StartEnable(int Index)
         {
-            if (!HomeWin.CheckIfCncInRun()) return;
+            if (!HomeWin.CheckIfCncNotInRun()) return;
 
             object obj = HomeWin.GetButtonInstance("Enable_Axis_", Index);
 
@@ -253,7 +253,7 @@ namespace UsHoming
 
         internal void StartHomeSeq()
         {
-            if (!HomeWin.CheckIfCncInRun()) return;
+            if (!HomeWin.CheckIfCncNotInRun()) return;
 
             // Azzeramenti in sequenza.
             _SeqHoming = new int[HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsConfig.NumberOfAxes];
@@ -268,7 +268,7 @@ namespace UsHoming
         internal void StopHomingAll()
         {
             SeqHomingGo.Stop();
-            if (HomeWin.CheckIfCncInRun()) HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsAxesHomingEnable.StopHomingAxis();
+            if (HomeWin.CheckIfCncNotInRun()) HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsAxesHomingEnable.StopHomingAxis();
             
             HomeRefreshTimer(false);
             _AutoSeqHoming = false;
@@ -311,7 +311,7 @@ namespace UsHoming
         // Attivazioni/Disattivazioni azzeramenti singoli assi.
         internal void StartHoming(int Index)
         {
-            if (!HomeWin.CheckIfCncInRun()) return;
+            if (!HomeWin.CheckIfCncNotInRun()) return;
 
             // Asse abilitato ?.
             if (HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsCnCStatusWord.IsStatusEnableAxes[Index])

@@ -201,7 +201,7 @@ namespace UsHoming
             }
             else MyInfo.InfoMove(temp,Index);
         }
-        internal bool CheckIfCncInRun()
+        internal bool CheckIfCncNotInRun()
         {
             //如果CNC狀態是RUN回FALSE
             if (MyGestUsHoming.MyManager.MyIsoUs.UsCnCStatusWord.IsStatusRun) return false;
