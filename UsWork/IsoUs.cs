@@ -229,7 +229,7 @@ namespace UsWork
         /// <returns></returns>
         public double AxisValueToDoubleUs(int UsAxisValue)
         {
-            double i = (double)UsAxisValue;
+            double i = UsAxisValue;
             i /= UsAxesValue.AxesResolution;
             return i;
         }
