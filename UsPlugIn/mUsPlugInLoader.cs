@@ -43,7 +43,7 @@ namespace UsPlugIn
             Int32 MyIndex;
             try
             {
-                Boolean MyEnable = bool.Parse((string)_IsEnabled);
+                Boolean MyEnable = bool.Parse(_IsEnabled);
                 if (MyEnable == false) return false;
             }
             catch { return false; }
@@ -78,26 +78,26 @@ namespace UsPlugIn
                     {
                         for (int i = 0; i < MyNodeListSet.Count; i++)
                         {
-                            String MyName = (String)MyNodeListSet[i].Attributes.GetNamedItem("Name").Value.ToString();
+                            String MyName = MyNodeListSet[i].Attributes.GetNamedItem("Name").Value.ToString();
                             String MyImage, MyPath, MyNameSpace, MyAutorun, MyButton, MyEnable, MyTitle, MyToolBar;
                             try
                             {
-                                MyImage = (String)MyNodeListSet[i].Attributes.GetNamedItem("Image").Value.ToString();
-                                MyTitle = (String)MyNodeListSet[i].Attributes.GetNamedItem("Title").Value.ToString();
+                                MyImage = MyNodeListSet[i].Attributes.GetNamedItem("Image").Value.ToString();
+                                MyTitle = MyNodeListSet[i].Attributes.GetNamedItem("Title").Value.ToString();
                             }
                             catch
                             {
                                 MyImage = "";
                                 MyTitle = "";
                             }
-                            MyPath = (String)MyNodeListSet[i].Attributes.GetNamedItem("Path").Value.ToString();
-                            MyNameSpace = (String)MyNodeListSet[i].Attributes.GetNamedItem("NameSpace").Value.ToString();
-                            MyAutorun = (String)MyNodeListSet[i].Attributes.GetNamedItem("Autorun").Value.ToString();
-                            MyButton = (String)MyNodeListSet[i].Attributes.GetNamedItem("Button").Value.ToString();
-                            MyEnable = (String)MyNodeListSet[i].Attributes.GetNamedItem("Enable").Value.ToString();
+                            MyPath = MyNodeListSet[i].Attributes.GetNamedItem("Path").Value.ToString();
+                            MyNameSpace = MyNodeListSet[i].Attributes.GetNamedItem("NameSpace").Value.ToString();
+                            MyAutorun = MyNodeListSet[i].Attributes.GetNamedItem("Autorun").Value.ToString();
+                            MyButton = MyNodeListSet[i].Attributes.GetNamedItem("Button").Value.ToString();
+                            MyEnable = MyNodeListSet[i].Attributes.GetNamedItem("Enable").Value.ToString();
                             try
                             {
-                                MyToolBar = (String)MyNodeListSet[i].Attributes.GetNamedItem("ToolBar").Value.ToString();
+                                MyToolBar = MyNodeListSet[i].Attributes.GetNamedItem("ToolBar").Value.ToString();
                             }
                             catch
                             {
