@@ -281,7 +281,7 @@ namespace UsCommands
             MyIsoUs.GoNotifyChanged(IsoUs.UsNotifyType.Warning, "@_BUTTON REAL SIMULATION PRESSED", MyText);
             MyIsoUs.MyMaster.GetLink.MyCpu.MyUsTimeCalc.SpeedRealSimulation = 1;
             RealTimeSimulation();
-            SpeedSimulation.Value = (double)MyIsoUs.MyMaster.GetLink.MyCpu.MyUsTimeCalc.SpeedRealSimulation;
+            SpeedSimulation.Value = MyIsoUs.MyMaster.GetLink.MyCpu.MyUsTimeCalc.SpeedRealSimulation;
             GridExp.RowDefinitions[0].Height = new GridLength(0);
             GridExp.RowDefinitions[1].Height = new GridLength(1, GridUnitType.Star);
         }

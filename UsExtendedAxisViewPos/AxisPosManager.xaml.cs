@@ -297,8 +297,8 @@ namespace UsExtendedAxisViewPos
         void SetBinding()
         {
             // All Mapped Controls
-            GetAllBinding MyBindingsWork = new GetAllBinding((FrameworkElement)MyGrid, MyObjBind);
-            MyBindingsWork = new GetAllBinding((FrameworkElement)MyGrid, MyObjBind);
+            GetAllBinding MyBindingsWork = new GetAllBinding(MyGrid, MyObjBind);
+            MyBindingsWork = new GetAllBinding(MyGrid, MyObjBind);
 
 
         }

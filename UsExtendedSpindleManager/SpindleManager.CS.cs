@@ -295,7 +295,7 @@ namespace UsExtendedSpindleManager  {
                 MyIsoUs.MyMaster.GetLink.MyCpu.ActSpeed = _SpeedSet;
                 MyIsoUs.GoSpeedSpindleChanged(_SpeedSet);
             }
-            LblSpeed.Content=(int)_SpeedSet;
+            LblSpeed.Content=_SpeedSet;
 
             SpindleOverride.Value = 100;
         }

@@ -150,7 +150,7 @@ namespace UsExtendedState
             set
             {
                 MyIsoUs = value;
-                ((List<object>)MyIsoUs.UsFrameworkComponents).Add(this);
+                MyIsoUs.UsFrameworkComponents.Add(this);
                 MyIsoUs.UsSetStyle += new EventHandler<UsWork.StyleArgs>(MyIsoUs_UsSetStyle);
                 MyIsoUs.RunStopChanged += new EventHandler<UsWork.BoolArgs>(MyIsoUs_RunStopChanged);
                 MyIsoUs.PauseChanged += new EventHandler<UsWork.PauseArgs>(MyIsoUs_PauseChanged);

@@ -247,8 +247,8 @@ namespace UsKeyBoard
             MyDataGrid.HeadersVisibility = DataGridHeadersVisibility.Column;
             MyDataGrid.MouseDoubleClick += new MouseButtonEventHandler(MyDataGrid_MouseDoubleClick);
             MyDataGrid.ItemsSource = MyVirtualKey.MyGcodeHelp.MyGcodeList;
-            object _CellStyle = MyVirtualKey.MyPanelStyle[nameStyle]["UsDataGridCellStyle"] as object;
-            object _ColumnHeaderStyle = MyVirtualKey.MyPanelStyle[nameStyle]["UsGridViewHeaderStyle"] as object;
+            object _CellStyle = MyVirtualKey.MyPanelStyle[nameStyle]["UsDataGridCellStyle"];
+            object _ColumnHeaderStyle = MyVirtualKey.MyPanelStyle[nameStyle]["UsGridViewHeaderStyle"];
             MyDataGrid.CellStyle = (System.Windows.Style )_CellStyle;
             MyDataGrid.ColumnHeaderStyle = (System.Windows.Style)_ColumnHeaderStyle;
              
@@ -259,10 +259,10 @@ namespace UsKeyBoard
         void SetStyle(string NameStyle)
         {
             UsStyles.Instance.MyUsEnvironment.SetValue("Style", NameStyle,0);
-            object _MyObj0 = MyVirtualKey.MyPanelStyle[NameStyle]["MainGridStyle"] as object;
+            object _MyObj0 = MyVirtualKey.MyPanelStyle[NameStyle]["MainGridStyle"];
             MyVirtualKey.MyCmdObj.UsGridStyle = (Style)_MyObj0;
 
-            _MyObj0 = MyVirtualKey.MyPanelStyle[NameStyle]["ButtonCommandsStyle"] as object;
+            _MyObj0 = MyVirtualKey.MyPanelStyle[NameStyle]["ButtonCommandsStyle"];
             MyVirtualKey.MyCmdObj.UsButtonCommandsStyle = (Style)_MyObj0;
 
             #region Directory

@@ -126,7 +126,7 @@ namespace UsMonitor
 
         private void MyIsoUs_ToolLengthChanged(object sender, GenArgs e)
         {
-            double value = (double)e.Value;
+            double value = e.Value;
             value /= MyIsoUs.UsAxesValue.AxesResolution;
             if (!MyIsoUs.UsToolInfo.IsToolLengthActivated)
             {
