@@ -182,7 +182,7 @@ namespace UsHoming
         private void ShowInfo(Button _Te, bool ForceClose)
         {
             LastButton = _Te;
-            int Index= GetAxisIndex((string)_Te.Name);
+            int Index= GetAxisIndex(_Te.Name);
             Point temp = _Te.PointToScreen(new Point(0, 0));   //可以算出左上角為軸距左上角的距離
             PresentationSource source = PresentationSource.FromVisual(MyGestUsHoming.MyManager);
             temp = source.CompositionTarget.TransformFromDevice.Transform(temp);

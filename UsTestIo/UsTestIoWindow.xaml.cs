@@ -96,7 +96,7 @@ namespace UsTestIo
 
         void TextDescr_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            string str = (string)e.Text;
+            string str = e.Text;
             for (int i = 0; i < str.Length; i++)
             {
                 char c = str[i];
@@ -249,7 +249,7 @@ namespace UsTestIo
         {
             UsStyles Styles = UsStyles.Instance;
 
-            MyPanelStyle = (PanelStyle)Styles.MyPanelStyle;
+            MyPanelStyle = Styles.MyPanelStyle;
         }
 
         void Translate()

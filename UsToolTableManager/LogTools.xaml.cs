@@ -60,7 +60,7 @@ namespace UsToolTableManager
 
 		private void SetBinding()
 		{
-			GetAllBinding a = new GetAllBinding(this.MainGrid as FrameworkElement, MyObjBind);
+			GetAllBinding a = new GetAllBinding(this.MainGrid, MyObjBind);
 		}
 
 		private void SetAllStyleBinding(List<AutomaticSetBinding> MyList)
