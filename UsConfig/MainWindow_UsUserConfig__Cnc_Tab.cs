@@ -138,7 +138,7 @@ namespace UsConfig
             object _CellSt = MyWindow.MyPanelStyle[NameStyle]["UsDataGridCellStyle"];
             object _ViewSt = MyWindow.MyPanelStyle[NameStyle]["UsGridViewHeaderStyle"];
             DataGridDuplicate.CellStyle = (Style)_CellSt;
-            DataGridDuplicate.FontSize = ((double)12);
+            DataGridDuplicate.FontSize = 12;
             for (int i = 0; i < DataGridDuplicate.Columns.Count - 1; i++)
             {
                 DataGridTextColumn _Temp = (DataGridTextColumn)DataGridDuplicate.Columns[i];
@@ -286,7 +286,7 @@ namespace UsConfig
             object _CellSt = MyWindow.MyPanelStyle[NameStyle]["UsDataGridCellStyle"];
             object _ViewSt = MyWindow.MyPanelStyle[NameStyle]["UsGridViewHeaderStyle"];
             MyWindow.DataGridTabPar.CellStyle = (Style)_CellSt;
-            MyWindow.DataGridTabPar.FontSize = ((double)12);
+            MyWindow.DataGridTabPar.FontSize = 12;
             MyWindow.DataGridTabPar.ColumnHeaderStyle = (Style)_ViewSt;
         }
         internal void NewConfig()
