@@ -40,7 +40,7 @@ namespace UsGoBlock
             else return true;
         }
 
-        private bool CnInRun()
+        private bool CnNotInRun()
         {
             if (MyManager.MyIsoUs.UsCnCStatusWord.IsStatusRun) 
             {
@@ -123,7 +123,7 @@ namespace UsGoBlock
 
         // cncen in run
 
-          if (!CnInRun()) return false ;
+          if (!CnNotInRun()) return false ;
 
             return true;
         }

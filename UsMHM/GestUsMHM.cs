@@ -55,7 +55,7 @@ namespace UsMHM
         /// Controlla se la CnC è in esecuzione
         /// </summary>
         /// <returns></returns>
-        private bool CnInRun()
+        private bool CnNotInRun()
         {
             if (MyManager.MyIsoUs.UsCnCStatusWord.IsStatusRun)
             {
@@ -84,7 +84,7 @@ namespace UsMHM
             if (FindUsGcodeEditor() == false) return false;
             if (DemoMode() == true) return true;
             if (CodeLoaded() == false) return false;  
-            if (CnInRun() == false) return false;
+            if (CnNotInRun() == false) return false;
 
             return true;
         }
