@@ -99,7 +99,7 @@ namespace UsGoBlock
 
         }
         
-        private bool GetErrors()
+        private bool NoErrors()
         {
 
             if (!FindUsCommand()) return false ;
@@ -131,7 +131,7 @@ namespace UsGoBlock
         {
 
             if (GoBlockWin != null) return;
-            if (!GetErrors()) return;
+            if (!NoErrors()) return;
             
             GoBlockWin = new UsGoBlockWindow(this);
             

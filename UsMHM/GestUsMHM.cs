@@ -79,7 +79,7 @@ namespace UsMHM
         /// Controlla se la Window può essere aperta
         /// </summary>
         /// <returns></returns>
-        private bool GetErrors()
+        private bool NoErrors()
         {
             if (FindUsGcodeEditor() == false) return false;
             if (DemoMode() == true) return true;
@@ -117,7 +117,7 @@ namespace UsMHM
         private void ShowWindow()
         {
             if (MhMWin != null) return;
-            if (GetErrors() == false) return;
+            if (NoErrors() == false) return;
 
             MhMWin = new UsMHMWindow(this);
             MhMWin.Owner = (Window)MyManager.MyIsoUs.Tag;

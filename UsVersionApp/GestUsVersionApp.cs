@@ -26,7 +26,7 @@ namespace UsVersionApp
             else return false;
         }
 
-        private bool GetErrors()
+        private bool NoErrors()
         {
             if (DemoMode()) return true;
             else return true;
@@ -39,7 +39,7 @@ namespace UsVersionApp
             if (VersionAppWin != null) return;
 
             // Controllo e gestione errori        
-            if(!GetErrors()) return;
+            if(!NoErrors()) return;
 
             // Apertura finestra
             VersionAppWin = new UsVersionAppWindow(this);

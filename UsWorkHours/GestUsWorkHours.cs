@@ -188,7 +188,7 @@ namespace UsWorkHours
                 return false;
             }
         }
-        bool GetErrors()
+        bool NoErrors()
         {
             // se non ci sono errori apro il plugIn
 
@@ -202,7 +202,7 @@ namespace UsWorkHours
             // se il plugIn è già aperto esco
             if (WorkHoursWin != null) return;
             // se non ci sono errori apro il plugIn
-            if (!GetErrors())
+            if (!NoErrors())
                 return;
             WorkHoursWin = new UsWorkHoursWindow(this);
             WorkHoursWin.Owner = (System.Windows.Window)MyManager.MyIsoUs.Tag;
