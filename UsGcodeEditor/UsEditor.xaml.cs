@@ -150,7 +150,7 @@ namespace UsGcodeEditor
 			_TimeCurrent=DateTime.Now;
 			TimeSpan _Period=_TimeCurrent-_TimeStart;
 			LblTime.Content="T "+CvTime(_Period);
-			if(MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun==0)
+			if(MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun==UsWork.TypeRun.Run)
 			{
 				try
 				{

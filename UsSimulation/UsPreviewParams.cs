@@ -39,7 +39,7 @@ namespace UsSimulation
             {
                 if (value < 0 || value > 360) value = 0;
                 MySimulation3D.MyCursor.OffsetBlade = value;
-                if (MySimulation3D.MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == 0)
+                if (MySimulation3D.MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == UsWork.TypeRun.Run)
                 {
                     MySimulation3D.Dispatcher.Invoke((Action)(() =>
                     {
@@ -59,7 +59,7 @@ namespace UsSimulation
             {
                 if (value < 0 || value >= MySimulation3D.MyIsoUs.UsConfig.NumberOfAxes) value = 0;
                 MySimulation3D.MyCursor.IndexBladeAxis = value;
-                if (MySimulation3D.MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == 0)
+                if (MySimulation3D.MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == UsWork.TypeRun.Run)
                 {
                     MySimulation3D.Dispatcher.Invoke((Action)(() =>
             {
@@ -109,7 +109,7 @@ namespace UsSimulation
                 if (_ToolType == null) return;
 
                 if (_ToolType == "" && value > 9) return;
-                if (MySimulation3D.MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == 0)
+                if (MySimulation3D.MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun == UsWork.TypeRun.Run)
                 {
                     MySimulation3D.Dispatcher.Invoke((Action)(() =>
                     {
@@ -344,7 +344,7 @@ namespace UsSimulation
         {
             for (int i = 0; i < _NoRun.Length; i++)
             {
-                if (_Npar == _NoRun[i] && MySimulation3D.MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun != 1) return true;
+                if (_Npar == _NoRun[i] && MySimulation3D.MyIsoUs.MyMaster.GetLink.MyCpu.MyCpuCore.TypeRun != UsWork.TypeRun.Simulation) return true;
             }
             return false;
         }
