@@ -147,7 +147,7 @@ namespace UsCmd
                     ERes = 0;
                 }
             UsWork.UsCmdManagerCs.CmdResult ResCmd = MyCmd.MyManager.MyIsoUs.UsCmdManager.RunCmd(CmdBinName, ERes, CmdParamatersValue, Async);
-            if ((int)ResCmd != 0)
+            if (ResCmd != UsWork.UsCmdManagerCs.CmdResult.CmdRunOk)
             {
                  string SAux = Locale.Instance["@_CMD NOT EXECUTED"];
                  SAux = SAux + "\n -->CMD[" + CmdBinName + "]";
