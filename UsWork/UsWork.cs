@@ -1163,18 +1163,18 @@ namespace UsWork
         public bool GetParameterValueByName(string ParameterName, out int ParameterValue)
         {
             ParameterValue = 0;
-            int v1, v2;
-            string v3, v4;
-            bool result = MyIsoUs.MyIsoNs.Param.GetPar(ParameterName, out v1, out v3, out v4, out ParameterValue, out v2);
+            int Index, Address;
+            string Descr, Group;
+            bool result = MyIsoUs.MyIsoNs.Param.GetPar(ParameterName, out Index, out Descr, out Group, out ParameterValue, out Address);
             return result;
         }
 
         public bool GetParameterValueByIndex(int ParameterIndex, out int ParameterValue)
         {
             ParameterValue = 0;
-            int v1, v2;
-            string v3, v4,v5;
-            bool result = MyIsoUs.MyIsoNs.Param.GetPar(ParameterIndex, out v5, out v3, out v4, out ParameterValue, out v2);
+            int Unused, Address;
+            string Descr, Group,Name;
+            bool result = MyIsoUs.MyIsoNs.Param.GetPar(ParameterIndex, out Name, out Descr, out Group, out ParameterValue, out Address);
             return result;
         }
         #endregion
