@@ -81,13 +81,13 @@ namespace UsNotify {
 
         private void SetAllStyleBinding(List<AutomaticSetBinding> MyList) {
             for (int i = 0; i < MyList.Count; i++) {
-                Binding x1 = new Binding(MyList[i].BindingName) {
+                Binding MyBinding = new Binding(MyList[i].BindingName) {
                     Source = this.MyNotify.MyCmdObj
                 };
 
-                FrameworkElement x2 = MyList[i].GetObjType as FrameworkElement;
-                x2.DataContext = this.MyNotify.MyCmdObj;
-                x2.SetBinding(FrameworkElement.StyleProperty, x1);
+                FrameworkElement MyFrameworkElement = MyList[i].GetObjType as FrameworkElement;
+                MyFrameworkElement.DataContext = this.MyNotify.MyCmdObj;
+                MyFrameworkElement.SetBinding(FrameworkElement.StyleProperty, MyBinding);
             }
         }
 

@@ -96,13 +96,13 @@ namespace UsNotify {
 
         private void SetAllStyleBinding(List<AutomaticSetBinding> MyList) {
             for (int i = 0; i < MyList.Count; i++) {
-                Binding x1 = new Binding(MyList[i].BindingName) {
+                Binding MyBinding = new Binding(MyList[i].BindingName) {
                     Source = this.MyCmdObj
                 };
 
-                FrameworkElement x2 = MyList[i].GetObjType as FrameworkElement;
-                x2.DataContext = this.MyCmdObj;
-                x2.SetBinding(FrameworkElement.StyleProperty, x1);
+                FrameworkElement MyFrameworkElement = MyList[i].GetObjType as FrameworkElement;
+                MyFrameworkElement.DataContext = this.MyCmdObj;
+                MyFrameworkElement.SetBinding(FrameworkElement.StyleProperty, MyBinding);
             }
         }
     }
