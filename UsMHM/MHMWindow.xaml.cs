@@ -234,17 +234,17 @@ namespace UsMHM
 
             #region "Imposta tipologia e apparenza dinamicamente ai controlli"
 
-           object item1 = MyPanelStyle[NameStyle]["MainGridStyle"];
-                        MyCmdObj.UsGridStyle =(Style)item1;
+           object MainGridStyle = MyPanelStyle[NameStyle]["MainGridStyle"];
+                        MyCmdObj.UsGridStyle =(Style)MainGridStyle;
 
-            object item2 = MyPanelStyle[NameStyle]["ButtonCommandsStyle"];
-                        MyCmdObj.UsButtonCommandsStyle = (Style)item2;
+            object ButtonCommandsStyle = MyPanelStyle[NameStyle]["ButtonCommandsStyle"];
+                        MyCmdObj.UsButtonCommandsStyle = (Style)ButtonCommandsStyle;
 
-            object item3 = MyPanelStyle[NameStyle]["TextBoxStyle"];
-                        MyCmdObj.UsTextBox = (Style)item3;
+            object TextBoxStyle = MyPanelStyle[NameStyle]["TextBoxStyle"];
+                        MyCmdObj.UsTextBox = (Style)TextBoxStyle;
 
-            object item5 = MyPanelStyle[NameStyle]["LabelCommandsStyle"];
-                        MyCmdObj.UsLabelCommandsStyle = (Style)item5;
+            object LabelCommandsStyle = MyPanelStyle[NameStyle]["LabelCommandsStyle"];
+                        MyCmdObj.UsLabelCommandsStyle = (Style)LabelCommandsStyle;
 
             #endregion
 
@@ -252,13 +252,13 @@ namespace UsMHM
             // Carica Icone comuni come Ok, Exit etc
             try
             {
-                      object item15 = MyPanelStyle[NameStyle]["ButtonGenericExit"];
-                Label    ButtonExit = (Label)item15;
+                      object ButtonGenericExit = MyPanelStyle[NameStyle]["ButtonGenericExit"];
+                Label    ButtonExit = (Label)ButtonGenericExit;
                 _BtnExit.ImageSource = new BitmapImage(new Uri(System.Environment.CurrentDirectory + "\\UsStyles\\Images\\" + ButtonExit.Content.ToString(), UriKind.Absolute));
                 this.BtnExit.Background = _BtnExit;
 
-                      object item16 = MyPanelStyle[NameStyle]["ButtonGenericOk"];
-                Label    ButtonOk = (Label)item16;
+                      object ButtonGenericOk = MyPanelStyle[NameStyle]["ButtonGenericOk"];
+                Label    ButtonOk = (Label)ButtonGenericOk;
                 _BtnOk.ImageSource = new BitmapImage(new Uri(System.Environment.CurrentDirectory + "\\UsStyles\\Images\\" + ButtonOk.Content.ToString(), UriKind.Absolute));
                 this.BtnOk.Background = _BtnOk;
             }
