@@ -141,10 +141,10 @@ namespace UsWorkOrigins
             MyGestUsWork.MyManager.MyIsoUs.UsOffsetAndOrigins.IndexOrigin = IndexOrigins;
             LabelIndexSetted.Content = IndexOrigins;
 
-            double[] array = new double[MyGestUsWork.MyManager.MyIsoUs.UsConfig.NumberOfAxes];
-            for (int i = 0; i < MyGestUsWork.MyManager.MyIsoUs.UsConfig.NumberOfAxes; i++) array[i] = double.Parse(MyCmdObj.AxesOriginValue[i], MyGestUsWork.MyManager.MyIsoUs.NewProvider);
+            double[] OriginValues = new double[MyGestUsWork.MyManager.MyIsoUs.UsConfig.NumberOfAxes];
+            for (int i = 0; i < MyGestUsWork.MyManager.MyIsoUs.UsConfig.NumberOfAxes; i++) OriginValues[i] = double.Parse(MyCmdObj.AxesOriginValue[i], MyGestUsWork.MyManager.MyIsoUs.NewProvider);
 
-            SetToPosition(array, IndexOrigins);
+            SetToPosition(OriginValues, IndexOrigins);
         }
         //----------------------------------------------------
         private void MyIsoUs_UsSetStyle(object sender, StyleArgs e)
