@@ -621,7 +621,7 @@ namespace UsGcodeEditor
             MyUsEditor.StartProtectArea = 0;
 
             file.WriteLine("//# INIT MASK AREA");
-            int i0 = 1;
+            int LineNumber = 1;
             for (int i = 0; i < MyMask.Count; i++)
             {
 
@@ -631,8 +631,8 @@ namespace UsGcodeEditor
                     string Description = MyMask[i].MyMaskVar[j].Descr;
                     string ValDef = MyMask[i].MyMaskVar[j].ValDef;
                     file.WriteLine(VarName + "=" + ValDef + " //" + Description);
-                    i0++;
-                    MyMask[i].MyMaskVar[j].Nline = i0;
+                    LineNumber++;
+                    MyMask[i].MyMaskVar[j].Nline = LineNumber;
                 }
                 for (int j = 0; j < MyMask[i].MyMaskEnum.Count; j++)
                 {
@@ -640,12 +640,12 @@ namespace UsGcodeEditor
                     string Description = MyMask[i].MyMaskEnum[j].Descr;
                     string ValDef = MyMask[i].MyMaskEnum[j].ValDef;
                     file.WriteLine(VarName + "=" + ValDef + " //" + Description);
-                    i0++;
-                    MyMask[i].MyMaskEnum[j].Nline = i0;
+                    LineNumber++;
+                    MyMask[i].MyMaskEnum[j].Nline = LineNumber;
 
                 }
             }
-            MyUsEditor.EndProtectArea = i0 + 1;
+            MyUsEditor.EndProtectArea = LineNumber + 1;
             file.WriteLine("//# END MASK AREA");
 
             file.WriteLine(TempLine);
