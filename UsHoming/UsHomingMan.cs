@@ -380,18 +380,18 @@ namespace UsHoming
 
         internal void TestHomeAll()
         {
-            bool J = true;
+            bool AllEnabled = true;
             for (int i = 0; i < HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsConfig.NumberOfAxes; i++)
             {
                 if (!(HomeWin.MyGestUsHoming.MyManager.MyIsoUs.UsCnCStatusWord.IsStatusEnableAxes[i]))
                 {
-                    J = false;
+                    AllEnabled = false;
                     HomeWin.SetButtonState("Home_Axis_", i, false);
                 }
                 else HomeWin.SetButtonState("Home_Axis_", i, true);
             }
 
-            HomeWin.Home_Axis_999.IsEnabled = J;
+            HomeWin.Home_Axis_999.IsEnabled = AllEnabled;
         }
         private void HomeAxis(bool[] Status)
         {
