@@ -417,15 +417,15 @@ namespace UsShowVar
 
                 
                 
-                bool flg = false;
+                bool Found = false;
                 
                 for (int i = 0; i < MAX_NUMBER_USER_GENERIC  ; i++)
                 {
                     if (Vect[1] == i.ToString())
-                        flg = true;
+                        Found = true;
                 }
 
-                if (!flg)
+                if (!Found)
                     return false;
 
 
@@ -481,7 +481,7 @@ namespace UsShowVar
                 }
             }
 
-            bool flg = false;
+            bool IsUserGeneric = false;
 
             if (MyVn != "" && MyVn.Substring(0, 1) == "$")
             {
@@ -493,7 +493,7 @@ namespace UsShowVar
                     return;
                 }
 
-                flg = true;
+                IsUserGeneric = true;
             }
 
             UsDataShowValues MyNewItem = new UsDataShowValues();
@@ -502,7 +502,7 @@ namespace UsShowVar
 
             if (MyVn != "")
             {
-                if ( !flg)
+                if ( !IsUserGeneric)
                     MyNewItem.VarName = "$" + MyVn;
                 else
                     MyNewItem.VarName = MyVn;
