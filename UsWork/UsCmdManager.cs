@@ -151,9 +151,9 @@ namespace UsWork
             String TargetPath = CombineCmdPath(Cmd);
             if (File.Exists(TargetPath) & CheckFile)
             {
-                String str = Locale.Instance["@_REPLACE CMD"] + Cmd;
-                String str1 = (Locale.Instance["@_WARNING"]);
-                System.Windows.MessageBoxResult _Result = System.Windows.MessageBox.Show(str, str1, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Hand);
+                String MyText = Locale.Instance["@_REPLACE CMD"] + Cmd;
+                String MyCaption = (Locale.Instance["@_WARNING"]);
+                System.Windows.MessageBoxResult _Result = System.Windows.MessageBox.Show(MyText, MyCaption, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Hand);
                 if (_Result == System.Windows.MessageBoxResult.No)
                     return false;
             }
