@@ -89,9 +89,9 @@ namespace UsWorkOrigins
 		{
 			if (File.Exists(_Path) == true)
 			{
-				string string1 = Locale.Instance["@_OVERWRITE FILE"];
-				string string2 = Locale.Instance["@_INFO"];
-				MessageBoxResult Res = MessageBox.Show(string1, string2,
+				string MyText = Locale.Instance["@_OVERWRITE FILE"];
+				string MyCaption = Locale.Instance["@_INFO"];
+				MessageBoxResult Res = MessageBox.Show(MyText, MyCaption,
 					MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
 				if (Res == MessageBoxResult.No) return;
 			}
