@@ -75,13 +75,13 @@ namespace GalmeNex
             double XCenter, YCenter;
             Axisc ArchMov = new Axisc();
             if (!ContrDueRette()) return false;
-            if (MyCpu.VarCpu[0].BufferMov[0].Nlinea == -1) return false;
+            if (MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].Nlinea == -1) return false;
 
-            if (!SegmentSmusso(MyCpu.VarCpu[0].ParG33.Angle, out Alfa1, out Alfa2)) return false;
+            if (!SegmentSmusso(MyCpu.VarCpu[MyCpu.ActualCpu].ParG33.Angle, out Alfa1, out Alfa2)) return false;
 
-            Len = MyCpu.VarCpu[0].ParG33.Len;
-            XCenter = MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]];
-            YCenter = MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]];
+            Len = MyCpu.VarCpu[MyCpu.ActualCpu].ParG33.Len;
+            XCenter = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]];
+            YCenter = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]];
             Xin = Math.Round(XCenter - (Len * Math.Cos(Alfa1)),4);
             Yin = Math.Round(YCenter - (Len * Math.Sin(Alfa1)),4);
 
@@ -96,23 +96,23 @@ namespace GalmeNex
             Yout = Math.Round(YCenter + (Len * Math.Sin(Alfa2)),4);
             if (!TestFuoriTratto(Xout,Yout,
                     XCenter,YCenter,
-                    MyCpu.VarCpu[0].BufferMov[1].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]],
-                    MyCpu.VarCpu[0].BufferMov[1].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]])) return false;
+                    MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]],
+                    MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]])) return false;
 
 
-            MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]] = Xin;
-            MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]] = Yin;
+            MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]] = Xin;
+            MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]] = Yin;
 
-            ArchMov.AxisCounter = (Double[])MyCpu.VarCpu[0].BufferMov[0].AxisCounter.Clone();
+            ArchMov.AxisCounter = (Double[])MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter.Clone();
             ArchMov.m_CodeG = 1;
-            ArchMov.AxisCounter[MyCpu.VarCpu[0].PianoLav[0]] = Xout;
-            ArchMov.AxisCounter[MyCpu.VarCpu[0].PianoLav[1]] = Yout;
+            ArchMov.AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]] = Xout;
+            ArchMov.AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]] = Yout;
 
 
-            ArchMov.Nlinea = MyCpu.VarCpu[0].BufferMov[0].Nlinea+MyCpu.OffsetG30G33;
-            ArchMov.Vel = MyCpu.VarCpu[0].BufferMov[0].Vel;
+            ArchMov.Nlinea = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].Nlinea+MyCpu.OffsetG30G33;
+            ArchMov.Vel = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].Vel;
 
-            MyCpu.VarCpu[0].BufferMov.Insert(1,ArchMov);
+            MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov.Insert(1,ArchMov);
             return true;
             
 
@@ -125,18 +125,18 @@ namespace GalmeNex
             double Xa, Xb;
 
             Ya = MyCpu.VarCpu[MyCpu.ActualCpu].LastYIns;
-            Yb = MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]];
+            Yb = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]];
 
             Xa = MyCpu.VarCpu[MyCpu.ActualCpu].LastXIns;
-            Xb = MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]];
+            Xb = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]];
 
             Alfa1 = Math.Atan2(Yb - Ya, Xb - Xa);
 
             Ya = Yb;
             Xa = Xb;
 
-            Yb = MyCpu.VarCpu[0].BufferMov[1].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]];
-            Xb = MyCpu.VarCpu[0].BufferMov[1].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]];
+            Yb = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]];
+            Xb = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]];
 
             Alfa2 = Math.Atan2(Yb - Ya, Xb - Xa);
 
@@ -172,8 +172,8 @@ namespace GalmeNex
 
         private bool ContrDueRette()
         {
-            if (MyCpu.VarCpu[0].BufferMov[0].m_CodeG != 1) return false;
-            if (MyCpu.VarCpu[0].BufferMov[1].m_CodeG != 1) return false;
+            if (MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].m_CodeG != 1) return false;
+            if (MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].m_CodeG != 1) return false;
             return true;
         }
 
@@ -187,11 +187,11 @@ namespace GalmeNex
             Axisc ArchMov = new Axisc();
             if (!ContrDueRette()) return false;
 
-            if (!SegmentRacc(MyCpu.VarCpu[0].ParG30.Angle,MyCpu.VarCpu[0].ParG30.Radius, 
+            if (!SegmentRacc(MyCpu.VarCpu[MyCpu.ActualCpu].ParG30.Angle,MyCpu.VarCpu[MyCpu.ActualCpu].ParG30.Radius, 
                 out Len, out CodeG,out Alfa1, out Alfa2)) return false;
 
-            XCenter = MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]];
-            YCenter = MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]];
+            XCenter = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]];
+            YCenter = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]];
             Xin = Math.Round(XCenter - (Len * Math.Cos(Alfa1)), 4);
             Yin = Math.Round(YCenter - (Len * Math.Sin(Alfa1)), 4);
 
@@ -206,28 +206,28 @@ namespace GalmeNex
             Yout = Math.Round(YCenter + (Len * Math.Sin(Alfa2)), 4);
             if (!TestFuoriTratto(Xout, Yout,
                     XCenter, YCenter,
-                    MyCpu.VarCpu[0].BufferMov[1].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]],
-                    MyCpu.VarCpu[0].BufferMov[1].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]])) return false;
+                    MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]],
+                    MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]])) return false;
 
 
-            MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]] = Xin;
-            MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]] = Yin;
+            MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]] = Xin;
+            MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]] = Yin;
 
-            ArchMov.AxisCounter = (Double[])MyCpu.VarCpu[0].BufferMov[0].AxisCounter.Clone();
+            ArchMov.AxisCounter = (Double[])MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter.Clone();
             ArchMov.m_CodeG = CodeG;
-            ArchMov.m_Count_R = MyCpu.VarCpu[0].ParG30.Radius;
+            ArchMov.m_Count_R = MyCpu.VarCpu[MyCpu.ActualCpu].ParG30.Radius;
             ArchMov.m_Count_I = Double.MaxValue;
 
 
-            ArchMov.AxisCounter[MyCpu.VarCpu[0].PianoLav[0]] = Xout;
-            ArchMov.AxisCounter[MyCpu.VarCpu[0].PianoLav[1]] = Yout;
+            ArchMov.AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]] = Xout;
+            ArchMov.AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]] = Yout;
 
             ArchMov.LongWay = false;
 
-            ArchMov.Nlinea = MyCpu.VarCpu[0].BufferMov[0].Nlinea + MyCpu.OffsetG30G33;
-            ArchMov.Vel = MyCpu.VarCpu[0].BufferMov[0].Vel;
+            ArchMov.Nlinea = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].Nlinea + MyCpu.OffsetG30G33;
+            ArchMov.Vel = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].Vel;
 
-            MyCpu.VarCpu[0].BufferMov.Insert(1, ArchMov);
+            MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov.Insert(1, ArchMov);
             return true;
         }
 
@@ -241,18 +241,18 @@ namespace GalmeNex
             double Xa, Xb;
 
             Ya = MyCpu.VarCpu[MyCpu.ActualCpu].LastYIns;
-            Yb = MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]];
+            Yb = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]];
 
             Xa = MyCpu.VarCpu[MyCpu.ActualCpu].LastXIns;
-            Xb = MyCpu.VarCpu[0].BufferMov[0].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]];
+            Xb = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[0].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]];
 
             Alfa1 = Math.Atan2(Yb - Ya, Xb - Xa);
 
             Ya = Yb;
             Xa = Xb;
 
-            Yb = MyCpu.VarCpu[0].BufferMov[1].AxisCounter[MyCpu.VarCpu[0].PianoLav[1]];
-            Xb = MyCpu.VarCpu[0].BufferMov[1].AxisCounter[MyCpu.VarCpu[0].PianoLav[0]];
+            Yb = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[1]];
+            Xb = MyCpu.VarCpu[MyCpu.ActualCpu].BufferMov[1].AxisCounter[MyCpu.VarCpu[MyCpu.ActualCpu].PianoLav[0]];
 
             Alfa2 = Math.Atan2(Yb - Ya, Xb - Xa);
 

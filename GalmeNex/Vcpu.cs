@@ -3665,11 +3665,8 @@ namespace GalmeNex
 				{
 					this.ClearLhk();
 					this.VarCpu[this.ActualCpu].EndProgram = 2;
-					if (this.ActualCpu == 0)
-					{
-						this.VarCpu[0].InsSmusso = false;
-						this.VarCpu[0].InsArco = false;
-					}
+					this.VarCpu[this.ActualCpu].InsSmusso = false;
+					this.VarCpu[this.ActualCpu].InsArco = false;
 				}
 				Thread.Sleep(5);
 				if (this.TestMove())
@@ -3954,8 +3951,8 @@ namespace GalmeNex
 			double zeroX;
 			double zeroY;
 			this.TotalZeri(out zeroX, out zeroY);
-			this.VarCpu[this.ActualCpu].LastXIns = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[0]] - zeroX;
-			this.VarCpu[this.ActualCpu].LastYIns = this.VarCpu[0].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[1]] - zeroY;
+			this.VarCpu[this.ActualCpu].LastXIns = this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[0]] - zeroX;
+			this.VarCpu[this.ActualCpu].LastYIns = this.VarCpu[this.ActualCpu].LastCounter.AxisCounter[this.VarCpu[0].PianoLav[1]] - zeroY;
 		}
 
 		private void TestPutG100(int NlineaOut)

@@ -236,6 +236,21 @@ namespace IsoUs.Tests
             Assert.Equal(y, Cn.Cnc.CnIO.ReadQuotaTeor(1));
         }
 
+        // G33 chamfer and G30 fillet between the G1 moves of an MDI script, which runs on cpu 1
+        [Theory]
+        [InlineData("G33 R2 A10\n")]
+        [InlineData("G30 R2 A10\n")]
+        public void ScriptWithACornerRunsToItsLastMove(string corner)
+        {
+            Cn.Run("G90\nG0 X0 Y0 Z0\nEND_PROGRAM\n");
+            MelleTia.IsoNs.ErrorCompiler[] err;
+            Assert.True(Cn.Cnc.ProgramRun.ExecuteScript("G90\n" + corner + "G1 X10 Y0 F1000\nG1 X10 Y10\nG1 X0 Y10\n", out err));
+            WaitRunReported();
+            Assert.Null(Cn.Cnc.CnError.GetError());
+            Assert.Equal(0, Cn.Cnc.CnIO.ReadQuotaTeor(0));
+            Assert.Equal(10, Cn.Cnc.CnIO.ReadQuotaTeor(1));
+        }
+
         [Fact]
         public void SmoothingActsOnEveryEnabledAxis()
         {
