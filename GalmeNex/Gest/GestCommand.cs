@@ -55,29 +55,56 @@ namespace GalmeNex.Gest
 
 		public void CommandG43(double ToolLen, int Kmode,int Axis,bool Direction)
 		{
-			// write in variable ParamExtG43
-			ParamExtG43.ToolLen=ToolLen;
-			ParamExtG43.Kmode=Kmode;
-			ParamExtG43.Axis=Axis;
-			ParamExtG43.Direction=Direction;
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
+			try
+			{
+				// write in variable ParamExtG43
+				ParamExtG43.ToolLen=ToolLen;
+				ParamExtG43.Kmode=Kmode;
+				ParamExtG43.Axis=Axis;
+				ParamExtG43.Direction=Direction;
 
-			MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,EXT_G43);
-			Syncronyze("CommandG43()");
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+				MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,EXT_G43);
+				Syncronyze("CommandG43()");
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(locker);
+			}
 		}
 		public void CommandG44(int G44Ext)
 		{
-			ParamExtG43.G44Ext=G44Ext;
-			MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,EXT_G44);
-			Syncronyze("CommandG44()");
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
+			try
+			{
+				ParamExtG43.G44Ext=G44Ext;
+				MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,EXT_G44);
+				Syncronyze("CommandG44()");
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(locker);
+			}
 		}
 		public void CommandG81(int G81Par)
 		{
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,G81Par);
-			MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,EXT_G81);
-			Syncronyze("CommandG81()");
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
+			try
+			{
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,G81Par);
+				MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,EXT_G81);
+				Syncronyze("CommandG81()");
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(locker);
+			}
 		}
 		#endregion
 
@@ -87,24 +114,51 @@ namespace GalmeNex.Gest
 		/// </summary>
 		public void WriteSpindleVal(int _Val)
 		{
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,_Val);
-			MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,WRITE_SPINDLE_VAL);
-			Syncronyze("WriteSpindle()");
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
+			try
+			{
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,_Val);
+				MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,WRITE_SPINDLE_VAL);
+				Syncronyze("WriteSpindle()");
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(locker);
+			}
 		}
 		public int ReadSpindleOw()
 		{
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,READ_SPINDLE_OW);
-			Syncronyze("ReadSpindleOw()");
-			int Res_=MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
-			return Res_;
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
+			try
+			{
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,READ_SPINDLE_OW);
+				Syncronyze("ReadSpindleOw()");
+				int Res_=MyMaster.GetLink.ReadInt32(MyMaster.GetFixedVar.AddrCmdPar1);
+				return Res_;
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(locker);
+			}
 		}
 		public void WriteSpindleOw(int _Val)
 		{	
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,_Val);	
-			MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,WRITE_SPINDLE_OW);
-			Syncronyze("WriteSpindleOw()");
-			MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			object locker=_locker;
+			System.Threading.Monitor.Enter(locker);
+			try
+			{
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmdPar1,_Val);	
+				MyMaster.GetLink.WriteCommand(MyMaster.GetFixedVar.AddrCmd,WRITE_SPINDLE_OW);
+				Syncronyze("WriteSpindleOw()");
+				MyMaster.GetLink.WriteInt32(MyMaster.GetFixedVar.AddrCmd,0);
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(locker);
+			}
 		}
 		#endregion
 
