@@ -157,7 +157,14 @@ namespace UsShowVar
             if (!File.Exists(MyGestShowVar.ShowVarFile ))
                 return;
 
-            LoadInf(MyGestShowVar.ShowVarFile);
+            try
+            {
+                LoadInf(MyGestShowVar.ShowVarFile);
+            }
+            catch
+            {
+                MessageBox.Show(Locale.Instance["@_USSHOWVAR.INF ERROR"], Locale.Instance["@_ERROR"], MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
         }
 
         /// <summary>

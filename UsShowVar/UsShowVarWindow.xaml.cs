@@ -409,13 +409,13 @@ namespace UsShowVar
         {
             XmlDocument MyDoc = new XmlDocument();
             MyDoc.XmlResolver = null;
-            MyDoc.Load(_Path);
-            XmlNode MyRoot = MyDoc.SelectSingleNode("UsShowVar");
-            XmlNode MyRevisionNode = MyRoot.SelectSingleNode("Revision");
-            MyRevision = MyRevisionNode.Attributes.GetNamedItem("Value").Value.ToString();
-            XmlNodeList MyVarDefs = MyRoot.SelectNodes("VarDef");
             try
             {
+                MyDoc.Load(_Path);
+                XmlNode MyRoot = MyDoc.SelectSingleNode("UsShowVar");
+                XmlNode MyRevisionNode = MyRoot.SelectSingleNode("Revision");
+                MyRevision = MyRevisionNode.Attributes.GetNamedItem("Value").Value.ToString();
+                XmlNodeList MyVarDefs = MyRoot.SelectNodes("VarDef");
                 for (int i = 0; i < MyVarDefs.Count; i++)
                 {
                     if (i == 6)
