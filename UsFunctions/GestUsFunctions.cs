@@ -170,7 +170,7 @@ namespace UsFunctions
             {
                 foreach (FunctionCfg fc in _SettedFunctions.Values)
                 {
-                    if ( (fc.ExtInputMask & mask) == fc.ExtInputMask )
+                    if ( ((UInt32)fc.ExtInputMask & mask) == (UInt32)fc.ExtInputMask )
                     {
                         currentcfg = fc;
                         break;                      
