@@ -843,7 +843,13 @@ namespace GalmeNex
                         n--;
                         continue;
                     }
+                    int _CountBefore = MyMaster.GetLink.MyCpu.VarCpu[0].LhK.Count;
                     CheckAcc();
+                    if (MyMaster.GetLink.MyCpu.VarCpu[0].LhK.Count > _CountBefore)
+                    {   // CheckAcc ha inserito una riga prima della corrente: salta la riga già inviata
+                        _CountList++;
+                        n++;
+                    }
                 }
                 _WaitMove(true);
             }
