@@ -163,7 +163,7 @@ namespace UsShowVar
             }
             catch
             {
-                MessageBox.Show(Locale.Instance["@_USSHOWVAR.INF ERROR"], Locale.Instance["@_ERROR"], MessageBoxButton.OK, MessageBoxImage.Hand);
+                MyGestShowVar.ShowWin.ShowError();
             }
         }
 

@@ -444,7 +444,7 @@ namespace UsShowVar
             }
         }
 
-        private void ShowError()
+        internal void ShowError()
         {
             MessageBox.Show(StyleProp.Locale.Instance["@_USSHOWVAR.INF ERROR"], StyleProp.Locale.Instance["@_ERROR"], MessageBoxButton.OK, MessageBoxImage.Hand);
         }
